@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A component with no members; attaching it adds no behaviour.
+/// </summary>
+public class TestShit : MonoBehaviour
+{
+}

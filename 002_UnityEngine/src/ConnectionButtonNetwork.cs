@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Button for connecting over the network; a disconnected state restores the button.
+/// </summary>
+public class ConnectionButtonNetwork : MonoBehaviour {
+
+	public string address;
+	public int port;
+
+	public GameObject button;
+	public GameObject spinner;
+
+	private RoboNetwork network;
+
+	void Start() {
+		// Expects a RoboNetwork in the scene; without one Start and OnDestroy throw.
+		network = FindObjectOfType<RoboNetwork>();
+		network.ConnectionStateChangedEvent += RefreshConnectionState;
+	}
+
+	void OnDestroy() {
+		network.ConnectionStateChangedEvent -= RefreshConnectionState;
+	}
+
+	public void Connect() {
+		network.Connect(address, port);
+
+		button.SetActive(false);
+		spinner.SetActive(true);
+	}
+
+	private void RefreshConnectionState(int state) {
+		if (state == 0) {
+			button.SetActive(true);
+			spinner.SetActive(false);
+		}
+	}
+}

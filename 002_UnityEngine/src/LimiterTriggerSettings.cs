@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Run-limit panel: how many times the trigger may fire.
+/// </summary>
+public class LimiterTriggerSettings : SettingsCode
+{
+	public RoboSlider slider;
+
+	public Image indicator;
+
+	public Text value;
+
+	public void UpdateIndicator(RoboSlider slider)
+	{
+		// Rounded, so the limit stored is always a whole number.
+		int num = Mathf.RoundToInt(slider.value);
+		indicator.fillAmount = slider.normalizedValue;
+		value.text = num + " times";
+		((LimiterTriggerDataHolder)holder).limit = num;
+	}
+
+	public override DataHolder holder
+	{
+		set
+		{
+			base.holder = value;
+			slider.value = ((LimiterTriggerDataHolder)holder).limit;
+		}
+	}
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Xml.Serialization;
+using UnityEngine;
+
+/// <summary>
+/// Line tracker block: picks motors and directions the same way as Drive and adds the kp and kd
+/// gains.
+/// </summary>
+public class LinetrackerDataHolder : DataHolder
+{
+	private int speed_ = 100;
+	public int speed
+	{
+		get { return speed_; }
+		set { speed_ = value; }
+	}
+
+	public int kp;
+	public int kd;
+
+	public bool reverse = false;
+
+	protected override void Awake()
+	{
+		base.Awake ();
+	}
+
+	public override StateMachine.Action GetStateMachineAction()
+	{
+		return new StateMachine.Action ((id) => {
+			int flag = 0;
+			int dir = 0;
+			var motorSetup = GameObject.FindObjectOfType<MotorSetupWindow>().MotorSetup;
+			for (int i = 0; i < Module.NumberForType(ModuleType.Motor); i++) {
+				if (!Module.ModuleAvailable(ModuleType.Motor, i))
+					continue;
+				if (motorSetup.GetRotation(i) == MotorController.Rotation.Left) {
+					flag |= 1 << i;
+				} else if (motorSetup.GetRotation(i) == MotorController.Rotation.Right) {
+					flag |= 1 << i;
+					dir |= 1 << i;
+				}
+			}
+			if (reverse) {
+				// Flips every bit of dir, as in Drive. Only the bits set in flag should matter.
+				dir = ~dir;
+			}
+			RoboInterface.Robo_1_1_SetLinetracker (id, action.elementNumber, flag, dir, speed, kp, kd);
+		});
+	}
+
+	public override ActionXml CreateActionXml()
+	{
+		// kp, kd and index are not saved, so after loading they keep their Inspector values.
+		return new LinetrackerXml {
+			type = action.type,
+			reverse = reverse,
+			speed = speed
+		};
+	}
+
+	public override void ReadActionXml(ActionXml xml)
+	{
+		base.ReadActionXml (xml);
+		reverse = ((LinetrackerXml)xml).reverse;
+		speed = ((LinetrackerXml)xml).speed;
+	}
+
+	public class LinetrackerXml : ActionXml
+	{
+		[XmlAttribute("speed")]
+		public int speed;
+
+		[XmlAttribute("reverse")]
+		public bool reverse;
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SoundSettings : SettingsCode
+{
+	
+	#region public methods
+
+	public void PreviewSound ()
+	{
+		// Sound blocks preview by element index alone; this panel has no fields of its own.
+		RoboInterface.PlaySound(elementIndex);
+	}
+
+	#endregion
+}
