@@ -1,0 +1,60 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	public class ConnectionTests
+	{
+		[Fact]
+		public void FindsAndConnectsToARobot()
+		{
+			var rig = new Rig("Rex");
+			rig.Robot.Battery = 41;
+			rig.Robot.Config = new byte[] { 0x43, 0, 1, 0, 0, 0, 0, 0 };
+			rig.Plugin.AddDevice("Headphones");
+			rig.Plugin.AddDevice("");
+			rig.Load("my_robot");
+
+			Rig.Until(() => Rig.Named("Rex") != null);
+			var buttons = Resources.FindObjectsOfTypeAll<ConnectionButton>().Where(b => b.name.EndsWith("(Clone)")).ToList();
+			Assert.Equal(2, buttons.Count);
+			Assert.False(buttons.Single(b => !b.robo).gameObject.activeSelf);
+
+			rig.Connect();
+			var sent = rig.Robot.Frames.Select(f => f.Command).ToList();
+			Assert.Equal(new[] { (byte)Commands.RoboGui.APPLICATION, (byte)Commands.RoboGui.SET_TIME, (byte)Commands.RoboCommand.FIRMWARE_VERSION_REQUEST,
+				(byte)Commands.RoboCommand.BATTERY_REQUEST, (byte)Commands.RoboCommand.CONFIG_REQUEST }, sent.Take(5));
+			Assert.Equal(new byte[] { 1 }, rig.Robot.Received(Commands.RoboGui.APPLICATION)[0]);
+			MyRobot my = Rig.Find<MyRobot>();
+			Assert.Equal("Rex", my.name.text);
+			Assert.Equal(0.6f, my.battery.fillAmount, 3);
+			Assert.Equal("4", my.blocks.text);
+			Assert.False(my.disconnectedScreen.activeSelf);
+		}
+
+		[Fact]
+		public void ReconnectsAfterADropAndGivesUpAfterTheTimeout()
+		{
+			var rig = new Rig("Rex");
+			rig.Load("my_robot");
+			rig.Connect();
+			int handshakes = rig.Robot.Received(Commands.RoboCommand.CONFIG_REQUEST).Count;
+
+			rig.Robot.Drop();
+			Engine.Run(1);
+			rig.Robot.ComeBack();
+			Rig.Until(() => rig.Robot.Received(Commands.RoboCommand.CONFIG_REQUEST).Count > handshakes);
+			Assert.Equal(2, rig.Robot.Received(Commands.RoboGui.APPLICATION).Count);
+			MyRobot my = Rig.Find<MyRobot>();
+			Assert.True(my.connectedScreen.activeSelf);
+
+			rig.Robot.Drop();
+			Engine.Run(5);
+			Assert.True(my.connectedScreen.activeSelf);
+			Rig.Until(() => my.disconnectedScreen.activeSelf, 10);
+			Assert.Equal(RoboPlugin.StateDisconnected, RoboPlugin.ConnectionState);
+		}
+	}
+}
