@@ -44,7 +44,7 @@ namespace Example
 			m.container = Ui.Object(root, "Container").GetComponent<RectTransform>();
 			s.screens = Pages.Select(p => Ui.Object(m.container.gameObject, p + "Page").GetComponent<RectTransform>()).ToArray();
 			m.screens = s.screens;
-			s.navigation = Ui.Object(root, "Navigation");
+			s.navigation = m.navigation = Ui.Object(root, "Navigation");
 			s.navigation.SetActive(false);
 			m.navigationButtons = new Button[Pages.Length];
 			for (int i = 0; i < Pages.Length; i++)

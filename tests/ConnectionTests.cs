@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,8 +18,10 @@ namespace Tests
 			rig.Plugin.AddDevice("");
 			rig.Load("my_robot");
 
-			Rig.Until(() => Rig.Named("Rex") != null);
-			var buttons = Resources.FindObjectsOfTypeAll<ConnectionButton>().Where(b => b.name.EndsWith("(Clone)")).ToList();
+			System.Func<List<ConnectionButton>> listed = () => Resources.FindObjectsOfTypeAll<ConnectionButton>().Where(b => b.name.EndsWith("(Clone)")).ToList();
+			Rig.Until(() => Rig.Named("Rex") != null && listed().Count == 2);
+			Engine.Run(1);
+			var buttons = listed();
 			Assert.Equal(2, buttons.Count);
 			Assert.False(buttons.Single(b => !b.robo).gameObject.activeSelf);
 

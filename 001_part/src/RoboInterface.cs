@@ -627,12 +627,12 @@ public static class RoboInterface
         SendCommand((byte)Commands.RoboCommand.CONFIG_REQUEST, new byte[0]);
     }
 
-    public static void FirmwareUpdate(bool start, bool local)
+    public static void FirmwareUpdate(bool forceStart, bool useLocalFile)
     {
         byte[] data = new byte[2];
 
-        data[0] = (byte)(start ? 1 : 0);
-        data[1] = (byte)(local ? 1 : 0);
+        data[0] = (byte)(forceStart ? 1 : 0);
+        data[1] = (byte)(useLocalFile ? 1 : 0);
 
         SendCommand((byte)Commands.RoboGui.FIRMWARE_UPDATE, data);
     }

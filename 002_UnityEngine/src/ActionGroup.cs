@@ -79,7 +79,7 @@ public class ActionGroup : MonoBehaviour {
         Expand(!expand);
     }
 
-    public static void CloseGroups(ActionGroup except) {
+    public static void CloseGroups(ActionGroup except = null) {
         var allGroups = FindObjectsOfType<ActionGroup>();
 
         foreach (var group in allGroups)

@@ -145,7 +145,7 @@ public class CardCode : DataHolder {
     /// The card stays non-interactive for the whole 0.2 second tween, so a card that is fading out
     /// cannot be clicked again; the callback runs only after the tween ends.
     /// </summary>
-    void Animate(float start, float end, Action action = null) {
+    void Animate(float start, float end, System.Action action = null) {
         canvasGroup.interactable = false;
         TweenFactory.Tween(this, start, end, 0.2f, TweenScaleFunctions.QuadraticEaseInOut, t => {
             transform.localScale = new Vector3(t.CurrentValue, t.CurrentValue, t.CurrentValue);

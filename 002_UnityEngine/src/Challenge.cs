@@ -42,7 +42,7 @@ public class Challenge : MonoBehaviour {
     /// </summary>
     public int availableSounds = 255;
 
-    IEnumerator Load(string path, Action action) {
+    IEnumerator Load(string path, System.Action action) {
         string contents = null;
 
         // Streaming assets may sit inside an archive on some platforms and then need a web request
@@ -78,11 +78,11 @@ public class Challenge : MonoBehaviour {
         return folder + "Solution" + index + ".xml";
     }
 
-    void LoadChallenge(int index, Action action) {
+    void LoadChallenge(int index, System.Action action) {
         StartCoroutine(Load(Application.streamingAssetsPath + ChallengeFolder + "Challenge" + index + ".xml", action));
     }
 
-    void LoadSolution(int index, Action action) {
+    void LoadSolution(int index, System.Action action) {
         StartCoroutine(Load(PathForSolution(index), action));
     }
 

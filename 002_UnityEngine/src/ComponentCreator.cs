@@ -22,7 +22,7 @@ public class ComponentCreator : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     public Sprite[] icons;
 
     Grid grid;
-    Controller controller;
+    WorkspaceLive controller;
     Selectable selectable;
     PassDrag passDrag;
 
@@ -39,7 +39,7 @@ public class ComponentCreator : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	// Use this for initialization
 	void Start () {
         grid = FindObjectOfType<Grid>();
-        controller = FindObjectOfType<Controller>();
+        controller = FindObjectOfType<WorkspaceLive>();
         selectable = GetComponentInChildren<Selectable>();
         passDrag = GetComponent<PassDrag>();
 

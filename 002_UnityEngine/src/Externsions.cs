@@ -39,6 +39,14 @@ public static class Externsions {
     }
 
     /// <summary>
+    /// The same color with another alpha.
+    /// </summary>
+    public static Color ColorWithAlpha(this Color color, float alpha) {
+        color.a = alpha;
+        return color;
+    }
+
+    /// <summary>
     /// Sizes the image to its fill amount by changing offsets; a fill of 0.25 at left origin on a
     /// 400-wide parent gives a right offset of -300.
     /// </summary>

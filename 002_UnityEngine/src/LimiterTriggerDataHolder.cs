@@ -54,7 +54,7 @@ public class LimiterTriggerDataHolder : DataHolder
         /// </summary>
         public override bool CheckCondition()
         {
-            if( !done && State.Target.IsDone() && remain > 0 )
+            if( !done && ((StateMachine.State)State.Target).IsDone() && remain > 0 )
             {
                 --remain;
                 dh.label.text = remain + "/" + dh.limit;

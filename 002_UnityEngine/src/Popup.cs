@@ -40,7 +40,7 @@ public class Popup : MonoBehaviour
 		}
 	}
 
-	private void Animate(float start, float end, Action action = null)
+	private void Animate(float start, float end, System.Action action = null)
 	{
 		// Input stays blocked until the animation completes.
 		canvasGroup.interactable = false;

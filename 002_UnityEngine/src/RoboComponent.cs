@@ -140,6 +140,7 @@ public class RoboComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
         // Unsubscribed in OnDestroy; without that the static event would keep calling into a
         // destroyed widget.
         RoboInterface.RoboConfigurationEvent += RefreshConfig;
+        RefreshConfig(RoboInterface.config);
     }
 
     void OnDestroy()
@@ -257,6 +258,27 @@ public class RoboComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
                 c.SendMessage("EditMode", SendMessageOptions.DontRequireReceiver);
             }
         }
+    }
+
+    // The live controls' values go to the robot through RemoteService, in this component's slot.
+    public void SetServo(float angle)
+    {
+        RemoteService.Instance.SetServo(index, (sbyte)angle);
+    }
+
+    public void SetLedColor(Color color)
+    {
+        RemoteService.Instance.SetLedColor(index, color);
+    }
+
+    public void SetLedOn(bool on)
+    {
+        RemoteService.Instance.SetLedOn(index, on);
+    }
+
+    public void SetMatrix(bool[,] matrix)
+    {
+        RemoteService.Instance.SetMatrix(index, ScreenDataHolder.ByteValueFromMatrix(matrix, 0));
     }
 
     public void OnPointerDown(PointerEventData eventData)

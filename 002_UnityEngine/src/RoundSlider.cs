@@ -43,11 +43,11 @@ public class RoundSlider : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		UpdateVisuals();
 	}
 
-	public virtual void Set(float input, int index, bool force = false) {
+	public virtual void Set(float input, int index, bool bounce = false) {
 		float newValue = Mathf.Clamp(input, minValue, maxValue);
 		if (integerValue)
 			newValue = Mathf.Round(newValue / integerStep) * integerStep;	
-		if (values[index] == newValue && !force) {
+		if (values[index] == newValue && !bounce) {
 			return;
 		}
 		values[index] = newValue;

@@ -198,7 +198,7 @@ public class Scenario : MonoBehaviour
 	/// <param name="animation">Animations to be used in the step (optional in case of self-explanatory steps, like delay etc.</param>
 	/// <param name="pulse">The set of UI elements (optional) which should be scaled over the time for better focusing user attention</param>
 	public void AddStep(System.Func<GameObject, PointerEventData, bool> filter, System.Action start, System.Action finish, System.Func<bool> predicate, 
-		System.Func<HandAnimation[]> animation, System.Func<Transform[]> pulse)
+		System.Func<HandAnimation[]> animation = null, System.Func<Transform[]> pulse = null)
 	{
 		Step step = new Step();
 		step.filter = filter;
@@ -223,6 +223,14 @@ public class Scenario : MonoBehaviour
 		// An instant step: the predicate is true on the first Update, so the action runs and the
 		// scenario moves on next frame.
 		AddStep((o, e) => { return false; }, step, null, () => { return true; }, null, null);
+	}
+
+	/// <summary>
+	/// A step that ends when onConditionFailed returns true, pulsing the animations' elements.
+	/// </summary>
+	public void AddStep(System.Func<GameObject, PointerEventData, bool> filter, System.Func<bool> onConditionFailed, System.Func<Transform[]> animations)
+	{
+		AddStep(filter, null, null, onConditionFailed, null, animations);
 	}
 
 	/// <summary>

@@ -14,7 +14,7 @@ public class TransitionCreator : MonoBehaviour, IPointerDownHandler, IPointerUpH
 
 	void Awake() {
 		state = GetComponentInParent<State>();
-		workspaceRect = FindObjectOfType<WorkspaceCode>().GetComponent<StateContainer>().container;
+		workspaceRect = (RectTransform)FindObjectOfType<WorkspaceCode>().GetComponent<StateContainer>().container;
 		// Creator handles are visible only while create mode is on.
 		gameObject.SetActive(createMode);
 	}

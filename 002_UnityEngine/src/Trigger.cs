@@ -45,7 +45,7 @@ public class Trigger : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragH
     private Transition oldTransition;
     private const float NearestLimit = 200;
 
-    public void Highlight(bool highlight, bool animated)
+    public void Highlight(bool highlight, bool animated = false)
     {
         var c = highlight ? new Color32(75, 216, 99, 255) : new Color32(251, 73, 113, 255);
         if (animated)

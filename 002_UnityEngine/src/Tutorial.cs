@@ -91,7 +91,7 @@ public class Tutorial : ScenarioHelper
         scenario.AddStep((o, _) => false, () => { }, () => { }, () => !workspace.Running);
     }
 
-    protected void ShowFromTo(Func<GameObject> a, Func<GameObject> b, Action start, Action end,
+    protected void ShowFromTo(Func<GameObject> a, Func<GameObject> b, System.Action start, System.Action end,
         Func<bool> predicate)
     {
         GameObject ga = null, gb = null;
@@ -120,7 +120,7 @@ public class Tutorial : ScenarioHelper
             });
     }
 
-    protected void ShowFromToTarget(Func<GameObject> a, Vector3 position, Action start, Action end, Func<bool> predicate)
+    protected void ShowFromToTarget(Func<GameObject> a, Vector3 position, System.Action start, System.Action end, Func<bool> predicate)
     {
         // The target position is set at build time, so the last call wins if several of these
         // steps share targetGraphic.

@@ -14,7 +14,8 @@ using UnityEngine;
 ///
 /// Feature files (Robot.Sounds.cs, ...) are further parts of this class. Each marks one method
 /// [Feature]: that method runs when the robot is made and on every Reset; it sets the feature's
-/// state to its defaults and registers the feature's handlers with On(...).
+/// state to its defaults and registers the feature's handlers with On(...). (A plain Action means
+/// the project's own Action class here: write System.Action.)
 ///
 /// Settings for the example, read by FromEnvironment (environment variables):
 ///   ROBO_NAME      the robot's name (default "Rex")

@@ -46,7 +46,8 @@ public class RobotPlugin : AndroidJavaObject
 
 	private readonly object sync = new object();
 	private readonly List<Device> devices = new List<Device>();
-	private readonly BlockingCollection<Action> jobs = new BlockingCollection<Action>();
+	// System.Action: the project has a class of its own named Action.
+	private readonly BlockingCollection<System.Action> jobs = new BlockingCollection<System.Action>();
 	private AndroidJavaProxy callback;
 	private Robot connected;
 	private bool scanning;
@@ -368,7 +369,7 @@ public class RobotPlugin : AndroidJavaObject
 
 	private void DeliveryLoop()
 	{
-		foreach (Action job in jobs.GetConsumingEnumerable())
+		foreach (System.Action job in jobs.GetConsumingEnumerable())
 		{
 			try
 			{

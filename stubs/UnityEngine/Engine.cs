@@ -125,6 +125,12 @@ namespace UnityEngine
 			Resetting?.Invoke();
 		}
 
+		/// <summary>The app loses or regains focus (the user goes to another app and back): OnApplicationFocus on the active behaviours.</summary>
+		public static void Focus(bool hasFocus)
+		{
+			foreach (Behaviour b in Behaviours().Where(b => b.isActiveAndEnabled).ToList()) Call(b, "OnApplicationFocus", hasFocus);
+		}
+
 		static void EndOfFrame()
 		{
 			List<Object> due;

@@ -1,0 +1,405 @@
+// Stand-in for the robot (a device, plain: it lets the project's code run): its firmware update (over its
+// access point, over the home Wi-Fi, over USB), its Wi-Fi and its long test.
+//
+// Its HTTP endpoint stands for the robot's port 8032 on its access point (192.168.4.1): one per process,
+// on 127.0.0.1 at the port ROBO_ROBOT_HTTP_PORT names, or at a free port that it then puts in
+// ROBO_ROBOT_HTTP_PORT, so UnityWebRequest's setting sends the app's PUT there. The PUT reaches a robot
+// only while that robot's access point is open and the phone is joined to it (the plugin's Wi-Fi);
+// else the connection fails, as an unreachable address does.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public partial class Robot
+{
+	// FIRMWARE_UPDATE statuses (FirmwareUpdateDialog.cs: UpToDate ... FirmwareUpdateFailed).
+	public const byte UpdateUpToDate = 0;
+	public const byte UpdateChecking = 1;
+	public const byte UpdateDownloading = 2;
+	public const byte UpdateAvailable = 3;
+	public const byte UpdateSuccessful = 4;
+	public const byte UpdateBatteryNotInRange = 5;
+	public const byte UpdateCheckingError = 6;
+
+	// WIFI_STATUS values.
+	public const byte WiFiDisconnected = 1;
+	public const byte WiFiConnecting = 2;
+	public const byte WiFiConnected = 3;
+	public const byte WiFiCredentialsError = 4;
+
+	public const string DefaultNetwork = "Home";
+	public const string DefaultNetworkPassword = "robo1234";
+
+	/// <summary>Seconds (engine time) each step of a download, a Wi-Fi connection or an install takes.</summary>
+	public const float StepSeconds = 0.5f;
+	/// <summary>The size of the update package that the robot reports while downloading it.</summary>
+	public const uint PackageSize = 2 * 1024 * 1024;
+
+	private class Pending
+	{
+		public Robot Robot;
+		public int Generation;
+		public float At;
+		public System.Action Action;
+	}
+
+	private static readonly List<Pending> pending = new List<Pending>();
+	private static bool ticking;
+	private static HttpListener endpoint;
+	private static Robot accessPointOwner;
+
+	private int firmwareGeneration;
+
+	/// <summary>The one network the robot knows, and its password.</summary>
+	public string Network { get; set; }
+	public string NetworkPassword { get; set; }
+
+	/// <summary>The SSID and password last sent by the app.</summary>
+	public string SSID { get; private set; }
+	public string Password { get; private set; }
+
+	public bool WiFiEnabled { get; private set; }
+	public byte WiFiStatus { get; private set; }
+	public bool UsbMounted { get; private set; }
+
+	/// <summary>
+	/// The version an update installs (null: 2.3.0 on a new board, 1.3.0 on an old one). Set it to
+	/// the current version for an update that changes nothing.
+	/// </summary>
+	public string NewFirmware { get; set; }
+
+	/// <summary>The access point is open (a new board asked to update over it).</summary>
+	public bool AccessPointOpen { get; private set; }
+
+	/// <summary>The bytes of the last update image PUT to the robot (null: none).</summary>
+	public byte[] Uploaded { get; private set; }
+
+	/// <summary>The minutes of the last LONG_TEST request (-1: none).</summary>
+	public int LongTestMinutes { get; private set; }
+
+	/// <summary>A new board (major version 2 or more) updates over its own access point.</summary>
+	public bool NewBoard
+	{
+		get { return Major(FirmwareVersion) >= 2; }
+	}
+
+	/// <summary>The name of its access point: "ROBO-OTA" below firmware 2.2.0, then "Robo WiFi".</summary>
+	public string AccessPoint
+	{
+		get { return Compare(FirmwareVersion, "2.2.0") < 0 ? "ROBO-OTA" : "Robo WiFi"; }
+	}
+
+	[Feature]
+	private void SetUpFirmware()
+	{
+		StartEndpoint();
+		firmwareGeneration++;
+		if (accessPointOwner == this)
+		{
+			accessPointOwner = null;
+		}
+		Network = DefaultNetwork;
+		NetworkPassword = DefaultNetworkPassword;
+		SSID = string.Empty;
+		Password = string.Empty;
+		WiFiEnabled = false;
+		WiFiStatus = WiFiDisconnected;
+		UsbMounted = false;
+		NewFirmware = null;
+		AccessPointOpen = false;
+		Uploaded = null;
+		LongTestMinutes = -1;
+
+		On(Commands.RoboGui.SET_SSID, body => SSID = Encoding.ASCII.GetString(body, 1, body[0]));
+		On(Commands.RoboGui.SET_PASSWORD, body => Password = Encoding.ASCII.GetString(body, 1, body[0]));
+		// [0] leaves the network; [1] joins the network set, which works only for the one it knows.
+		On(Commands.RoboGui.WIFI_ENABLE, body =>
+		{
+			WiFiEnabled = body[0] != 0;
+			if (!WiFiEnabled)
+			{
+				ReportWiFi(WiFiDisconnected);
+				return;
+			}
+			ReportWiFi(WiFiConnecting);
+			After(StepSeconds, () =>
+			{
+				if (WiFiEnabled)
+				{
+					ReportWiFi(SSID == Network && Password == NetworkPassword ? WiFiConnected : WiFiCredentialsError);
+				}
+			});
+		});
+		On(Commands.RoboGui.GET_WIFI_STATUS, body => ReportWiFi(WiFiStatus));
+		On(Commands.RoboGui.MOUNT_USB, body => UsbMounted = body[0] != 0);
+		On(Commands.RoboGui.LONG_TEST, body => LongTestMinutes = body[0]);
+		// [start, local]: start 0 cancels; local 1 installs the copy the robot holds (downloaded or
+		// copied over USB); else a new board opens its access point for the PUT, an old one downloads.
+		On(Commands.RoboGui.FIRMWARE_UPDATE, body =>
+		{
+			firmwareGeneration++;
+			if (body[0] == 0)
+			{
+				CloseAccessPoint();
+			}
+			else if (body[1] == 1)
+			{
+				Install();
+			}
+			else if (NewBoard)
+			{
+				AccessPointOpen = true;
+				accessPointOwner = this;
+			}
+			else
+			{
+				Download();
+			}
+		});
+	}
+
+	/// <summary>
+	/// The robot asks the app for Wi-Fi credentials (GET_WIFI_INFO).
+	/// </summary>
+	public void AskForWiFi()
+	{
+		Send(Commands.RoboCommand.GET_WIFI_INFO);
+	}
+
+	/// <summary>
+	/// The user joins the robot's access point in the phone's Wi-Fi settings and comes back to the
+	/// app.
+	/// </summary>
+	public void JoinAccessPoint()
+	{
+		Engine.Focus(false);
+		Plugin.connectToWiFi(AccessPoint);
+		Engine.Focus(true);
+	}
+
+	private void ReportWiFi(byte status)
+	{
+		WiFiStatus = status;
+		string text;
+		switch (status)
+		{
+			case WiFiConnecting: text = "Connecting to " + SSID; break;
+			case WiFiConnected: text = "Connected to " + SSID; break;
+			case WiFiCredentialsError: text = "Cannot join " + SSID + ": wrong SSID or password"; break;
+			default: text = "Disconnected"; break;
+		}
+		Send(Commands.RoboCommand.WIFI_STATUS, status);
+		Send(Commands.RoboCommand.WIFI_STATUS_STRING, Encoding.ASCII.GetBytes(text));
+	}
+
+	private string UpdateVersion
+	{
+		get { return NewFirmware ?? (NewBoard ? "2.3.0" : "1.3.0"); }
+	}
+
+	/// <summary>
+	/// An old board fetches the package over its Wi-Fi: checking, downloading (with its progress),
+	/// then downloaded (the app then asks for the install).
+	/// </summary>
+	private void Download()
+	{
+		if (WiFiStatus != WiFiConnected)
+		{
+			SendStatus(UpdateCheckingError);
+			return;
+		}
+		SendStatus(UpdateChecking);
+		if (UpdateVersion == FirmwareVersion)
+		{
+			After(StepSeconds, () => SendStatus(UpdateUpToDate));
+			return;
+		}
+		After(StepSeconds, () => SendStatus(UpdateDownloading));
+		for (uint i = 0; i <= 4; i++)
+		{
+			uint current = PackageSize / 4 * i;
+			After(StepSeconds * (2 + i), () =>
+				Send(Commands.RoboCommand.DOWNLOAD_PROGRESS, BitConverter.GetBytes(PackageSize).Concat(BitConverter.GetBytes(current)).ToArray()));
+		}
+		After(StepSeconds * 7, () => SendStatus(UpdateAvailable));
+	}
+
+	/// <summary>
+	/// Off power (mode 2 or 3 with 30 % or more) the robot refuses; else it flashes, reboots and
+	/// reports its new version.
+	/// </summary>
+	private void Install()
+	{
+		CloseAccessPoint();
+		if (BatteryMode != 2 && BatteryMode != 3 || Battery < 30)
+		{
+			SendStatus(UpdateBatteryNotInRange);
+			return;
+		}
+		After(StepSeconds * 4, () =>
+		{
+			FirmwareVersion = UpdateVersion;
+			Send(Commands.RoboCommand.FIRMWARE_VERSION, Encoding.ASCII.GetBytes(FirmwareVersion));
+		});
+	}
+
+	private void SendStatus(byte status)
+	{
+		Send(Commands.RoboCommand.FIRMWARE_UPDATE, status);
+	}
+
+	private void CloseAccessPoint()
+	{
+		AccessPointOpen = false;
+		if (accessPointOwner == this)
+		{
+			accessPointOwner = null;
+		}
+	}
+
+	private static int Major(string version)
+	{
+		int major;
+		return int.TryParse(version.Split('.')[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out major) ? major : 0;
+	}
+
+	private static int Compare(string a, string b)
+	{
+		Version va, vb;
+		if (!Version.TryParse(a, out va) || !Version.TryParse(b, out vb))
+		{
+			return 0;
+		}
+		return va.CompareTo(vb);
+	}
+
+	// Timed steps, in engine time; a Reset or a new FIRMWARE_UPDATE request drops the robot's pending ones.
+
+	private void After(float seconds, System.Action action)
+	{
+		lock (pending)
+		{
+			if (!ticking)
+			{
+				ticking = true;
+				Engine.AddUpdater(RunPending);
+			}
+			pending.Add(new Pending { Robot = this, Generation = firmwareGeneration, At = Time.time + seconds, Action = action });
+		}
+	}
+
+	private static void RunPending()
+	{
+		List<Pending> due;
+		lock (pending)
+		{
+			due = pending.Where(p => p.At <= Time.time + 1e-4f).ToList();
+			pending.RemoveAll(p => due.Contains(p));
+		}
+		foreach (Pending p in due)
+		{
+			if (p.Generation == p.Robot.firmwareGeneration)
+			{
+				p.Action();
+			}
+		}
+	}
+
+	// The HTTP endpoint.
+
+	private static void StartEndpoint()
+	{
+		lock (pending)
+		{
+			if (endpoint != null)
+			{
+				return;
+			}
+			string setting = Environment.GetEnvironmentVariable("ROBO_ROBOT_HTTP_PORT");
+			int port;
+			if (string.IsNullOrEmpty(setting))
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				Environment.SetEnvironmentVariable("ROBO_ROBOT_HTTP_PORT", port.ToString(CultureInfo.InvariantCulture));
+			}
+			else
+			{
+				port = int.Parse(setting, CultureInfo.InvariantCulture);
+			}
+			endpoint = new HttpListener();
+			endpoint.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			endpoint.Start();
+			var thread = new Thread(Serve);
+			thread.Name = "Robot HTTP endpoint";
+			thread.IsBackground = true;
+			thread.Start();
+		}
+	}
+
+	private static void Serve()
+	{
+		while (true)
+		{
+			HttpListenerContext context;
+			try
+			{
+				context = endpoint.GetContext();
+			}
+			catch (Exception e)
+			{
+				Debug.Log("Robot HTTP endpoint stopped: " + e.Message);
+				return;
+			}
+			try
+			{
+				Handle(context);
+			}
+			catch (Exception e)
+			{
+				Debug.Log("Robot HTTP endpoint: " + e.Message);
+				context.Response.Abort();
+			}
+		}
+	}
+
+	/// <summary>
+	/// A PUT from the phone joined to the open access point: the robot keeps the bytes, answers 200
+	/// and installs them. Anything else from a joined phone gets 405; an unjoined phone gets no
+	/// connection.
+	/// </summary>
+	private static void Handle(HttpListenerContext context)
+	{
+		Robot robot = accessPointOwner;
+		if (robot == null || robot.Plugin == null || robot.Plugin.WiFiSSID != robot.AccessPoint)
+		{
+			context.Response.Abort();
+			return;
+		}
+		if (context.Request.HttpMethod != "PUT")
+		{
+			context.Response.StatusCode = 405;
+			context.Response.Close();
+			return;
+		}
+		var body = new MemoryStream();
+		context.Request.InputStream.CopyTo(body);
+		context.Response.StatusCode = 200;
+		context.Response.Close();
+		lock (robot.sync)
+		{
+			robot.Uploaded = body.ToArray();
+			Debug.Log("Robot: received an update image of " + robot.Uploaded.Length + " bytes");
+			robot.Install();
+		}
+	}
+}
