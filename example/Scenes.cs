@@ -27,6 +27,9 @@ namespace Example
 		public static void Register()
 		{
 			Engine.RegisterScene("my_robot", () => BuildMyRobot());
+			Engine.RegisterScene("workspace", () => WorkspaceScene.Build());
+			Engine.RegisterScene("live", () => LiveScene.Build());
+			Engine.RegisterScene(BoardTestScene.Name, () => BoardTestScene.Build());
 		}
 
 		public static MyRobotScene BuildMyRobot()

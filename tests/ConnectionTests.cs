@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,15 +14,15 @@ namespace Tests
 			rig.Robot.Battery = 41;
 			rig.Robot.Config = new byte[] { 0x43, 0, 1, 0, 0, 0, 0, 0 };
 			rig.Plugin.AddDevice("Headphones");
-			rig.Plugin.AddDevice("");
+			string unnamed = rig.Plugin.AddDevice("");
 			rig.Load("my_robot");
 
-			System.Func<List<ConnectionButton>> listed = () => Resources.FindObjectsOfTypeAll<ConnectionButton>().Where(b => b.name.EndsWith("(Clone)")).ToList();
-			Rig.Until(() => Rig.Named("Rex") != null && listed().Count == 2);
-			Engine.Run(1);
-			var buttons = listed();
-			Assert.Equal(2, buttons.Count);
-			Assert.False(buttons.Single(b => !b.robo).gameObject.activeSelf);
+			Rig.Until(() => Rig.Named("Rex") != null);
+			Engine.Run(2);
+			var buttons = Resources.FindObjectsOfTypeAll<ConnectionButton>().Where(b => b.name.EndsWith("(Clone)")).ToList();
+			Assert.Single(buttons, b => b.robo);
+			Assert.All(buttons, b => Assert.Equal(b.robo, b.gameObject.activeSelf));
+			Assert.DoesNotContain(buttons, b => b.deviceId == unnamed);
 
 			rig.Connect();
 			var sent = rig.Robot.Frames.Select(f => f.Command).ToList();

@@ -59,6 +59,11 @@ public class ColorWheel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
         onValueChanged.Invoke(value_);
     }
 
+    // A live control sends its colour when playing starts, before the wheel is first moved.
+    void PlayMode() {
+        onValueChanged.Invoke(value_);
+    }
+
     public void OnPointerDown(PointerEventData eventData) {
         if (drag)
             return;

@@ -40,11 +40,13 @@ public class FileTransfer {
             }
 
             order.Clear();
+            pointer = 0;
+            target = -1;
         };
 
         RoboPlugin.DataTransmittedEvent += counter => {
             // This correctly matches our target..
-            if (target <= counter) {
+            if (target != -1 && target <= counter) {
                 var file = order.Peek();
                 if (pointer >= file.data.Length) {
                     // Remove it from the queue.

@@ -263,7 +263,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
     private void FirmwareVersionChanged(string version) {
         // The Wi-Fi button is enabled only when the current firmware supports long messages.
         wifiUpdateButton.interactable = RoboInterface.SupportLongMessage(RoboInterface.firmwareVersion);
-        wifiUpdateButton.GetComponentInChildren<Text>().text = RoboInterface.Robo_2 ? "Update" : "Wi-Fi Update";
+        wifiUpdateButton.GetComponentInChildren<Text>(true).text = RoboInterface.Robo_2 ? "Update" : "Wi-Fi Update";
         usbUpdateButton.gameObject.SetActive(!RoboInterface.Robo_2);
         oldHelpButton.SetActive(!RoboInterface.Robo_2);
         newHelpButton.SetActive(RoboInterface.Robo_2);

@@ -127,6 +127,11 @@ public class ObjectCreator : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
         gameObject.SendMessage("OnPointerUp", eventData);
         gameObject.SendMessage("OnEndDrag", eventData);
 
+        // A drop on the delete area also removes this element from its list (robot sounds, IR codes).
+        var list = GetComponentInParent<ElementContainer>();
+        if (list && eventData.pointerCurrentRaycast.gameObject && eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<DeleteAreaCode>() != null)
+            list.ElementRemoved(this);
+
         gameObject = null;
     }
 

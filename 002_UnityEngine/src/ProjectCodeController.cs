@@ -127,6 +127,7 @@ public class ProjectCodeController : MonoBehaviour {
 
   public void LoadPlayWorkshop(int index) {
     ProjectCode.current = null;
+    ProjectLive.current = null;
     TutorialSelector.current = -1;
     ChallengeSelector.current = -1;
     WorkshopSelector.current = index;

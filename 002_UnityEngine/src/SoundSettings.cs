@@ -8,8 +8,9 @@ public class SoundSettings : SettingsCode
 
 	public void PreviewSound ()
 	{
-		// Sound blocks preview by element index alone; this panel has no fields of its own.
-		RoboInterface.PlaySound(elementIndex);
+		// Sound blocks preview by element index alone; this panel has no fields of its own. The
+		// robot numbers sounds from 1.
+		RoboInterface.PlaySound(elementIndex + 1);
 	}
 
 	#endregion

@@ -37,6 +37,8 @@ public class WorkspaceLive : MonoBehaviour {
     // Loads in Awake, before ComponentCreator.Start links the loaded components to their buttons.
     void Awake() {
         projectChanged = false;
+        // The controls start from zero, so the last panel's values are not sent again.
+        RemoteService.Instance.Clear();
         if (ProjectLive.current != null) {
             LoadProject(ProjectLive.current);
         }
@@ -73,6 +75,7 @@ public class WorkspaceLive : MonoBehaviour {
     /// in its saved cell or, if that is taken or off the grid, the first free one.
     /// </summary>
     public void LoadProject(ProjectLiveXml xml) {
+        projectChanged = true;
         projectName.text = xml.name;
         Grid grid = FindObjectOfType<Grid>();
         ComponentCreator[] creators = Resources.FindObjectsOfTypeAll<ComponentCreator>();

@@ -24,7 +24,6 @@ public partial class Robot
 	public const byte UpdateChecking = 1;
 	public const byte UpdateDownloading = 2;
 	public const byte UpdateAvailable = 3;
-	public const byte UpdateSuccessful = 4;
 	public const byte UpdateBatteryNotInRange = 5;
 	public const byte UpdateCheckingError = 6;
 
@@ -52,7 +51,7 @@ public partial class Robot
 
 	private static readonly List<Pending> pending = new List<Pending>();
 	private static bool ticking;
-	private static HttpListener endpoint;
+	private static TcpListener endpoint;
 	private static Robot accessPointOwner;
 
 	private int firmwareGeneration;
@@ -66,7 +65,8 @@ public partial class Robot
 	public string Password { get; private set; }
 
 	public bool WiFiEnabled { get; private set; }
-	public byte WiFiStatus { get; private set; }
+	/// <summary>Its Wi-Fi state (WIFI_STATUS values); set it to WiFiConnected for a robot already on its network.</summary>
+	public byte WiFiStatus { get; set; }
 	public bool UsbMounted { get; private set; }
 
 	/// <summary>
@@ -80,6 +80,9 @@ public partial class Robot
 
 	/// <summary>The bytes of the last update image PUT to the robot (null: none).</summary>
 	public byte[] Uploaded { get; private set; }
+
+	/// <summary>How many requests to its endpoint found no phone joined to its open access point.</summary>
+	public int UploadsRefused { get; private set; }
 
 	/// <summary>The minutes of the last LONG_TEST request (-1: none).</summary>
 	public int LongTestMinutes { get; private set; }
@@ -115,6 +118,7 @@ public partial class Robot
 		NewFirmware = null;
 		AccessPointOpen = false;
 		Uploaded = null;
+		UploadsRefused = 0;
 		LongTestMinutes = -1;
 
 		On(Commands.RoboGui.SET_SSID, body => SSID = Encoding.ASCII.GetString(body, 1, body[0]));
@@ -141,7 +145,8 @@ public partial class Robot
 		On(Commands.RoboGui.MOUNT_USB, body => UsbMounted = body[0] != 0);
 		On(Commands.RoboGui.LONG_TEST, body => LongTestMinutes = body[0]);
 		// [start, local]: start 0 cancels; local 1 installs the copy the robot holds (downloaded or
-		// copied over USB); else a new board opens its access point for the PUT, an old one downloads.
+		// copied over USB); else a robot on Wi-Fi downloads the package, a new board off Wi-Fi opens
+		// its access point for the PUT, and an old one cannot reach the server.
 		On(Commands.RoboGui.FIRMWARE_UPDATE, body =>
 		{
 			firmwareGeneration++;
@@ -153,6 +158,10 @@ public partial class Robot
 			{
 				Install();
 			}
+			else if (WiFiStatus == WiFiConnected)
+			{
+				Download();
+			}
 			else if (NewBoard)
 			{
 				AccessPointOpen = true;
@@ -160,7 +169,7 @@ public partial class Robot
 			}
 			else
 			{
-				Download();
+				SendStatus(UpdateCheckingError);
 			}
 		});
 	}
@@ -205,16 +214,11 @@ public partial class Robot
 	}
 
 	/// <summary>
-	/// An old board fetches the package over its Wi-Fi: checking, downloading (with its progress),
-	/// then downloaded (the app then asks for the install).
+	/// The robot fetches the package over its Wi-Fi: checking, downloading (with its progress), then
+	/// downloaded (the app then asks for the install); or up to date.
 	/// </summary>
 	private void Download()
 	{
-		if (WiFiStatus != WiFiConnected)
-		{
-			SendStatus(UpdateCheckingError);
-			return;
-		}
 		SendStatus(UpdateChecking);
 		if (UpdateVersion == FirmwareVersion)
 		{
@@ -312,7 +316,7 @@ public partial class Robot
 		}
 	}
 
-	// The HTTP endpoint.
+	// The HTTP endpoint: a plain HTTP/1.1 server, one request per connection.
 
 	private static void StartEndpoint()
 	{
@@ -323,22 +327,14 @@ public partial class Robot
 				return;
 			}
 			string setting = Environment.GetEnvironmentVariable("ROBO_ROBOT_HTTP_PORT");
-			int port;
-			if (string.IsNullOrEmpty(setting))
+			int port = string.IsNullOrEmpty(setting) ? 0 : int.Parse(setting, CultureInfo.InvariantCulture);
+			endpoint = new TcpListener(IPAddress.Loopback, port);
+			endpoint.Start();
+			if (port == 0)
 			{
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
+				port = ((IPEndPoint)endpoint.LocalEndpoint).Port;
 				Environment.SetEnvironmentVariable("ROBO_ROBOT_HTTP_PORT", port.ToString(CultureInfo.InvariantCulture));
 			}
-			else
-			{
-				port = int.Parse(setting, CultureInfo.InvariantCulture);
-			}
-			endpoint = new HttpListener();
-			endpoint.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			endpoint.Start();
 			var thread = new Thread(Serve);
 			thread.Name = "Robot HTTP endpoint";
 			thread.IsBackground = true;
@@ -350,56 +346,92 @@ public partial class Robot
 	{
 		while (true)
 		{
-			HttpListenerContext context;
-			try
-			{
-				context = endpoint.GetContext();
-			}
-			catch (Exception e)
-			{
-				Debug.Log("Robot HTTP endpoint stopped: " + e.Message);
-				return;
-			}
-			try
-			{
-				Handle(context);
-			}
-			catch (Exception e)
-			{
-				Debug.Log("Robot HTTP endpoint: " + e.Message);
-				context.Response.Abort();
-			}
+			TcpClient client = endpoint.AcceptTcpClient();
+			new Thread(() => Handle(client)) { IsBackground = true, Name = "Robot HTTP request" }.Start();
 		}
 	}
 
 	/// <summary>
-	/// A PUT from the phone joined to the open access point: the robot keeps the bytes, answers 200
-	/// and installs them. Anything else from a joined phone gets 405; an unjoined phone gets no
-	/// connection.
+	/// A PUT from the phone joined to the open access point: the robot keeps the body, answers 200
+	/// and installs it; another method gets 405. A phone not joined to it gets no answer: the
+	/// connection is reset.
 	/// </summary>
-	private static void Handle(HttpListenerContext context)
+	private static void Handle(TcpClient client)
 	{
-		Robot robot = accessPointOwner;
-		if (robot == null || robot.Plugin == null || robot.Plugin.WiFiSSID != robot.AccessPoint)
+		using (client)
 		{
-			context.Response.Abort();
-			return;
+			Robot robot = accessPointOwner;
+			if (robot == null || robot.Plugin == null || robot.Plugin.WiFiSSID != robot.AccessPoint)
+			{
+				if (robot != null)
+				{
+					robot.UploadsRefused++;
+				}
+				client.LingerState = new LingerOption(true, 0);
+				return;
+			}
+			try
+			{
+				NetworkStream stream = client.GetStream();
+				string method = null;
+				int length = 0;
+				string line;
+				while ((line = ReadLine(stream)) != string.Empty)
+				{
+					if (method == null)
+					{
+						method = line.Split(' ')[0];
+					}
+					else if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+					{
+						length = int.Parse(line.Substring(15).Trim(), CultureInfo.InvariantCulture);
+					}
+				}
+				var body = new byte[length];
+				for (int read = 0; read < length; )
+				{
+					int n = stream.Read(body, read, length - read);
+					if (n == 0)
+					{
+						throw new IOException("the request ended early");
+					}
+					read += n;
+				}
+				string status = method == "PUT" ? "200 OK" : "405 Method Not Allowed";
+				byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+				stream.Write(answer, 0, answer.Length);
+				if (method == "PUT")
+				{
+					lock (robot.sync)
+					{
+						robot.Uploaded = body;
+						Debug.Log("Robot: received an update image of " + body.Length + " bytes");
+						robot.Install();
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.Log("Robot HTTP endpoint: " + e.Message);
+			}
 		}
-		if (context.Request.HttpMethod != "PUT")
+	}
+
+	private static string ReadLine(Stream stream)
+	{
+		var line = new StringBuilder();
+		int c;
+		while ((c = stream.ReadByte()) >= 0 && c != '\n')
 		{
-			context.Response.StatusCode = 405;
-			context.Response.Close();
-			return;
+			if (c != '\r')
+			{
+				line.Append((char)c);
+			}
 		}
-		var body = new MemoryStream();
-		context.Request.InputStream.CopyTo(body);
-		context.Response.StatusCode = 200;
-		context.Response.Close();
-		lock (robot.sync)
+		if (c < 0)
 		{
-			robot.Uploaded = body.ToArray();
-			Debug.Log("Robot: received an update image of " + robot.Uploaded.Length + " bytes");
-			robot.Install();
+			throw new IOException("the request ended early");
 		}
+		return line.ToString();
 	}
 }

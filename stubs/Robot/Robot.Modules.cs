@@ -1,7 +1,15 @@
 // Stand-in for the robot (a device, plain: it lets the project's code run): its modules' firmware updates, module changes and battery alert.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
+/// <summary>
+/// Settings for the example, read when the robot is made (environment variables):
+///   ROBO_BATTERY_MODE      its battery mode (2 or 3: on power; default 0)
+///   ROBO_OUTDATED_MODULES  modules that ask for an update once the robot has reported its config,
+///                          as address:index:type, comma-separated, in decimal (default none)
+/// </summary>
 public partial class Robot
 {
 	/// <summary>
@@ -12,6 +20,7 @@ public partial class Robot
 		public byte Address;
 		public byte Index;
 		public byte Type;
+		public bool Reported;
 	}
 
 	// MODULE_UPDATE statuses (the app's FirmwareUpdateModule.Status).
@@ -32,6 +41,23 @@ public partial class Robot
 	private void SetUpModules()
 	{
 		outdatedModules.Clear();
+		BatteryMode = byte.Parse(Setting("ROBO_BATTERY_MODE", "0"), CultureInfo.InvariantCulture);
+		foreach (string module in Setting("ROBO_OUTDATED_MODULES", "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+		{
+			byte[] m = module.Split(':').Select(b => byte.Parse(b, CultureInfo.InvariantCulture)).ToArray();
+			outdatedModules.Add(new OutdatedModule { Address = m[0], Index = m[1], Type = m[2] });
+		}
+		// After its config, the robot reports the modules that wait for an update and were not reported yet.
+		Action<byte[]> reportConfig = handlers[(byte)Commands.RoboCommand.CONFIG_REQUEST];
+		On(Commands.RoboCommand.CONFIG_REQUEST, body =>
+		{
+			reportConfig(body);
+			foreach (OutdatedModule module in outdatedModules.Where(m => !m.Reported))
+			{
+				module.Reported = true;
+				Send(Commands.RoboCommand.MODULE_UPDATE, module.Address, module.Index, ModuleNeedsUpdate, module.Type);
+			}
+		});
 		// [address, type] updates that module: it is reported done [address, index, 2, type]. A
 		// module that waits for no update gets no answer.
 		On(Commands.RoboCommand.MODULE_UPDATE, body =>
@@ -52,7 +78,7 @@ public partial class Robot
 	{
 		lock (sync)
 		{
-			outdatedModules.Add(new OutdatedModule { Address = address, Index = index, Type = type });
+			outdatedModules.Add(new OutdatedModule { Address = address, Index = index, Type = type, Reported = true });
 		}
 		Send(Commands.RoboCommand.MODULE_UPDATE, address, index, ModuleNeedsUpdate, type);
 	}

@@ -266,7 +266,7 @@ public partial class Robot
 	public IList<byte[]> Received(Commands.Robo_1_1_Command command) { return Received((byte)command); }
 
 	/// <summary>
-	/// Sends a report to the app, if this robot is connected (else it is lost).
+	/// Sends a report to the app: over its network connection while one is open (Robot.Network.cs), else if this robot is connected (else it is lost).
 	/// </summary>
 	public void Send(byte command, params byte[] body)
 	{
@@ -278,7 +278,7 @@ public partial class Robot
 		frame[0] = command;
 		frame[1] = (byte)body.Length;
 		body.CopyTo(frame, 2);
-		if (Plugin != null)
+		if (!SendOverNetwork(frame) && Plugin != null)
 		{
 			Plugin.Deliver(this, frame);
 		}

@@ -27,6 +27,8 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
 
+		public T GetComponentInChildren<T>(bool includeInactive) { T[] found = transform.GetComponentsInChildren<T>(includeInactive); return found.Length > 0 ? found[0] : default(T); }
+
 		public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
 
 		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(false); }

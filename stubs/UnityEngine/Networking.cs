@@ -196,13 +196,15 @@ namespace UnityEngine.Networking
 	}
 
 	// UNET's low-level API over UDP on 127.0.0.1 (wire format at the top of this file). Error bytes as in
-	// UNET: 0 Ok, 1 WrongHost, 2 WrongConnection, 7 MessageToLong, 11 DNSFailure. Engine.Reset closes every host.
+	// UNET: 0 Ok, 1 WrongHost, 2 WrongConnection, 6 Timeout, 7 MessageToLong, 11 DNSFailure. Engine.Reset closes every host.
+	// As in UNET (10 attempts 2 s apart), a Connect without an accept ends after 20 s of engine time: DisconnectEvent, error 6.
 	public static class NetworkTransport
 	{
 		class Peer
 		{
 			public IPEndPoint endPoint;
 			public bool connected;
+			public float deadline;
 		}
 
 		class Message
@@ -211,6 +213,7 @@ namespace UnityEngine.Networking
 			public int connection, channel;
 			public byte[] data;
 			public IPEndPoint from;
+			public byte error;
 		}
 
 		class Host
@@ -332,6 +335,7 @@ namespace UnityEngine.Networking
 					id = host.nextConnection++;
 					host.peers[id] = new Peer { endPoint = endPoint };
 				}
+				host.peers[id].deadline = Time.time + 20;
 				SendTo(host, endPoint, new byte[] { 1, 0 });
 				return id;
 			}
@@ -368,9 +372,15 @@ namespace UnityEngine.Networking
 			lock (gate)
 			{
 				Host host = Find(hostId, out error);
+				foreach (int id in host == null ? new List<int>() : host.peers.Where(p => !p.Value.connected && Time.time >= p.Value.deadline).Select(p => p.Key).ToList())
+				{
+					host.peers.Remove(id);
+					host.events.Enqueue(new Message { type = NetworkEventType.DisconnectEvent, connection = id, error = 6 });
+				}
 				if (host == null || host.events.Count == 0)
 					return NetworkEventType.Nothing;
 				Message message = host.events.Dequeue();
+				error = message.error;
 				connectionId = message.connection;
 				channelId = message.channel;
 				if (message.type == NetworkEventType.BroadcastEvent)
