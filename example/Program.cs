@@ -16,6 +16,8 @@ namespace Example
 	///   type NAME TEXT  types TEXT into that input field and closes the keyboard
 	///   wait SECONDS    lets time pass
 	///   robot drop|back the robot drops the connection, or comes back in range
+	///   robot wifi|ask  the phone joins the robot's access point (and returns to the app), or the robot asks for Wi-Fi
+	///   robot button    the robot's button is clicked
 	/// End of input ends the program.
 	/// </summary>
 	public static class Program
@@ -28,7 +30,8 @@ namespace Example
 			Robot = plugin.AddRobot(Robot.FromEnvironment());
 			plugin.AddDevice("Headphones");
 			Scenes.Register();
-			SceneManager.LoadScene("my_robot");
+			// The app starts with its first scene: the splash (and on the first launch the onboarding), then my_robot.
+			SceneManager.LoadScene(0);
 			Engine.Frame();
 
 			var lines = new BlockingCollection<string>();
@@ -74,6 +77,9 @@ namespace Example
 					break;
 				case "robot":
 					if (words.Length > 1 && words[1] == "drop") Robot.Drop();
+					else if (words.Length > 1 && words[1] == "wifi") Robot.JoinAccessPoint();
+					else if (words.Length > 1 && words[1] == "ask") Robot.AskForWiFi();
+					else if (words.Length > 1 && words[1] == "button") Robot.PressButton(0);
 					else Robot.ComeBack();
 					break;
 				default:

@@ -26,6 +26,7 @@ namespace Example
 
 		public static void Register()
 		{
+			Engine.RegisterScene(StartScenes.Splash, () => StartScenes.BuildSplash());
 			Engine.RegisterScene("my_robot", () => BuildMyRobot());
 			Engine.RegisterScene("workspace", () => WorkspaceScene.Build());
 			Engine.RegisterScene("live", () => LiveScene.Build());

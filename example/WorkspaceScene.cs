@@ -16,8 +16,8 @@ namespace Example
 		/// <summary>Further parts of the workspace scene, added by the files of other jobs.</summary>
 		public static readonly List<System.Action<WorkspaceScene>> Parts = new List<System.Action<WorkspaceScene>>();
 
-		/// <summary>The dock's categories, in the order of Dock.categories and Dock.groups.</summary>
-		public static readonly string[] Categories = { "Sounds", "Movement", "Lights", "Triggers" };
+		/// <summary>The dock's categories, in the order of Dock.categories and Dock.groups (as the tutorials open them).</summary>
+		public static readonly string[] Categories = { "Sounds", "Lights", "Movement", "Triggers" };
 
 		public GameObject canvas;
 		/// <summary>WorkspaceCode with the root StateContainer; its Image is the background states are dropped on.</summary>
@@ -77,10 +77,10 @@ namespace Example
 		// The palette: item name, block type, trigger or not, module and category.
 		static readonly (string name, string type, bool trigger, ModuleType module, int index, int category)[] Palette =
 		{
-			("Motor1", "motor", false, ModuleType.Motor, 0, 1), ("Motor2", "motor", false, ModuleType.Motor, 1, 1),
-			("Servo1", "servo", false, ModuleType.Servo, 0, 1), ("Light1", "light", false, ModuleType.LedRgb, 0, 2),
-			("Light2", "light", false, ModuleType.LedRgb, 1, 2), ("Blink1", "blink", false, ModuleType.LedRgb, 0, 2),
-			("Screen", "screen", false, ModuleType.LedMatrix, 0, 2), ("StandBy", "standby", false, ModuleType.Unknown, 0, 2),
+			("Motor1", "motor", false, ModuleType.Motor, 0, 2), ("Motor2", "motor", false, ModuleType.Motor, 1, 2),
+			("Servo1", "servo", false, ModuleType.Servo, 0, 2), ("Light1", "light", false, ModuleType.LedRgb, 0, 1),
+			("Light2", "light", false, ModuleType.LedRgb, 1, 1), ("Blink1", "blink", false, ModuleType.LedRgb, 0, 1),
+			("Screen", "screen", false, ModuleType.LedMatrix, 0, 1), ("StandBy", "standby", false, ModuleType.Unknown, 0, 1),
 			("Button1", "clicked", true, ModuleType.Button, 0, 3), ("Button2", "clicked", true, ModuleType.Button, 1, 3),
 			("LightTrigger", "light", true, ModuleType.Lightsensor, 0, 3), ("Obstacle", "obstacle", true, ModuleType.Ultrasonic, 0, 3),
 			("Timer", "timer", true, ModuleType.Unknown, 0, 3),
@@ -292,6 +292,7 @@ namespace Example
 			Settings(actionPrefabs["motor"], MoveSettingsPrefab());
 			Settings(triggerPrefabs["clicked"], ClickedSettingsPrefab());
 			Settings(triggerPrefabs["light"], LightTriggerSettingsPrefab());
+			Settings(triggerPrefabs["accelerometer"], AccelerometerSettingsPrefab());
 			Settings(loopPrefab, LoopSettingsPrefab());
 		}
 
@@ -504,6 +505,17 @@ namespace Example
 			l.slider = Slider(p, "LightSlider", 0, 1, l.UpdateIndicator);
 			l.slider.integerValue = false;
 			return l;
+		}
+
+		static AccelerometerTriggerSettings AccelerometerSettingsPrefab()
+		{
+			var a = Panel<AccelerometerTriggerSettings>("AccelerometerTriggerSettings");
+			GameObject p = a.gameObject;
+			a.putDown = Ui.Add<Toggle>(p, "PutDownToggle");
+			a.pickUp = Ui.Add<Toggle>(p, "PickUpToggle");
+			a.movement = Ui.Add<Toggle>(p, "MovementToggle");
+			a.dots = new[] { Ui.Image(p, "PutDownDot").gameObject, Ui.Image(p, "PickUpDot").gameObject, Ui.Image(p, "MovementDot").gameObject };
+			return a;
 		}
 
 		static LoopSettings LoopSettingsPrefab()

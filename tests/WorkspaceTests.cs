@@ -111,21 +111,52 @@ namespace Tests
 			Assert.Same(states[0], Object.FindObjectOfType<ProgramPointer>().GetComponentInParent<State>());
 			Assert.True(WorkspaceCode.projectChanged);
 
-			// The eraser removes a tapped block; a state left empty goes with it.
+			// The eraser removes a tapped link; the start state dropped on the bin goes, and the start moves on.
 			Tap("Eraser");
-			Tap(states[1].GetComponent<ActionContainer>().Actions.Single().gameObject);
+			Tap(link.gameObject);
 			Tap("Eraser");
-			Assert.Single(Object.FindObjectsOfType<State>());
-			Assert.Empty(Object.FindObjectsOfType<Transition>());
+			Assert.Empty(Object.FindObjectsOfType<Trigger>());
+			Pointer.Drag(states[0].gameObject, Rig.Find<DeleteAreaCode>().gameObject);
+			Engine.Run(0.5f);
+			Assert.Same(states[1], Object.FindObjectsOfType<State>().Single());
+			Assert.Same(states[1], Object.FindObjectOfType<ProgramPointer>().GetComponentInParent<State>());
+		}
+
+		[Fact]
+		public void EachCodeWorkshopOpensAProgramOfItsBuildsModulesThatRuns()
+		{
+			var modules = new System.Collections.Generic.Dictionary<string, ModuleType> { { "motor", ModuleType.Motor }, { "light", ModuleType.LedRgb },
+				{ "clicked", ModuleType.Button }, { "obstacle", ModuleType.Ultrasonic }, { "timer", ModuleType.Unknown } };
+			var rig = new Rig("Rex");
+			rig.Load("my_robot");
+			rig.Connect();
+			for (int n = 0; n < Example.MyRobotParts.Builds.Length; n++)
+			{
+				if (n == Example.MyRobotParts.PlayBuild) continue;
+				rig.Load("my_robot");
+				Rig.Find<ProjectCodeController>().LoadCodeWorkshop(n);
+				Engine.Run(0.5f);
+				Assert.True(Rig.Named("Restore").activeSelf);
+				Assert.True(Object.FindObjectsOfType<State>().Length >= 2);
+				var blocks = Object.FindObjectsOfType<Action>().Select(a => (a.type, a.elementNumber))
+					.Concat(Object.FindObjectsOfType<Trigger>().Select(t => (t.type, t.elementNumber)));
+				foreach (var (type, index) in blocks)
+					Assert.True(modules[type] == ModuleType.Unknown || Example.MyRobotParts.Builds[n].Contains((modules[type], index)), "workshop " + n + ": " + type);
+				Tap("Start");
+				Assert.True(Rig.Find<WorkspaceCode>().Running);
+				Tap("Start");
+			}
+			WorkshopSelector.current = -1;
 		}
 
 		[Fact]
 		public void J17_LightTriggerSettingsShowTheRobotsLightLevelWhileOpen()
 		{
 			var rig = Open(Program(new[] { St(1, -200, Led(0)), St(2, 200, Led(0)) },
-				Link(1, 2, "and", new LightTriggerDataHolder.LightTriggerXml { type = "light", value = 50, comparison = 1 })));
+				Link(1, 2, "and", new LightTriggerDataHolder.LightTriggerXml { type = "light", value = 50, comparison = 1 },
+					new AccelerometerTriggerDataHolder.AccelerometerTriggerXml { type = "accelerometer", condition = 2 })));
 			rig.Robot.LightLevel = 2000;
-			Trigger trigger = Object.FindObjectOfType<Trigger>();
+			Trigger trigger = Object.FindObjectOfType<LightTriggerDataHolder>().trigger;
 			Tap(trigger.gameObject);
 			LightTriggerSettings settings = Rig.Find<LightTriggerSettings>();
 			Assert.Equal(0.5f, settings.slider.value, 3);
@@ -146,6 +177,12 @@ namespace Tests
 			int polled = rig.Robot.Received(Commands.RoboCommand.LIGHT_REQUEST).Count;
 			Engine.Run(2);
 			Assert.Equal(polled, rig.Robot.Received(Commands.RoboCommand.LIGHT_REQUEST).Count);
+
+			// The accelerometer's settings show what the robot feels: here only movement.
+			rig.Robot.SetAccelerometer(false, false, true);
+			Tap(Object.FindObjectOfType<AccelerometerTriggerDataHolder>().gameObject);
+			Engine.Run(1);
+			Assert.Equal(new[] { false, false, true }, Rig.Find<AccelerometerTriggerSettings>().dots.Select(d => d.activeSelf));
 		}
 
 		[Fact]

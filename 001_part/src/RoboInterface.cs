@@ -455,7 +455,7 @@ public static class RoboInterface
                                     break;
                                 case (byte)Commands.RoboCommand.ACCELERATION:
                                     if (AccelerometerEvent != null)
-                                        AccelerometerEvent(body[0] != 0, body[1] != 1, body[2] != 0, body[3]);
+                                        AccelerometerEvent(body[0] != 0, body[1] != 0, body[2] != 0, body[3]);
                                     break;
                                 case (byte)Commands.RoboCommand.BATTERYALERT:
                                     if (BatteryAlertEvent != null)

@@ -22,10 +22,10 @@ public class ClockTriggerDataHolder : DataHolder
 		set { minutes_ = value; }
 	}
 
-	private void Start()
+	protected override void Awake()
 	{
-		// Defaults to the current time. Start runs after Awake, so a load done before Start is
-		// overwritten.
+		base.Awake ();
+		// Defaults to the current time; a load, which comes after Awake, keeps its own.
 		var time = DateTime.Now;
 		hours_ = time.Hour;
 		minutes_ = time.Minute;

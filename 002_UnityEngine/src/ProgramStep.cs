@@ -37,7 +37,6 @@ public class ProgramStep : MonoBehaviour
 		float nearestDistance = float.MaxValue;
 		foreach (ProgramStep other in steps)
 		{
-			if (other == this) continue;
 			float distance = Vector3.Distance(transform.position, other.transform.position);
 			if (nearestDistance > distance)
 			{

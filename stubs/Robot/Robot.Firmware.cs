@@ -1,5 +1,5 @@
 // Stand-in for the robot (a device, plain: it lets the project's code run): its firmware update (over its
-// access point, over the home Wi-Fi, over USB), its Wi-Fi and its long test.
+// access point, over the home Wi-Fi, over USB) and its Wi-Fi.
 //
 // Its HTTP endpoint stands for the robot's port 8032 on its access point (192.168.4.1): one per process,
 // on 127.0.0.1 at the port ROBO_ROBOT_HTTP_PORT names, or at a free port that it then puts in
@@ -84,9 +84,6 @@ public partial class Robot
 	/// <summary>How many requests to its endpoint found no phone joined to its open access point.</summary>
 	public int UploadsRefused { get; private set; }
 
-	/// <summary>The minutes of the last LONG_TEST request (-1: none).</summary>
-	public int LongTestMinutes { get; private set; }
-
 	/// <summary>A new board (major version 2 or more) updates over its own access point.</summary>
 	public bool NewBoard
 	{
@@ -119,7 +116,6 @@ public partial class Robot
 		AccessPointOpen = false;
 		Uploaded = null;
 		UploadsRefused = 0;
-		LongTestMinutes = -1;
 
 		On(Commands.RoboGui.SET_SSID, body => SSID = Encoding.ASCII.GetString(body, 1, body[0]));
 		On(Commands.RoboGui.SET_PASSWORD, body => Password = Encoding.ASCII.GetString(body, 1, body[0]));
@@ -143,7 +139,6 @@ public partial class Robot
 		});
 		On(Commands.RoboGui.GET_WIFI_STATUS, body => ReportWiFi(WiFiStatus));
 		On(Commands.RoboGui.MOUNT_USB, body => UsbMounted = body[0] != 0);
-		On(Commands.RoboGui.LONG_TEST, body => LongTestMinutes = body[0]);
 		// [start, local]: start 0 cancels; local 1 installs the copy the robot holds (downloaded or
 		// copied over USB); else a robot on Wi-Fi downloads the package, a new board off Wi-Fi opens
 		// its access point for the PUT, and an old one cannot reach the server.
@@ -236,8 +231,8 @@ public partial class Robot
 	}
 
 	/// <summary>
-	/// Off power (mode 2 or 3 with 30 % or more) the robot refuses; else it flashes, reboots and
-	/// reports its new version.
+	/// Unless on power (mode 2 or 3) with 30 % or more, the robot refuses (status 5); else it
+	/// flashes, reboots and reports its new version.
 	/// </summary>
 	private void Install()
 	{

@@ -67,8 +67,9 @@ public partial class Robot
 		});
 		On(Commands.RoboCommand.DELETE_IR, body => SetBit(Irs, body[0] - 1, false));
 
-		// A new IR code goes into the first free bit, then IR_RECORDED.
-		On(Commands.RoboCommand.IR_RECORD, body =>
+		// A second later (the user points a remote at it) a new IR code goes into the first free bit,
+		// then IR_RECORDED.
+		On(Commands.RoboCommand.IR_RECORD, body => After(1, () =>
 		{
 			int free = Enumerable.Range(0, Irs.Length * 8).FirstOrDefault(i => !GetBit(Irs, i), -1);
 			if (free >= 0)
@@ -76,7 +77,7 @@ public partial class Robot
 				SetBit(Irs, free, true);
 			}
 			Send(Commands.RoboCommand.IR_RECORDED);
-		});
+		}));
 
 		// [32-bit length, little-endian][name]: a new file, which takes the chunks until it holds that length.
 		On(Commands.RoboGui.FILE_TRANSFER_START, body =>

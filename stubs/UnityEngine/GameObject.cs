@@ -51,9 +51,10 @@ namespace UnityEngine
 			get
 			{
 				if (destroyed) return false;
-				for (Transform t = transformValue; t != null; t = t.parent)
+				// The children of an object being destroyed are inactive during their OnDestroy, as in Unity.
+				for (Transform t = transformValue; !ReferenceEquals(t, null); t = t.parentValue)
 				{
-					if (!t.gameObject.activeSelfValue || t.gameObject.isAsset) return false;
+					if (!t.gameObject.activeSelfValue || t.gameObject.isAsset || t.gameObject.destroyed) return false;
 				}
 				return true;
 			}

@@ -224,7 +224,9 @@ namespace StateMachine
 
 			if (state == 0)
 			{
-				workspace.ToggleRun();
+				// Only a run the workspace started is switched off; a challenge's preview ends without it.
+				if (workspace.Running)
+					workspace.ToggleRun();
 				return;
 			}
 
