@@ -30,8 +30,11 @@ namespace Example
 			WorkspaceScene.Parts.Add(Workspace);
 		}
 
-		/// <summary>The canvas raycasts through a ScenarioRaycaster (no filter until a scenario runs).</summary>
-		static void ScenarioRaycaster(GameObject canvas)
+		/// <summary>
+		/// A screen: its canvas raycasts through a ScenarioRaycaster (no filter until a scenario runs), and
+		/// ScreenAnalytics reports the time spent on it when it is left.
+		/// </summary>
+		static void EachScreen(GameObject canvas)
 		{
 			canvas.GetComponent<GraphicRaycaster>().enabled = false;
 			canvas.AddComponent<ScenarioRaycaster>();
@@ -40,7 +43,7 @@ namespace Example
 
 		static void MyRobot(MyRobotScene s)
 		{
-			ScenarioRaycaster(s.canvas);
+			EachScreen(s.canvas);
 			Pages pages = Ui.Add<Pages>(s.screens[2].gameObject, "ProjectPages");
 			pages.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 1600);
 			pages.dot = Ui.Sprite("dot");
@@ -130,19 +133,18 @@ namespace Example
 			Translated(bug.gameObject, "ReportBugLabel", "Report a bug", "Fehler melden", "Сообщить об ошибке");
 		}
 
-		static Text Translated(GameObject parent, string name, string english, string german, string russian)
+		static void Translated(GameObject parent, string name, string english, string german, string russian)
 		{
 			Text text = Ui.Text(parent, name, english);
 			var t = text.gameObject.AddComponent<MultiLanguageText>();
 			t.english = english;
 			t.german = german;
 			t.russian = russian;
-			return text;
 		}
 
 		static void Workspace(WorkspaceScene s)
 		{
-			ScenarioRaycaster(s.canvas);
+			EachScreen(s.canvas);
 			// The popup's window and the backdrop that closes it, which the tutorials' steps let through.
 			Ui.Object(s.popupPrefab.gameObject, "Window");
 			Ui.Button(s.popupPrefab.gameObject, "Destroy", s.popupPrefab.DestroyThis);
@@ -155,9 +157,9 @@ namespace Example
 			// The dock's lists scroll.
 			foreach (CanvasGroup group in s.groups) group.gameObject.AddComponent<ScrollRect>();
 
-			GameObject movement = s.groups[Array.IndexOf(WorkspaceScene.Categories, "Movement")].gameObject;
-			GameObject drive = Creator(s, movement, "Drive", Drive(s));
-			GameObject turn = Creator(s, movement, "Turn", Turn(s));
+			int movement = Array.IndexOf(WorkspaceScene.Categories, "Movement");
+			GameObject drive = Creator(s, s.groups[movement].gameObject, "Drive", Drive(s));
+			GameObject turn = Creator(s, s.groups[movement].gameObject, "Turn", Turn(s));
 
 			GameObject root = Ui.Object(s.canvas, "Learning");
 			var selector = root.AddComponent<TutorialSelector>();
@@ -173,7 +175,7 @@ namespace Example
 
 			Tutorial1 t1 = Tutorial<Tutorial1>(s, root, "Tutorial1");
 			t1.background.GetComponent<TapTrigger>().onTap.AddPersistentListener(t1.ShowHand);
-			t1.movementCategory = s.categories[2].gameObject;
+			t1.movementCategory = s.categories[movement].gameObject;
 			t1.driveCreator = drive;
 			t1.turnCreator = turn;
 			t1.story1 = Story(t1.gameObject, "Story", t1.FinishStory);

@@ -10,8 +10,9 @@ using UnityEngine.UI;
 namespace Example
 {
 	/// <summary>
-	/// The start: the engine's part and no more. It runs the frame loop with the robot stand-in, shows
-	/// the my_robot scene and reads lines from standard input as the touch screen:
+	/// The start: the engine's part and no more. It runs the frame loop with the robot stand-in, starts
+	/// as the app does (the splash, the onboarding on the first launch, then my_robot) and reads lines
+	/// from standard input as the touch screen:
 	///   tap NAME        a tap on the active object of that name (or showing that text)
 	///   type NAME TEXT  types TEXT into that input field and closes the keyboard
 	///   wait SECONDS    lets time pass
@@ -30,7 +31,6 @@ namespace Example
 			Robot = plugin.AddRobot(Robot.FromEnvironment());
 			plugin.AddDevice("Headphones");
 			Scenes.Register();
-			// The app starts with its first scene: the splash (and on the first launch the onboarding), then my_robot.
 			SceneManager.LoadScene(0);
 			Engine.Frame();
 

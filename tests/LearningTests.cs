@@ -110,6 +110,7 @@ namespace Tests
 			Assert.True(Tap("Tutorial1"));
 			Assert.Equal("workspace", Scene);
 
+			// The story, then the first sound: only the step's own target takes the tap or drag.
 			Assert.True(Tap("StorySkip"));
 			Assert.False(Tap(StartButton));
 			Assert.False(Drop("Sound2", 300, 200));
@@ -118,6 +119,7 @@ namespace Tests
 			Assert.False(Tap(StartButton));
 			play(1);
 			Assert.False(Rig.Find<WorkspaceCode>().Running);
+			// The second sound, linked to the first and back, run as a loop.
 			Assert.True(Drop("Sound2", 300, 200));
 			State robot = StateOf<SoundAction>(a => a.elementNumber == 0), party = StateOf<SoundAction>(a => a.elementNumber == 1);
 			Assert.True(Tap("Connect"));
@@ -134,6 +136,7 @@ namespace Tests
 			Engine.Run(6);
 			Assert.True(Tap(StartButton));
 
+			// Drive and turn blocks with their settings, the start moved to the drive.
 			Assert.True(Drop("Drive", 300, -200));
 			Assert.True(Tap(Rig.Find<MoveAction>().gameObject));
 			Assert.NotNull(Rig.Find<DriveSettings>());
@@ -149,6 +152,7 @@ namespace Tests
 			Assert.True(Tap("Destroy"));
 			State turn = StateOf<TurnAction>();
 
+			// All four linked, then two links erased; the last run earns the badge.
 			Assert.True(Tap("Connect"));
 			Assert.True(Link(drive, turn));
 			Assert.True(Link(turn, drive));
