@@ -243,22 +243,8 @@ namespace Example
 		/// <summary>A block as the workspace's others are, with its own Action class, its holder and its settings popup.</summary>
 		static Action Block<TAction, THolder>(WorkspaceScene s, string type, SettingsCode settings) where TAction : Action where THolder : DataHolder
 		{
-			GameObject prefab = Engine.Prefab(char.ToUpper(type[0]) + type.Substring(1) + "Block");
-			prefab.AddComponent<RectTransform>();
-			prefab.AddComponent<Image>();
-			prefab.AddComponent<CanvasGroup>();
-			prefab.AddComponent<Draggable>();
-			prefab.AddComponent<ModuleRequirement>();
-			prefab.AddComponent<EraserTool>();
-			prefab.AddComponent<THolder>();
-			Action a = prefab.AddComponent<TAction>();
-			a.type = type;
-			a.containerPrefab = s.statePrefab.GetComponent<ActionContainer>();
-			a.shadow = Ui.Object(prefab, "Shadow").GetComponent<RectTransform>();
-			a.number = Ui.Text(prefab, "Number");
-			var popup = prefab.AddComponent<SettingsPopup>();
-			popup.popupPrefab = s.popupPrefab.transform;
-			popup.settingsPrefab = settings;
+			Action a = s.ActionPrefab(type, typeof(THolder), typeof(TAction));
+			s.Settings(a, settings);
 			s.actionPrefabs[type] = a;
 			typeof(WorkspaceCode).GetField(type + "Prefab").SetValue(s.workspace, a);
 			return a;
@@ -267,7 +253,7 @@ namespace Example
 		/// <summary>The drive block (MoveAction, as Tutorial1 finds it) and its panel: distance, speed, reverse.</summary>
 		static Action Drive(WorkspaceScene s)
 		{
-			var d = Panel<DriveSettings>("DriveSettings");
+			var d = WorkspaceScene.Panel<DriveSettings>("DriveSettings");
 			GameObject p = d.gameObject;
 			d.name = Ui.Text(p, "DriveName");
 			d.indicatorPositive = Ui.Image(p, "DistancePositive");
@@ -275,24 +261,18 @@ namespace Example
 			d.indicator = Ui.Image(p, "DriveSpeedIndicator");
 			d.distanceIndicator = Ui.Text(p, "DriveDistance");
 			d.speedIndicator = Ui.Text(p, "DriveSpeed");
-			d.distanceSlider = Slider(p, "DriveDistanceSlider", -110, 110, d.UpdateDistanceIndicators);
-			d.speedSlider = Slider(p, "DriveSpeedSlider", 0, 100, d.UpdateSpeedIndicators);
+			d.distanceSlider = WorkspaceScene.Slider(p, "DriveDistanceSlider", -110, 110, d.UpdateDistanceIndicators);
+			d.speedSlider = WorkspaceScene.Slider(p, "DriveSpeedSlider", 0, 100, d.UpdateSpeedIndicators);
 			d.reverseToggle = Ui.Add<Toggle>(p, "DriveReverse");
 			d.reverseToggle.onValueChanged.AddPersistentListener(d.SetReverse);
 
-			Action a = Block<MoveAction, DriveDataHolder>(s, "drive", d);
-			var holder = a.GetComponent<DriveDataHolder>();
-			holder.label = Ui.Text(a.gameObject, "DriveLabel");
-			holder.icon = Ui.Image(a.gameObject, "DriveIcon");
-			holder.positive = Ui.Sprite("forward");
-			holder.negative = Ui.Sprite("backward");
-			return a;
+			return Block<MoveAction, DriveDataHolder>(s, "drive", d);
 		}
 
 		/// <summary>The turn block (TurnAction) and its panel: the dial with its handles and the 90° mark, speed, random.</summary>
 		static Action Turn(WorkspaceScene s)
 		{
-			var t = Panel<TurnSettings>("TurnSettings");
+			var t = WorkspaceScene.Panel<TurnSettings>("TurnSettings");
 			GameObject p = t.gameObject;
 			RoundSlider dial = t.roundSlider = Ui.Add<RoundSlider>(p, "Dial");
 			dial.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 400);
@@ -315,46 +295,12 @@ namespace Example
 			t.cube = Ui.Object(p, "Cube").transform;
 			t.speedIndicator = Ui.Image(p, "TurnSpeedIndicator");
 			t.speedValue = Ui.Text(p, "TurnSpeed");
-			t.slider = Slider(p, "TurnSpeedSlider", 0, 1, t.UpdateSpeedIndicators);
+			t.slider = WorkspaceScene.Slider(p, "TurnSpeedSlider", 0, 1, t.UpdateSpeedIndicators);
 			t.slider.integerValue = false;
 			t.randomToggle = Ui.Add<Toggle>(p, "TurnRandom");
 			t.randomToggle.onValueChanged.AddPersistentListener(t.SetRandom);
 
-			Action a = Block<TurnAction, TurnDataHolder>(s, "turn", t);
-			var holder = a.GetComponent<TurnDataHolder>();
-			holder.value = Ui.Text(a.gameObject, "TurnLabel");
-			holder.icon = Ui.Image(a.gameObject, "TurnIcon");
-			holder.left = Ui.Sprite("left");
-			holder.right = Ui.Sprite("right");
-			return a;
-		}
-
-		static T Panel<T>(string name) where T : SettingsCode
-		{
-			GameObject prefab = Engine.Prefab(name);
-			prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(600, 400);
-			return prefab.AddComponent<T>();
-		}
-
-		/// <summary>A vertical slider of the panels, its handle in its track; it keeps its value.</summary>
-		static RoboSlider Slider(GameObject parent, string name, float min, float max, UnityAction<RoboSlider> changed)
-		{
-			GameObject go = Ui.Object(parent, name);
-			go.GetComponent<RectTransform>().sizeDelta = new Vector2(60, 300);
-			RectTransform handle = Ui.Image(go, "Handle").rectTransform;
-			handle.sizeDelta = new Vector2(60, 60);
-			var slider = go.AddComponent<RoboSlider>();
-			slider.handle = handle;
-			slider.axis = RoboSlider.Axis.Vertical;
-			slider.minValue = min;
-			slider.maxValue = max;
-			slider.resetToDefault = false;
-			slider.integerValue = true;
-			slider.onValueChanged = new RoboSlider.ValueChangedEvent();
-			slider.onHandleDown = new UnityEvent();
-			slider.onHandleUp = new UnityEvent();
-			slider.onValueChanged.AddPersistentListener(changed);
-			return slider;
+			return Block<TurnAction, TurnDataHolder>(s, "turn", t);
 		}
 
 		/// <summary>

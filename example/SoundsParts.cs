@@ -28,7 +28,7 @@ namespace Example
 		static void Workspace(WorkspaceScene s)
 		{
 			WorkspaceCode w = s.workspace;
-			Action sound = Block<SoundAction, SoundDataHolder>(s, "sound");
+			Action sound = s.ActionPrefab("sound", typeof(SoundDataHolder), typeof(SoundAction));
 			var style = sound.gameObject.AddComponent<ObjectStyle>();
 			style.name = "Sound";
 			style.label = Ui.Text(sound.gameObject, "Label");
@@ -36,11 +36,11 @@ namespace Example
 			style.icon = Ui.Image(sound.gameObject, "Icon");
 			style.defaultIcon = Ui.Sprite("sound");
 			style.icons = new Sprite[0];
-			Settings(s, sound, SoundSettingsPrefab());
+			s.Settings(sound, SoundSettingsPrefab());
 			s.actionPrefabs["sound"] = w.soundPrefab = sound;
 
-			Action userSound = Block<UserSoundAction, UserSoundDataHolder>(s, "usersound");
-			Settings(s, userSound, UserSoundSettingsPrefab());
+			Action userSound = s.ActionPrefab("usersound", typeof(UserSoundDataHolder), typeof(UserSoundAction));
+			s.Settings(userSound, UserSoundSettingsPrefab());
 			s.actionPrefabs["usersound"] = w.userSoundPrefab = userSound;
 
 			GameObject group = s.groups[0].gameObject;
@@ -66,32 +66,6 @@ namespace Example
 			creator.prefab = prefab;
 			creator.elementIndex = index;
 			return creator;
-		}
-
-		/// <summary>A block as the workspace's others are (body, drag, module, holder), with its own Action class.</summary>
-		static Action Block<TAction, THolder>(WorkspaceScene s, string type) where TAction : Action where THolder : DataHolder
-		{
-			GameObject prefab = Engine.Prefab(char.ToUpper(type[0]) + type.Substring(1));
-			prefab.AddComponent<RectTransform>();
-			prefab.AddComponent<Image>();
-			prefab.AddComponent<CanvasGroup>();
-			prefab.AddComponent<Draggable>();
-			prefab.AddComponent<ModuleRequirement>();
-			prefab.AddComponent<EraserTool>();
-			prefab.AddComponent<THolder>();
-			Action a = prefab.AddComponent<TAction>();
-			a.type = type;
-			a.containerPrefab = s.statePrefab.GetComponent<ActionContainer>();
-			a.shadow = Ui.Object(prefab, "Shadow").GetComponent<RectTransform>();
-			a.number = Ui.Text(prefab, "Number");
-			return a;
-		}
-
-		static void Settings(WorkspaceScene s, Component block, SettingsCode settings)
-		{
-			var popup = block.gameObject.AddComponent<SettingsPopup>();
-			popup.popupPrefab = s.popupPrefab.transform;
-			popup.settingsPrefab = settings;
 		}
 
 		static SoundSettings SoundSettingsPrefab()

@@ -373,10 +373,10 @@ namespace Example
 		}
 
 		/// <summary>A block of the code: the Action with its holder, dragged into states.</summary>
-		Action ActionPrefab(string type, Type holder)
+		public Action ActionPrefab(string type, Type holder, Type action = null)
 		{
 			GameObject prefab = Block(char.ToUpper(type[0]) + type.Substring(1), holder);
-			var a = prefab.AddComponent<Action>();
+			var a = (Action)prefab.AddComponent(action ?? typeof(Action));
 			a.type = type;
 			a.containerPrefab = statePrefab.GetComponent<ActionContainer>();
 			a.shadow = Ui.Object(prefab, "Shadow").GetComponent<RectTransform>();
@@ -428,27 +428,30 @@ namespace Example
 		}
 
 		/// <summary>A tap on the block opens its settings panel in a popup.</summary>
-		void Settings(Component block, SettingsCode settings)
+		public void Settings(Component block, SettingsCode settings)
 		{
 			var popup = block.gameObject.AddComponent<SettingsPopup>();
 			popup.popupPrefab = popupPrefab.transform;
 			popup.settingsPrefab = settings;
 		}
 
-		static T Panel<T>(string name) where T : SettingsCode
+		public static T Panel<T>(string name) where T : SettingsCode
 		{
 			GameObject prefab = Engine.Prefab(name);
-			prefab.AddComponent<RectTransform>();
+			prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(600, 400);
 			return prefab.AddComponent<T>();
 		}
 
-		/// <summary>A slider of the settings panels, its handle in a track; it keeps its value.</summary>
-		static RoboSlider Slider(GameObject parent, string name, float min, float max, UnityEngine.Events.UnityAction<RoboSlider> changed)
+		/// <summary>A vertical slider of the panels, its handle in its track; it keeps its value.</summary>
+		public static RoboSlider Slider(GameObject parent, string name, float min, float max, UnityEngine.Events.UnityAction<RoboSlider> changed)
 		{
 			GameObject go = Ui.Object(parent, name);
-			RectTransform handle = Ui.Object(go, "Handle").GetComponent<RectTransform>();
+			go.GetComponent<RectTransform>().sizeDelta = new Vector2(60, 300);
+			RectTransform handle = Ui.Image(go, "Handle").rectTransform;
+			handle.sizeDelta = new Vector2(60, 60);
 			var slider = go.AddComponent<RoboSlider>();
 			slider.handle = handle;
+			slider.axis = RoboSlider.Axis.Vertical;
 			slider.minValue = min;
 			slider.maxValue = max;
 			slider.resetToDefault = false;
