@@ -11,20 +11,8 @@ using Pointer = UnityEngine.EventSystems.Pointer;
 namespace Tests
 {
 	/// <summary>The start sequence, tutorials (J23), challenges (J24), language, bug report and analytics (J26).</summary>
-	public class LearningTests : IDisposable
+	public class LearningTests
 	{
-		/// <summary>
-		/// The chosen tutorial, challenge and workshop, and the badge to animate, outlive the scenes: none is
-		/// chosen before each test, nor left chosen after it.
-		/// </summary>
-		public LearningTests() { Dispose(); }
-
-		public void Dispose()
-		{
-			TutorialSelector.current = ChallengeSelector.current = WorkshopSelector.current = -1;
-			TutorialProjects.animateBadge = -1;
-		}
-
 		/// <summary>A new launch of the app: FirstLaunch reads the launched key again.</summary>
 		static void Launch()
 		{

@@ -23,6 +23,11 @@ namespace Tests
 			if (RoboPlugin.ConnectionState != RoboPlugin.StateDisconnected) RoboPlugin.DisconnectDevice();
 			Engine.Reset();
 			Plugin.Reset();
+			// What a test chose (a project, tutorial, challenge or workshop) outlives the scenes.
+			ProjectCode.current = null;
+			ProjectLive.current = null;
+			TutorialSelector.current = ChallengeSelector.current = WorkshopSelector.current = -1;
+			TutorialProjects.animateBadge = -1;
 			Engine.Run(0.2f);
 			Robot = Plugin.AddRobot(robotName);
 			Example.Scenes.Register();
