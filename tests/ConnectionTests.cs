@@ -55,7 +55,7 @@ namespace Tests
 			rig.Robot.Drop();
 			Engine.Run(5);
 			Assert.True(my.connectedScreen.activeSelf);
-			Rig.Until(() => my.disconnectedScreen.activeSelf, 20);
+			Rig.Until(() => my.disconnectedScreen.activeSelf, 10);
 			Assert.Equal(RoboPlugin.StateDisconnected, RoboPlugin.ConnectionState);
 		}
 	}

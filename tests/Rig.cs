@@ -28,6 +28,9 @@ namespace Tests
 			ProjectLive.current = null;
 			TutorialSelector.current = ChallengeSelector.current = WorkshopSelector.current = -1;
 			TutorialProjects.animateBadge = -1;
+			// So do the last robot's reports: a robot of today's firmware reports again.
+			byte[] version = System.Text.Encoding.ASCII.GetBytes(Robot.DefaultFirmware);
+			RoboInterface.ReceiveData(new byte[] { (byte)Commands.RoboCommand.FIRMWARE_VERSION, (byte)version.Length }.Concat(version).ToArray(), version.Length + 2);
 			Engine.Run(0.2f);
 			Robot = Plugin.AddRobot(robotName);
 			Example.Scenes.Register();
