@@ -10,8 +10,15 @@ using Xunit;
 
 namespace Tests
 {
-	public class NetworkTests
+	public class NetworkTests : System.IDisposable
 	{
+		/// <summary>Ends the test's network link, so that the next test's frames go to its robot.</summary>
+		public void Dispose()
+		{
+			foreach (RoboNetwork kept in Resources.FindObjectsOfTypeAll<RoboNetwork>()) Object.Destroy(kept.gameObject);
+			Engine.Frame();
+		}
+
 		/// <summary>Loads my_robot with a fresh RoboNetwork: the one kept (DontDestroyOnLoad) from an earlier test lost its host to Engine.Reset.</summary>
 		static ConnectionButtonNetwork Load(Rig rig)
 		{
@@ -42,10 +49,19 @@ namespace Tests
 			Assert.False(connection.button.activeSelf);
 			Assert.True(connection.spinner.activeSelf);
 
+			// The start-up requests go over the link (Bluetooth is not connected); the config report shows the robot.
+			MyRobot myRobot = Rig.Find<MyRobot>();
+			Rig.Until(() => myRobot.connectedScreen.activeSelf);
+			Assert.Equal(new byte[] { 1 }, rig.Robot.Received(Commands.RoboGui.APPLICATION).Single());
+			Assert.Single(rig.Robot.Received(Commands.RoboGui.SET_TIME));
+			Assert.Single(rig.Robot.Received(Commands.RoboCommand.FIRMWARE_VERSION_REQUEST));
+			Assert.Single(rig.Robot.Received(Commands.RoboCommand.BATTERY_REQUEST));
+			Assert.Single(rig.Robot.Received(Commands.RoboCommand.CONFIG_REQUEST));
+			Assert.Equal(0.8f, myRobot.battery.fillAmount, 3);
+
 			var config = new byte[] { 0x43, 0, 1, 0, 0, 0, 0, 0 };
 			rig.Robot.ChangeModules(config);
-			Rig.Until(() => RoboInterface.config.SequenceEqual(config));
-			Assert.False(rig.Robot.Connected);
+			Rig.Until(() => myRobot.blocks.text == "4");
 			Assert.False(connection.button.activeSelf);
 		}
 

@@ -483,8 +483,9 @@ public static class RoboInterface
 
     /// <summary>
     /// Frames are sent as a 2-byte header followed by the body. The header's length byte is
-    /// (byte)body.Length, so callers must keep bodies at 255 bytes or fewer. The return value is
-    /// whatever RoboPlugin.TransmitData reports.
+    /// (byte)body.Length, so callers must keep bodies at 255 bytes or fewer. While the network link
+    /// is connected the frame goes through it (returning 0), else the return value is whatever
+    /// RoboPlugin.TransmitData reports.
     /// </summary>
     static int SendCommand(byte command, byte[] body)
     {
@@ -496,6 +497,11 @@ public static class RoboInterface
         commandByte.CopyTo(serializedCommand, 0);
         body.CopyTo(serializedCommand, CommandHeaderSize);
 
+        if (RoboNetwork.link != null)
+        {
+            RoboNetwork.link.Send(serializedCommand);
+            return 0;
+        }
         return RoboPlugin.TransmitData(serializedCommand);
     }
 

@@ -28,6 +28,9 @@ public class RoboNetwork : MonoBehaviour
 	
 	private Dictionary<string, int> devices = new Dictionary<string, int>();
 	
+	// The connected link, through which RoboInterface sends its frames; null while none is connected.
+	public static RoboNetwork link;
+	
 	
 	
 	void Start() 
@@ -63,12 +66,14 @@ public class RoboNetwork : MonoBehaviour
 				break;
 			case NetworkEventType.ConnectEvent:
 				Debug.Log("ConnectEvent");
+				link = this;
 				// Raised without a null check, so a listener must be subscribed before a
 				// connection or broadcast arrives.
 				ConnectionStateChangedEvent(RoboPlugin.StateConnected);
 				break;
 			case NetworkEventType.DisconnectEvent:
 				Debug.Log("DisconnectEvent");
+				link = null;
 				ConnectionStateChangedEvent(RoboPlugin.StateDisconnected);
 				break;
 			case NetworkEventType.BroadcastEvent:

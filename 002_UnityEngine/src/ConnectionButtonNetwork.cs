@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Button for connecting over the network; a disconnected state restores the button.
+/// Button for connecting over the network; a connected state runs the connection manager's start-up
+/// sequence, a disconnected state restores the button.
 /// </summary>
 public class ConnectionButtonNetwork : MonoBehaviour {
 
@@ -35,6 +36,8 @@ public class ConnectionButtonNetwork : MonoBehaviour {
 		if (state == 0) {
 			button.SetActive(true);
 			spinner.SetActive(false);
+		} else if (state == RoboPlugin.StateConnected) {
+			FindObjectOfType<ConnectionManager>().CharacteristicsDiscovered();
 		}
 	}
 }

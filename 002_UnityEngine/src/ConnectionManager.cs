@@ -124,7 +124,8 @@ public class ConnectionManager : MonoBehaviour {
 		}
 	}
 
-	private void CharacteristicsDiscovered() {
+	// Also run by ConnectionButtonNetwork once its network link connects.
+	public void CharacteristicsDiscovered() {
 		if (!enabled) {
 			return;
 		}
