@@ -158,6 +158,10 @@ namespace Tests
 
 			Assert.True(Pointer.Drag(Rig.Named("Sound3"), Rig.Find<DeleteAreaCode>().gameObject));
 			Assert.Equal(new byte[] { 3 }, rig.Robot.Received(Commands.RoboCommand.DELETE_SOUND).Single());
+			Assert.True(Pointer.Drag(Rig.Named("Ir3"), Rig.Find<DeleteAreaCode>().gameObject));
+			Assert.Equal(new byte[] { 3 }, rig.Robot.Received(Commands.RoboCommand.DELETE_IR).Single());
+			RoboInterface.RequestIrs();
+			Rig.Until(() => Shown("IrList") == "Ir2");
 
 			OpenBlock<SoundAction>("Sound10");
 			Tap("PreviewSound");

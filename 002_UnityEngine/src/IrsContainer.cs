@@ -31,4 +31,10 @@ public class IrsContainer : ElementContainer
         // start meanwhile.
         record.interactable = false;
 	}
+
+    public override void ElementRemoved(ObjectCreator creator)
+    {
+        // The robot numbers IR codes from 1, as PlayIr sends them.
+        RoboInterface.DeleteIr((byte)(creator.elementIndex + 1));
+    }
 }
