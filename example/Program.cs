@@ -15,10 +15,16 @@ namespace Example
 	/// from standard input as the touch screen:
 	///   tap NAME        a tap on the active object of that name (or showing that text)
 	///   type NAME TEXT  types TEXT into that input field and closes the keyboard
+	///   drag NAME TARGET [DX DY]  press on NAME, drag and release over TARGET (DX,DY from its centre)
+	///   drag NAME DX DY press on NAME, move by DX,DY and release
 	///   wait SECONDS    lets time pass
+	///   scene NAME      opens a scene that nothing in the app opens
 	///   robot drop|back the robot drops the connection, or comes back in range
 	///   robot wifi|ask  the phone joins the robot's access point (and returns to the app), or the robot asks for Wi-Fi
 	///   robot button    the robot's button is clicked
+	///   robot power on|off, battery N, modules HEX: the charger, the battery level, the modules attached
+	///   robot light N, sound N, distance N, motion on|off, line on|off, moved putdown|pickup|movement: its readings
+	/// NAME#K is the K-th (from 1) active object of that name or text.
 	/// End of input ends the program.
 	/// </summary>
 	public static class Program
@@ -72,15 +78,17 @@ namespace Example
 					if (field == null || field.GetComponent<InputField>() == null) Console.WriteLine("no input field " + (words.Length > 1 ? words[1] : ""));
 					else field.GetComponent<InputField>().Submit(words.Length > 2 ? words[2] : "");
 					break;
+				case "drag":
+					Drag(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+					break;
 				case "wait":
-					Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+					Engine.Run(Number(words[1]));
+					break;
+				case "scene":
+					SceneManager.LoadScene(words[1]);
 					break;
 				case "robot":
-					if (words.Length > 1 && words[1] == "drop") Robot.Drop();
-					else if (words.Length > 1 && words[1] == "wifi") Robot.JoinAccessPoint();
-					else if (words.Length > 1 && words[1] == "ask") Robot.AskForWiFi();
-					else if (words.Length > 1 && words[1] == "button") Robot.PressButton(0);
-					else Robot.ComeBack();
+					RobotDoes(words.Length > 1 ? words[1] : "back", words.Length > 2 ? words[2].Trim() : "");
 					break;
 				default:
 					Console.WriteLine("unknown command: " + words[0]);
@@ -88,9 +96,59 @@ namespace Example
 			}
 		}
 
-		/// <summary>The active object of that name, else the one whose text shows it.</summary>
+		static float Number(string word) { return float.Parse(word, System.Globalization.CultureInfo.InvariantCulture); }
+
+		/// <summary>drag NAME TARGET [DX DY] drops NAME on TARGET; drag NAME DX DY moves NAME's press by DX,DY.</summary>
+		static void Drag(string[] words)
+		{
+			GameObject item = words.Length > 2 ? Find(words[1]) : null;
+			bool byDelta = words.Length == 4 && float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _);
+			GameObject target = byDelta ? item : words.Length > 2 ? Find(words[2]) : null;
+			if (item == null || target == null)
+			{
+				Console.WriteLine("nothing named " + (item == null && words.Length > 1 ? words[1] : words.Length > 2 ? words[2] : ""));
+				return;
+			}
+			int d = byDelta ? 2 : 3;
+			Vector2 centre = Pointer.Centre(target);
+			Vector3? to = words.Length > d + 1 ? new Vector3(centre.x + Number(words[d]), centre.y + Number(words[d + 1]), 0) : (Vector3?)null;
+			if (!Pointer.Drag(item, target, to)) Console.WriteLine("the press on " + words[1] + " was not taken");
+		}
+
+		/// <summary>What a person does to the robot, or what it senses.</summary>
+		static void RobotDoes(string what, string value)
+		{
+			bool on = value == "on";
+			switch (what)
+			{
+				case "drop": Robot.Drop(); break;
+				case "wifi": Robot.JoinAccessPoint(); break;
+				case "ask": Robot.AskForWiFi(); break;
+				case "button": Robot.PressButton(0); break;
+				case "power": Robot.ChangeBattery(Robot.Battery, (byte)(on ? 2 : 0)); break;
+				case "battery": Robot.ChangeBattery(byte.Parse(value), Robot.BatteryMode); break;
+				case "modules": Robot.ChangeModules(Convert.FromHexString(value)); break;
+				case "light": Robot.LightLevel = ushort.Parse(value); break;
+				case "sound": Robot.SoundLevel = byte.Parse(value); break;
+				case "distance": Robot.Distance = uint.Parse(value); break;
+				case "motion": Robot.Motion = on; break;
+				case "line": Robot.OnLine = on; break;
+				case "moved": Robot.SetAccelerometer(value == "putdown", value == "pickup", value == "movement"); break;
+				default: Robot.ComeBack(); break;
+			}
+		}
+
+		/// <summary>The active object of that name, else the one whose text shows it; NAME#K the K-th of them.</summary>
 		public static GameObject Find(string name)
 		{
+			int hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int k) && k > 0)
+			{
+				string plain = name.Substring(0, hash);
+				return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == plain)
+					.Concat(UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text == plain).Select(t => t.gameObject))
+					.Distinct().Skip(k - 1).FirstOrDefault();
+			}
 			return GameObject.Find(name)
 				?? UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == name)?.gameObject;
 		}

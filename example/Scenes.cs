@@ -28,6 +28,8 @@ namespace Example
 		{
 			Engine.RegisterScene(StartScenes.Splash, () => StartScenes.BuildSplash());
 			Engine.RegisterScene("my_robot", () => BuildMyRobot());
+			// The connection screen is my_robot's first page.
+			Engine.RegisterScene("connection", () => BuildMyRobot());
 			Engine.RegisterScene("workspace", () => WorkspaceScene.Build());
 			Engine.RegisterScene("live", () => LiveScene.Build());
 			Engine.RegisterScene(BoardTestScene.Name, () => BoardTestScene.Build());
