@@ -90,6 +90,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void J5_RenameFromTheStatusPanelReturnsToTheConnectionScreenThatListsTheNewName()
+		{
+			var rig = Connected();
+			Tap("Status");
+			Tap("EditName");
+			Rig.Named("StatusName").GetComponent<InputField>().Submit("Rexy");
+			Rig.Until(() => SceneManager.GetActiveScene().name == "connection" && Rig.Named("Rexy") != null);
+			Assert.Equal("Rexy", Encoding.ASCII.GetString(rig.Robot.Received(Commands.RoboGui.SET_ROBO_NAME).Single()));
+			Assert.False(rig.Robot.Connected);
+		}
+
+		[Fact]
 		public void J6_DisconnectSkipConnectionAndPageTaps()
 		{
 			var rig = Connected();
