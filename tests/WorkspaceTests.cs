@@ -270,7 +270,7 @@ namespace Tests
 			foreach (var (name, age) in new[] { ("Old", 2), ("New", 1) })
 			{
 				string path = CodeFolder + name + ".xml";
-				ProjectCodeXml xml = Program(new[] { St(1, 0, Led(0)) });
+				ProjectCodeXml xml = Program(new[] { St(1, 0, Motor(0, 10)), St(2, 1) }, Link(1, 2, "and", Button(0)));
 				xml.name = name;
 				using (FileStream file = File.Create(path)) new XmlSerializer(typeof(ProjectCodeXml)).Serialize(file, xml);
 				File.WriteAllBytes(path + ".png", new byte[0]);
@@ -280,6 +280,8 @@ namespace Tests
 			Engine.Run(0.5f);
 			CardCode[] cards = Object.FindObjectsOfType<CardCode>();
 			Assert.Equal(new[] { "New", "Old" }, cards.Select(c => c.name.text));
+			// A card lights the icons of its project's blocks: motor 1 and the button trigger.
+			Assert.Equal(new[] { 1, 12 }, Enumerable.Range(0, 18).Where(i => cards[0].modules[i].activeSelf));
 
 			Tap(cards[1].transform.Find("RenameProject").gameObject);
 			Assert.True(cards[1].name.interactable);

@@ -30,6 +30,7 @@ public class CardCode : DataHolder {
         get { return xml_; }
         set {
             xml_ = value;
+            ActivateModules();
         }
     }
 
