@@ -84,7 +84,7 @@ namespace Example
 			m.loudnessSlider.gameObject.AddComponent<CanvasGroup>();
 			m.loudnessSlider.onValueChanged.AddPersistentListener(m.LoudnessChanged);
 			m.loudnessWaves = Ui.Objects(m.loudnessBlock.gameObject, "Wave", 4);
-			m.moduleUpdateText = Ui.Text(s.connectedScreen, "ModuleUpdate");
+			m.moduleUpdateText = Ui.Text(Ui.Button(s.connectedScreen, "ToggleModuleUpdate", m.ToggleModuleUpdate).gameObject, "ModuleUpdate");
 
 			s.reconnectionManager = root.AddComponent<ReconnectionManager>();
 

@@ -162,6 +162,11 @@ namespace Tests
 			var rig = Connected();
 			FirmwareUpdateModule update = Rig.Find<FirmwareUpdateModule>();
 			GameObject screens = Rig.Find<MyRobot>().transform.parent.gameObject;
+			// The toggle asks the robot for module updates (APPLICATION 2) and shows each update report.
+			Tap("ToggleModuleUpdate");
+			Assert.Equal(new byte[] { 2 }, rig.Robot.Received(Commands.RoboGui.APPLICATION).Last());
+			Text shown = Rig.Find<MyRobot>().moduleUpdateText;
+			Assert.Equal("Updating", shown.text);
 
 			rig.Robot.ReportOutdatedModule(0x21, 0, (byte)ModuleType.Motor);
 			rig.Robot.ReportOutdatedModule(0x30, 6, (byte)ModuleType.LedRgb);
@@ -173,6 +178,7 @@ namespace Tests
 			Tap("UpdateModules");
 			Rig.Until(() => update.message.text == "You are all set!");
 			Assert.Equal(new[] { new byte[] { 0x21, 1 }, new byte[] { 0x30, 3 } }, rig.Robot.Received(Commands.RoboCommand.MODULE_UPDATE));
+			Assert.Equal((byte)ModuleType.LedRgb + "" + Robot.ModuleDone, shown.text);
 			Assert.Empty(rig.Robot.OutdatedModules);
 			Assert.True(update.icons[2].activeSelf);
 			Rig.Until(() => !update.canvas.gameObject.activeSelf, 5);

@@ -57,6 +57,7 @@ public class MyRobot : MonoBehaviour {
 		RoboInterface.BatteryEvent += BatteryEvent;
 		RoboInterface.FirmwareVersionEvent += FirmwareVersionEvent;
 		RoboInterface.SoundLoudnessEvent += SoundLoudnessEvent;
+		RoboInterface.ModuleUpdateEvent += ModuleUpdateEvent;
 		connectionManager = FindObjectOfType<ConnectionManager>();
 		reconnectionManager = FindObjectOfType<ReconnectionManager>();
 		connectionManager.RoboConnectedEvent += OnRoboConnected;
@@ -79,7 +80,7 @@ public class MyRobot : MonoBehaviour {
 		RefreshLoudness();
 	}
 
-	void ModuleUpdateEvent(byte type, byte status) {
+	void ModuleUpdateEvent(byte address, byte index, byte status, byte type) {
 		// Shows type and status concatenated with no separator, e.g. 3 and 1 give "31".
 		moduleUpdateText.text = type + "" + status;
 	}
@@ -96,6 +97,7 @@ public class MyRobot : MonoBehaviour {
 		RoboInterface.BatteryEvent -= BatteryEvent;
 		RoboInterface.FirmwareVersionEvent -= FirmwareVersionEvent;
 		RoboInterface.SoundLoudnessEvent -= SoundLoudnessEvent;
+		RoboInterface.ModuleUpdateEvent -= ModuleUpdateEvent;
 		connectionManager.RoboConnectedEvent -= OnRoboConnected;
 	}
 
