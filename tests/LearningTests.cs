@@ -363,6 +363,11 @@ namespace Tests
 			Assert.EndsWith("%0D%0A%0D%0ABug%3A%20", url);
 			Assert.DoesNotContain("+", url);
 			Assert.DoesNotContain(" ", url);
+
+			// The config panel's bug report opens the same mail.
+			Application.lastOpenedURL = null;
+			Assert.True(Tap("ConfigBugReport"));
+			Assert.Equal(url, Application.lastOpenedURL);
 		}
 
 		[Fact]

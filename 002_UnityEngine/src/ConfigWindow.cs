@@ -49,6 +49,6 @@ public class ConfigWindow : MonoBehaviour {
 	}
 
 	public void BugReport(){
-		
+		FindObjectOfType<global::BugReport>().Report();
 	}
 }
