@@ -249,6 +249,14 @@ namespace Tests
 			Assert.True(File.Exists(Challenge.PathForSolution(0)));
 			Assert.True(Rig.Named("Challenge2").GetComponent<Button>().interactable);
 			Assert.Equal("challenge-complete", Rig.Named("Challenge1").GetComponent<Image>().sprite.name);
+
+			// Challenge 2's preview stops in its state 1, whose id the child's start state takes: a run still plays it.
+			Assert.True(Tap("Challenge2"));
+			int previewed = rig.Robot.Received(Commands.Robo_1_1_Command.SOUND).Count;
+			Assert.True(Tap("Sounds"));
+			Assert.True(Drop("Sound1", 0, 0));
+			Assert.True(Tap(StartButton));
+			Assert.Equal(previewed + 1, rig.Robot.Received(Commands.Robo_1_1_Command.SOUND).Count);
 		}
 
 		/// <summary>

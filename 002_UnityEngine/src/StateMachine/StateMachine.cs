@@ -257,6 +257,7 @@ namespace StateMachine
 			foreach (KeyValuePair<int, State> kvp in states)
 				kvp.Value.Dispose();
 			states.Clear();
+			current = 0;
 		}
 	}
 
