@@ -263,14 +263,14 @@ namespace Tests
 			Rig.Until(() => Object.FindObjectsOfType<Notification>().Length == 1);
 			Notification notice = Object.FindObjectOfType<Notification>();
 			Assert.Equal(new[] { "MotorModule(Clone)", "Message", "MotorAction(Clone)" }, Children(notice.layout));
-			Assert.Equal("1", notice.layout.Find("MotorAction(Clone)").GetComponentInChildren<Text>().text);
+			Assert.Equal("2", notice.layout.Find("MotorAction(Clone)").GetComponentInChildren<Text>().text);
 			Rig.Until(() => Object.FindObjectsOfType<Notification>().Length == 0, 5);
 
 			rig.Robot.ChangeModules(0x03, 0, 0, 0, 0, 0, 0, 0);
 			Rig.Until(() => Object.FindObjectsOfType<Notification>().Length == 1);
 			notice = Object.FindObjectOfType<Notification>();
 			Assert.Equal(new[] { "MotorModule(Clone)", "Message", "MotorAction(Clone)", "DriveAction(Clone)", "TurnAction(Clone)" }, Children(notice.layout));
-			Assert.Equal("0", notice.layout.Find("MotorAction(Clone)").GetComponentInChildren<Text>().text);
+			Assert.Equal("1", notice.layout.Find("MotorAction(Clone)").GetComponentInChildren<Text>().text);
 		}
 
 		[Fact]

@@ -133,12 +133,12 @@ public class ConfigurationAlerts : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Writes the module index into every descendant tagged "Index", recursively, so the
-	/// notification shows which module it is.
+	/// Writes the module index, one-based as the block labels show it, into every descendant
+	/// tagged "Index", recursively, so the notification shows which module it is.
 	/// </summary>
 	private void SetupIndex(Transform transform, int index) {
 		if (transform.tag == "Index") {
-			transform.GetComponent<Text>().text = index.ToString();
+			transform.GetComponent<Text>().text = (index + 1).ToString();
 		}
 
 		foreach (Transform child in transform) {
