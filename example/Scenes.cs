@@ -49,7 +49,6 @@ namespace Example
 			s.screens = Pages.Select(p => Ui.Object(m.container.gameObject, p + "Page").GetComponent<RectTransform>()).ToArray();
 			m.screens = s.screens;
 			s.navigation = m.navigation = Ui.Object(root, "Navigation");
-			s.navigation.SetActive(false);
 			m.navigationButtons = new Button[Pages.Length];
 			for (int i = 0; i < Pages.Length; i++)
 			{
@@ -85,6 +84,8 @@ namespace Example
 			m.moduleUpdateText = Ui.Text(s.connectedScreen, "ModuleUpdate");
 
 			s.reconnectionManager = root.AddComponent<ReconnectionManager>();
+			// The icon that the disconnect notice shows (a copy of it); the holder keeps the original hidden.
+			s.reconnectionManager.disconnectIcon = Ui.Image(Ui.Inactive(root, "DisconnectIcons"), "DisconnectIcon").transform;
 
 			foreach (var part in MyRobotParts) part(s);
 			return s;

@@ -46,6 +46,7 @@ namespace Tests
 
 			rig.Robot.Drop();
 			Engine.Run(1);
+			Assert.Contains(Object.FindObjectsOfType<Notification>(), n => n.text.text == "Your robot was disconnected.");
 			rig.Robot.ComeBack();
 			Rig.Until(() => rig.Robot.Received(Commands.RoboCommand.CONFIG_REQUEST).Count > handshakes);
 			Assert.Equal(2, rig.Robot.Received(Commands.RoboGui.APPLICATION).Count);

@@ -94,6 +94,10 @@ namespace Tests
 		{
 			var rig = Connected();
 			MyRobot my = Rig.Find<MyRobot>();
+			// Once connected, the page buttons reach the pages.
+			Tap("Projects");
+			Engine.Run(0.5f);
+			Assert.Equal(-2.5f * my.GetComponent<RectTransform>().rect.width, my.container.localPosition.x, 1);
 
 			Tap("Disconnect");
 			Rig.Until(() => !rig.Robot.Connected);
@@ -101,7 +105,6 @@ namespace Tests
 			Assert.True(my.disconnectedScreen.activeSelf);
 			Assert.False(my.connectedScreen.activeSelf);
 
-			Assert.False(my.navigation.activeSelf);
 			Tap("SkipConnection");
 			Engine.Run(0.5f);
 			Assert.True(my.navigation.activeSelf);
