@@ -144,12 +144,13 @@ namespace Example
 		}
 
 		/// <summary>
-		/// The config panel that slides up from the bottom: update, USB mount, the older update dialog,
-		/// and the robot's Wi-Fi settings.
+		/// The config panel that slides up from the bottom of the connected screen: update, USB mount and
+		/// the older update dialog (old boards only), the firmware and app versions, and the robot's Wi-Fi
+		/// settings. Its items start once a robot is connected, so they know its firmware.
 		/// </summary>
 		static void Config(MyRobotScene s, FirmwareUpdateDialog legacy)
 		{
-			ConfigWindow c = Ui.Add<ConfigWindow>(s.canvas, "ConfigWindow");
+			ConfigWindow c = Ui.Add<ConfigWindow>(s.connectedScreen, "ConfigWindow");
 			GameObject panel = c.gameObject;
 			panel.GetComponent<RectTransform>().sizeDelta = new Vector2(0, 600);
 			Ui.Button(s.connectedScreen, "Config", null).onClick.AddPersistentListener(() => c.Show(true));
@@ -159,8 +160,11 @@ namespace Example
 
 			Ui.Button(panel, "ConfigUpdate", c.UpdateCommand);
 			c.usb = Ui.Button(panel, "ConfigMount", c.ToggleMountCommand).GetComponent<Image>();
+			OldBoardOnly(c.usb.gameObject);
 			Ui.Button(panel, "ConfigBugReport", c.BugReport);
-			Ui.Button(panel, "ConfigLaunchUpdate", legacy.Launch);
+			OldBoardOnly(Ui.Button(panel, "ConfigLaunchUpdate", legacy.Launch).gameObject);
+			Ui.Text(panel, "FirmwareVersion").gameObject.AddComponent<FirmVersionLabel>();
+			Ui.Text(panel, "AppVersion").gameObject.AddComponent<AppVersionLabel>();
 
 			WiFiDialog w = Ui.Add<WiFiDialog>(panel, "RobotWiFi");
 			w.ssidField = Ui.Input(w.gameObject, "RobotWiFiSSID");
@@ -170,6 +174,14 @@ namespace Example
 			Ui.Button(w.gameObject, "RobotWiFiSend", w.SendInfo);
 			Ui.Button(w.gameObject, "RobotWiFiToggle", w.ToggleWiFi);
 			Ui.Button(w.gameObject, "RobotWiFiRequestStatus", w.RequestStatus);
+		}
+
+		/// <summary>An item for boards before 2.x, hidden on a 2.x board.</summary>
+		static void OldBoardOnly(GameObject item)
+		{
+			var firmware = item.AddComponent<ModuleVisibleFirmware>();
+			firmware.longMessage = false;
+			firmware.newBoard = false;
 		}
 	}
 }

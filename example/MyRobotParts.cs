@@ -6,7 +6,7 @@ using UnityEngine.UI;
 namespace Example
 {
 	/// <summary>
-	/// The my_robot scene's robot status panel, charging overlay, loudness slider, module update
+	/// The my_robot scene's robot status panel (with the versions), charging overlay, loudness slider, module update
 	/// overlay, alerts and workshop builds, as the scene would hold them.
 	/// </summary>
 	public static class MyRobotParts
@@ -33,6 +33,10 @@ namespace Example
 		static void Build(MyRobotScene s)
 		{
 			s.myRobot.loudnessSlider.gameObject.AddComponent<LoudnessSlider>();
+			// The slider starts closed: the loudness button opens it.
+			CanvasGroup loudness = s.myRobot.loudnessSlider.GetComponent<CanvasGroup>();
+			loudness.alpha = 0;
+			loudness.interactable = loudness.blocksRaycasts = false;
 			Status(s);
 			Charging();
 			ModuleUpdate();
@@ -53,6 +57,7 @@ namespace Example
 			status.name = Ui.Input(panel, "StatusName", _ => status.EndRename());
 			status.name.interactable = false;
 			status.edit = Ui.Button(panel, "EditName", status.StartRename).gameObject;
+			Ui.Text(panel, "StatusVersion").gameObject.AddComponent<VersionLabel>();
 			status.disconnect = Ui.Button(panel, "StatusDisconnect", status.Disconnect).GetComponent<Image>();
 			status.disconnect.sprite = Ui.Sprite("disconnect");
 			Ui.Text(status.disconnect.gameObject, "Label");

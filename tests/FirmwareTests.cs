@@ -53,6 +53,10 @@ namespace Tests
 			var update = Rig.Find<NewFirmwareUpdate>();
 			Assert.True(update.canvas.gameObject.activeSelf);
 			Assert.Equal("Robo OTA", update.wifiName.text);
+			// The config panel shows the robot's firmware, without the old boards' items.
+			Text version = Rig.Named("FirmwareVersion").GetComponent<Text>();
+			Assert.Equal("2.1.0", version.text);
+			Assert.False(Active("ConfigMount") || Active("ConfigLaunchUpdate"));
 
 			Tap("WiFiUpdate");
 			Tap("RobotPowerReady");
@@ -67,6 +71,7 @@ namespace Tests
 			Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "update.bin")), rig.Robot.Uploaded);
 			Rig.Until(() => Active("UpdateSuccess"));
 			Assert.Equal("2.3.0", RoboInterface.firmwareVersion);
+			Assert.Equal("2.3.0", version.text);
 		}
 
 		[Fact]
@@ -225,7 +230,7 @@ namespace Tests
 		[Fact]
 		public void TheOlderDialogShowsEachUpdateStatusAndCancels()
 		{
-			var rig = Connected("2.3.0", batteryMode: 0);
+			var rig = Connected("1.2.0", batteryMode: 0);
 			FirmwareUpdateDialog d = OlderDialogsOnly();
 			Tap("Config");
 			Tap("ConfigLaunchUpdate");
