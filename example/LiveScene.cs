@@ -9,7 +9,7 @@ namespace Example
 	/// <summary>
 	/// The objects of the live scene that the jobs go through, as the scene would hold them: the live
 	/// workspace with its play and exit buttons, the Grid, the menu of ComponentCreators with their
-	/// RoboComponent prefabs, the DeleteArea and RemotePlugin.
+	/// RoboComponent prefabs, the DeleteArea, RemotePlugin and ScreenAnalytics.
 	/// </summary>
 	public class LiveScene
 	{
@@ -76,6 +76,8 @@ namespace Example
 			w.hideOnPlay = new[] { scroll.gameObject, s.deleteArea.gameObject };
 
 			s.remotePlugin = Ui.Add<RemotePlugin>(s.canvas, "RemotePlugin");
+			// Reports the time spent on the scene when it is left.
+			new GameObject("ScreenAnalytics").AddComponent<ScreenAnalytics>();
 
 			s.greyscale = new Material { name = "Greyscale" };
 			s.joystickSettingsPrefab = JoystickSettingsPrefab();

@@ -377,13 +377,16 @@ namespace Tests
 			try
 			{
 				Tap("Challenge1");
+				Assert.Equal("workspace", Scene);
+				rig.Load("live");
+				Tap("Exit");
 			}
 			finally
 			{
 				Console.SetOut(console);
 			}
-			Assert.Equal("workspace", Scene);
 			Assert.Matches(@"Analytics: time_spent screen=my_robot time=2\.\d", log.ToString());
+			Assert.Contains("Analytics: time_spent screen=live time=", log.ToString());
 		}
 	}
 }
