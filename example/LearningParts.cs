@@ -181,9 +181,14 @@ namespace Example
 			t1.story1 = Story(t1.gameObject, "Story", t1.FinishStory);
 			t1.story2 = Story(t1.gameObject, "ClosingStory", null);
 			t1.story2.SetActive(false);
+			// Tutorial1's blocks: sounds (the main block), drive and turn (two motors).
+			long motors = Module.BitmaskForType(ModuleType.Motor, 0) | Module.BitmaskForType(ModuleType.Motor, 1);
+			Modules(t1, motors);
 			Tutorial2 t2 = Tutorial<Tutorial2>(s, root, "Tutorial2");
 			t2.lightCreator = s.creators["Light1"].gameObject;
 			t2.blinkCreator = s.creators["Blink1"].gameObject;
+			// Tutorial2's program drives and turns, and it adds a light and a blink (the first LED).
+			Modules(t2, motors | Module.BitmaskForType(ModuleType.LedRgb, 0));
 			selector.tutorials = new[] { t1.gameObject, t2.gameObject };
 
 			ChallengeParts(s, root);
@@ -215,6 +220,26 @@ namespace Example
 			t.background = Ui.Image(go, name + "Background").gameObject;
 			t.background.AddComponent<TapTrigger>().onTap = new UnityEvent();
 			return t;
+		}
+
+		/// <summary>
+		/// The modules a tutorial needs: an icon per module bit (those not needed hidden), the missing ones
+		/// shown off, and Continue, which lets the tutorial go on once all are attached. It lies on the
+		/// tutorial's background, which every step lets through.
+		/// </summary>
+		static void Modules(Tutorial t, long requirement)
+		{
+			ModulesCheck check = Ui.Add<ModulesCheck>(t.background, t.name + "Modules");
+			check.requirement = requirement;
+			check.content = Ui.Object(check, "ModulesContent");
+			check.container = Ui.Object(check.content, "ModuleIcons").GetComponent<RectTransform>();
+			check.spacing = 120;
+			check.moduleOn = Ui.Sprite("module-on");
+			check.moduleOff = Ui.Sprite("module-off");
+			for (int i = 0; i < check.modules.Length; i++)
+				check.modules[i] = Ui.Image(check.container.gameObject, "Module" + (ModuleBit)(1L << i));
+			check.button = Ui.Button(check.content, "ModulesContinue", check.Continue);
+			Ui.Text(check.button.gameObject, "Label", "Continue");
 		}
 
 		/// <summary>A slideshow with its skip button; onEnd runs when it is swiped past its last page.</summary>

@@ -197,6 +197,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void J20_ATutorialStartedWithoutItsModulesShowsThemAndWaits()
+		{
+			var rig = new Rig("Rex");
+			rig.Robot.Config = new byte[] { 0xFC, 0x7F, 3, 0, 0, 0, 0, 0 };
+			rig.Load("my_robot");
+			rig.Connect();
+			Assert.True(Tap("Tutorial1"));
+			ModulesCheck check = Rig.Find<ModulesCheck>();
+			Image[] shown = check.modules.Where(m => m.gameObject.activeSelf).ToArray();
+			Assert.Equal(new[] { "ModuleMotor1", "ModuleMotor2" }, shown.Select(m => m.name));
+			Assert.All(shown, m => Assert.Same(check.moduleOff, m.sprite));
+			Assert.True(check.content.activeSelf);
+			Assert.False(check.button.interactable);
+			Assert.False(Rig.Find<Tutorial1>().GetComponent<Scenario>().enabled);
+
+			// The motors attached, Continue lets the tutorial go on from its story.
+			rig.Robot.ChangeModules(0xFF, 0x7F, 3, 0, 0, 0, 0, 0);
+			Rig.Until(() => check.button.interactable);
+			Assert.All(shown, m => Assert.Same(check.moduleOn, m.sprite));
+			Assert.True(Tap("ModulesContinue"));
+			Assert.False(check.content.activeSelf);
+			Assert.True(Tap("StorySkip"));
+			Assert.False(Drop("Sound2", 300, 200));
+			Assert.True(Drop("Sound1", -300, 200));
+		}
+
+		[Fact]
 		public void J23_ARobotThatMustUpdateFirstGetsTheForcedUpdateInstead()
 		{
 			var rig = new Rig("Rex");
