@@ -125,7 +125,7 @@ namespace Example
 				case "wifi": Robot.JoinAccessPoint(); break;
 				case "ask": Robot.AskForWiFi(); break;
 				case "button": Robot.PressButton(0); break;
-				case "power": Robot.ChangeBattery(Robot.Battery, (byte)(on ? 2 : 0)); break;
+				case "power": Robot.ChangeBattery(Robot.Battery, (byte)(on ? 2 : 1)); break;
 				case "battery": Robot.ChangeBattery(byte.Parse(value), Robot.BatteryMode); break;
 				case "modules": Robot.ChangeModules(Convert.FromHexString(value)); break;
 				case "light": Robot.LightLevel = ushort.Parse(value); break;
