@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace Example
 {
 	/// <summary>
-	/// The my_robot scene's robot status panel (with the versions), charging overlay, loudness slider, module update
-	/// overlay, alerts and workshop builds, as the scene would hold them.
+	/// The my_robot scene's robot status panel (with the versions), charging overlay, loudness slider,
+	/// module update overlay, alerts and workshop builds, as the scene would hold them.
 	/// </summary>
 	public static class MyRobotParts
 	{
