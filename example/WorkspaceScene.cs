@@ -78,12 +78,22 @@ namespace Example
 		static readonly (string name, string type, bool trigger, ModuleType module, int index, int category)[] Palette =
 		{
 			("Motor1", "motor", false, ModuleType.Motor, 0, 2), ("Motor2", "motor", false, ModuleType.Motor, 1, 2),
-			("Servo1", "servo", false, ModuleType.Servo, 0, 2), ("Light1", "light", false, ModuleType.LedRgb, 0, 1),
-			("Light2", "light", false, ModuleType.LedRgb, 1, 1), ("Blink1", "blink", false, ModuleType.LedRgb, 0, 1),
-			("Screen", "screen", false, ModuleType.LedMatrix, 0, 1), ("StandBy", "standby", false, ModuleType.Unknown, 0, 1),
+			("Motor3", "motor", false, ModuleType.Motor, 2, 2), ("Motor4", "motor", false, ModuleType.Motor, 3, 2),
+			("Servo1", "servo", false, ModuleType.Servo, 0, 2), ("Servo2", "servo", false, ModuleType.Servo, 1, 2),
+			("Linetracker", "linetracker", false, ModuleType.Linetracker, 0, 2),
+			("Light1", "light", false, ModuleType.LedRgb, 0, 1), ("Light2", "light", false, ModuleType.LedRgb, 1, 1),
+			("Blink1", "blink", false, ModuleType.LedRgb, 0, 1), ("Blink2", "blink", false, ModuleType.LedRgb, 1, 1),
+			("Screen", "screen", false, ModuleType.LedMatrix, 0, 1), ("ScreenText", "screentext", false, ModuleType.LedMatrix, 0, 1),
+			("StandBy", "standby", false, ModuleType.Unknown, 0, 1), ("Notification", "notification", false, ModuleType.Unknown, 0, 1),
 			("Button1", "clicked", true, ModuleType.Button, 0, 3), ("Button2", "clicked", true, ModuleType.Button, 1, 3),
 			("LightTrigger", "light", true, ModuleType.Lightsensor, 0, 3), ("Obstacle", "obstacle", true, ModuleType.Ultrasonic, 0, 3),
-			("Timer", "timer", true, ModuleType.Unknown, 0, 3),
+			("SoundTrigger", "sound", true, ModuleType.Ultrasonic, 0, 3), ("Motion", "motion", true, ModuleType.Motion, 0, 3),
+			("Temperature", "temperature", true, ModuleType.Meteo, 0, 3),
+			("LinetrackerTrigger", "linetracker_trigger", true, ModuleType.Linetracker, 0, 3),
+			("Accelerometer1", "accelerometer", true, ModuleType.Accelerometer, 0, 3),
+			("Accelerometer2", "accelerometer", true, ModuleType.Accelerometer, 1, 3),
+			("Timer", "timer", true, ModuleType.Unknown, 0, 3), ("Clock", "clock", true, ModuleType.Unknown, 0, 3),
+			("Limiter", "limiter", true, ModuleType.Unknown, 0, 3),
 		};
 
 
@@ -124,6 +134,9 @@ namespace Example
 			s.hints.hintPrefab = HintPrefab();
 			s.workshopSelector = new GameObject("WorkshopSelector").AddComponent<WorkshopSelector>();
 			s.workshopSelector.rollerGameRules = Ui.Inactive(s.canvas, "RollerGameRules");
+
+			// After a drop in the workspace: reconnects, and restarts a running program.
+			root.AddComponent<ReconnectionManager>();
 
 			foreach (var part in Parts) part(s);
 			return s;
@@ -207,7 +220,10 @@ namespace Example
 			foreach (var item in Palette)
 			{
 				GameObject prefab = item.trigger ? triggerPrefabs[item.type].gameObject : actionPrefabs[item.type].gameObject;
-				ObjectCreator creator = Creator(groups[item.category].gameObject, item.name, prefab, item.module, item.index);
+				// The line tracker also needs two motors; the first accelerometer is the board's own.
+				Type visible = item.type == "linetracker" && !item.trigger ? typeof(ModuleVisibleLinetracker)
+					: item.module == ModuleType.Accelerometer ? typeof(ModuleVisibleAccelerometer) : typeof(ModuleVisible);
+				ObjectCreator creator = Creator(groups[item.category].gameObject, item.name, prefab, item.module, item.index, visible);
 				creators[item.name] = creator;
 			}
 		}
@@ -216,11 +232,11 @@ namespace Example
 		/// A palette item: dragging it makes a block of that prefab; it shows only while its module is attached
 		/// (Unknown: always).
 		/// </summary>
-		public ObjectCreator Creator(GameObject group, string name, GameObject prefab, ModuleType module, int index)
+		public ObjectCreator Creator(GameObject group, string name, GameObject prefab, ModuleType module, int index, Type visibleType = null)
 		{
 			GameObject go = Ui.Object(group, name);
 			go.AddComponent<Image>();
-			var visible = go.AddComponent<ModuleVisible>();
+			var visible = (ModuleVisible)go.AddComponent(visibleType ?? typeof(ModuleVisible));
 			visible.type = module;
 			visible.index = index;
 			var creator = go.AddComponent<ObjectCreator>();
@@ -290,9 +306,25 @@ namespace Example
 			triggerPrefabs["release"].GetComponent<ClickedTriggerDataHolder>().type = (int)ClickedTriggerDataHolder.Type.Released;
 
 			Settings(actionPrefabs["motor"], MoveSettingsPrefab());
+			Settings(actionPrefabs["servo"], ServoSettingsPrefab());
+			Settings(actionPrefabs["linetracker"], LinetrackerSettingsPrefab());
+			Settings(actionPrefabs["light"], LightSettingsPrefab());
+			Settings(actionPrefabs["blink"], BlinkSettingsPrefab());
+			Settings(actionPrefabs["screen"], ScreenSettingsPrefab());
+			Settings(actionPrefabs["screentext"], ScreenTextSettingsPrefab());
+			Settings(actionPrefabs["standby"], WaitSettingsPrefab());
+			Settings(actionPrefabs["notification"], NotificationSettingsPrefab());
 			Settings(triggerPrefabs["clicked"], ClickedSettingsPrefab());
 			Settings(triggerPrefabs["light"], LightTriggerSettingsPrefab());
 			Settings(triggerPrefabs["accelerometer"], AccelerometerSettingsPrefab());
+			Settings(triggerPrefabs["timer"], TimerSettingsPrefab());
+			Settings(triggerPrefabs["obstacle"], ObstacleSettingsPrefab());
+			Settings(triggerPrefabs["sound"], SoundTriggerSettingsPrefab());
+			Settings(triggerPrefabs["motion"], MotionSettingsPrefab());
+			Settings(triggerPrefabs["temperature"], TemperatureSettingsPrefab());
+			Settings(triggerPrefabs["linetracker_trigger"], LinetrackerTriggerSettingsPrefab());
+			Settings(triggerPrefabs["clock"], ClockSettingsPrefab());
+			Settings(triggerPrefabs["limiter"], LimiterSettingsPrefab());
 			Settings(loopPrefab, LoopSettingsPrefab());
 		}
 
@@ -394,6 +426,9 @@ namespace Example
 			t.body = prefab.GetComponent<Image>();
 			t.shadow = Ui.Object(prefab, "Shadow").GetComponent<RectTransform>();
 			t.number = Ui.Text(prefab, "Number");
+			// The number shows only while a second module of the kind can be told apart.
+			if (type == "clicked" || type == "accelerometer")
+				t.number.gameObject.AddComponent<TriggerIndexVisible>().type = type == "clicked" ? ModuleType.Button : ModuleType.Accelerometer;
 			t.icon = new[] { Ui.Object(prefab, "Icon").transform };
 			return t;
 		}
@@ -403,11 +438,16 @@ namespace Example
 		{
 			GameObject prefab = Engine.Prefab(name);
 			prefab.AddComponent<RectTransform>();
-			prefab.AddComponent<Image>();
+			Image body = prefab.AddComponent<Image>();
+			body.sprite = Ui.Sprite(name);
 			prefab.AddComponent<CanvasGroup>();
 			prefab.AddComponent<Draggable>();
 			prefab.AddComponent<ModuleRequirement>();
 			prefab.AddComponent<EraserTool>();
+			// Grey while the robot lacks the block's module.
+			var grayer = prefab.AddComponent<Grayer>();
+			grayer.target = body;
+			grayer.gray = Ui.Sprite(name + "-gray");
 			Art(prefab.AddComponent(holder));
 			return prefab;
 		}
@@ -447,7 +487,7 @@ namespace Example
 		{
 			GameObject go = Ui.Object(parent, name);
 			go.GetComponent<RectTransform>().sizeDelta = new Vector2(60, 300);
-			RectTransform handle = Ui.Image(go, "Handle").rectTransform;
+			RectTransform handle = Ui.Image(go, name + "Handle").rectTransform;
 			handle.sizeDelta = new Vector2(60, 60);
 			var slider = go.AddComponent<RoboSlider>();
 			slider.handle = handle;
@@ -491,8 +531,11 @@ namespace Example
 			c.message.gameObject.SetActive(false);
 			c.slider = Slider(p, "TimesSlider", 1, 3, c.UpdateIndicator);
 			c.clicked = Ui.Add<Toggle>(p, "Clicked");
+			c.clicked.isOn = true;
 			c.pressed = Ui.Add<Toggle>(p, "Pressed");
 			c.released = Ui.Add<Toggle>(p, "Released");
+			OneOf(c.clicked, c.pressed, c.released);
+			foreach (Toggle t in new[] { c.clicked, c.pressed, c.released }) Relay.On(t, c.TypeChanged);
 			return c;
 		}
 
@@ -529,6 +572,360 @@ namespace Example
 			l.value = Ui.Text(p, "Count");
 			l.slider = Slider(p, "CountSlider", 1, 10, l.UpdateIndicator);
 			return l;
+		}
+
+		/// <summary>A dial of the panels (RoundSlider): its handle, and a second one shown in random mode.</summary>
+		static RoundSlider Dial(GameObject parent, string name, float min, float max, UnityEngine.Events.UnityAction<float, int> changed, out GameObject second)
+		{
+			RoundSlider dial = Ui.Add<RoundSlider>(parent, name);
+			dial.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 300);
+			dial.minValue = min;
+			dial.maxValue = max;
+			dial.integerValue = true;
+			RectTransform handle = Ui.Image(dial.gameObject, name + "Handle").rectTransform;
+			handle.sizeDelta = new Vector2(60, 60);
+			second = Ui.Image(dial.gameObject, name + "SecondHandle").gameObject;
+			second.GetComponent<RectTransform>().sizeDelta = new Vector2(60, 60);
+			second.SetActive(false);
+			dial.handles = new[] { handle, (RectTransform)second.transform };
+			dial.onValueChanged = new RoundSlider.ValueChangedEvent();
+			dial.onValueChanged.AddPersistentListener(changed);
+			dial.onHandleDown = new UnityEngine.Events.UnityEvent();
+			dial.onHandleUp = new UnityEngine.Events.UnityEvent();
+			return dial;
+		}
+
+		/// <summary>A colour wheel with its handle; a press anywhere on it picks the colour there.</summary>
+		static ColorWheel Wheel(GameObject parent, string name, UnityEngine.Events.UnityAction<Color> changed)
+		{
+			ColorWheel wheel = Ui.Add<ColorWheel>(parent, name);
+			wheel.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 300);
+			wheel.gameObject.AddComponent<Image>().sprite = Ui.Sprite("wheel");
+			wheel.handle = Ui.Image(wheel.gameObject, name + "Handle").rectTransform;
+			wheel.onValueChanged = new ColorWheel.ValueChangedEvent();
+			wheel.onValueChanged.AddPersistentListener(changed);
+			wheel.onHandleDown = new UnityEngine.Events.UnityEvent();
+			wheel.onHandleUp = new UnityEngine.Events.UnityEvent();
+			return wheel;
+		}
+
+		static Toggle Toggle(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> changed)
+		{
+			Toggle t = Ui.Add<Toggle>(parent, name);
+			if (changed != null) t.onValueChanged.AddPersistentListener(changed);
+			return t;
+		}
+
+		static ServoSettings ServoSettingsPrefab()
+		{
+			var v = Panel<ServoSettings>("ServoSettings");
+			GameObject p = v.gameObject;
+			v.name = Ui.Text(p, "ServoName");
+			v.roundSlider = Dial(p, "ServoDial", -90, 90, v.UpdateAngleIndicators, out v.secondHandle);
+			v.indicatorLeft = Ui.Image(p, "ServoLeft");
+			v.indicatorRight = Ui.Image(p, "ServoRight");
+			v.indicatorFull = Ui.Image(p, "ServoRange");
+			v.indicatorFull.gameObject.SetActive(false);
+			v.angleValue = Ui.Text(p, "ServoAngle");
+			v.cube = Ui.Object(p, "ServoCube").transform;
+			v.speedIndicator = Ui.Image(p, "ServoSpeedIndicator");
+			v.speedValue = Ui.Text(p, "ServoSpeed");
+			v.slider = Slider(p, "ServoSpeedSlider", 0, 1, v.UpdateSpeedIndicators);
+			v.slider.integerValue = false;
+			v.randomToggle = Toggle(p, "ServoRandom", v.SetRandom);
+			Ui.Button(p, "ServoReset", v.Reset);
+			return v;
+		}
+
+		static LinetrackerSettings LinetrackerSettingsPrefab()
+		{
+			var l = Panel<LinetrackerSettings>("LinetrackerSettings");
+			GameObject p = l.gameObject;
+			l.indicator = Ui.Image(p, "LinetrackerSpeedIndicator");
+			l.speedIndicator = Ui.Text(p, "LinetrackerSpeed");
+			l.speedSlider = Slider(p, "LinetrackerSpeedSlider", 0, 100, l.UpdateSpeedIndicators);
+			l.reverseToggle = Toggle(p, "LinetrackerReverse", l.SetReverse);
+			l.Kp = Ui.Input(p, "Kp");
+			Relay.On(l.Kp, l.KpEditEnd);
+			l.Kd = Ui.Input(p, "Kd");
+			Relay.On(l.Kd, l.KdEditEnd);
+			Ui.Button(p, "LinetrackerMotorSetup", l.MotorSetup);
+			return l;
+		}
+
+		static LightSettings LightSettingsPrefab()
+		{
+			var l = Panel<LightSettings>("LightSettings");
+			GameObject p = l.gameObject;
+			l.colorWheel = Wheel(p, "LightWheel", l.UpdateColorIndicators);
+			l.handle = l.colorWheel.handle.GetComponent<Image>();
+			l.wheelGrey = Ui.Sprite("wheel-grey");
+			l.colorIndicator = Ui.Image(p, "LightColor");
+			l.brightnessIndicator = Ui.Image(p, "BrightnessIndicator");
+			l.brightnessValue = Ui.Text(p, "Brightness");
+			l.brightnessSlider = Slider(p, "BrightnessSlider", 0, 10, l.UpdateBrightnessIndicators);
+			l.timeIndicator = Ui.Image(p, "LightTimeIndicator");
+			l.timeValue = Ui.Text(p, "LightTime");
+			l.timeSlider = Slider(p, "LightTimeSlider", 1, 11, l.UpdateTimeIndicators);
+			l.randomToggle = Toggle(p, "LightRandom", l.SetRandom);
+			return l;
+		}
+
+		static BlinkSettings BlinkSettingsPrefab()
+		{
+			var b = Panel<BlinkSettings>("BlinkSettings");
+			GameObject p = b.gameObject;
+			b.colorWheel = Wheel(p, "BlinkWheel", b.UpdateColorIndicators);
+			b.handle = b.colorWheel.handle.GetComponent<Image>();
+			b.wheelGrey = Ui.Sprite("wheel-grey");
+			b.colorIndicator = Ui.Image(p, "BlinkColor");
+			b.timesIndicator = Ui.Image(p, "BlinkTimesIndicator");
+			b.timesValue = Ui.Text(p, "BlinkTimes");
+			b.slider = Slider(p, "BlinkTimesSlider", 1, 11, b.UpdateTimesIndicators);
+			b.frequencyIndicator = Ui.Image(p, "FrequencyIndicator");
+			b.frequencyValue = Ui.Text(p, "Frequency");
+			b.frequencySlider = Slider(p, "FrequencySlider", 1, 10, b.UpdateFrequencyIndicators);
+			b.randomToggle = Toggle(p, "BlinkRandom", b.SetRandom);
+			return b;
+		}
+
+		/// <summary>The screen's panel: an 8×8 grid drawn by tapping and dragging, its time, reset and rotate.</summary>
+		static ScreenSettings ScreenSettingsPrefab()
+		{
+			var s = Panel<ScreenSettings>("ScreenSettings");
+			GameObject p = s.gameObject;
+			s.ledScreen = Ui.Add<LedScreenCode>(p, "LedScreen");
+			s.ledScreen.GetComponent<RectTransform>().sizeDelta = new Vector2(288, 288);
+			s.ledScreen.gameObject.AddComponent<Image>();
+			s.ledScreen.spriteOff = Ui.Sprite("pixel-off");
+			s.ledScreen.spriteOn = Ui.Sprite("pixel-on");
+			s.ledScreen.onValueChanged = new LedScreenCode.ValueChangedEvent();
+			s.ledScreen.onValueChanged.AddPersistentListener(s.UpdateScreenValue);
+			s.timeIndicator = Ui.Image(p, "ScreenTimeIndicator");
+			s.timeValue = Ui.Text(p, "ScreenTime");
+			s.timeSlider = Slider(p, "ScreenTimeSlider", 1, 11, s.UpdateTimeIndicators);
+			Ui.Button(p, "ScreenReset", s.Reset);
+			Ui.Button(p, "ScreenRotate", s.Rotate);
+			return s;
+		}
+
+		static ScreenTextSettings ScreenTextSettingsPrefab()
+		{
+			var s = Panel<ScreenTextSettings>("ScreenTextSettings");
+			GameObject p = s.gameObject;
+			s.text = Ui.Input(p, "ScreenTextInput");
+			s.text.characterLimit = 20;
+			s.text.onValueChanged.AddPersistentListener(s.TextChanged);
+			s.counter = Ui.Text(p, "ScreenTextCounter");
+			s.repeatIndicator = Ui.Image(p, "RepeatIndicator");
+			s.repeatValue = Ui.Text(p, "Repeat");
+			s.repeatSlider = Slider(p, "RepeatSlider", 1, 11, s.UpdateRepeatIndicators);
+			s.rateIndicator = Ui.Image(p, "RateIndicator");
+			s.rateValue = Ui.Text(p, "Rate");
+			s.rateSlider = Slider(p, "RateSlider", 1, 10, s.UpdateRateIndicators);
+			Ui.Button(p, "ScreenTextRotate", s.Rotate);
+			return s;
+		}
+
+		static WaitSettings WaitSettingsPrefab()
+		{
+			var w = Panel<WaitSettings>("WaitSettings");
+			GameObject p = w.gameObject;
+			w.indicator = Ui.Image(p, "WaitIndicator");
+			w.value = Ui.Text(p, "WaitTime");
+			w.slider = Slider(p, "WaitSlider", 1, 61, w.UpdateIndicator);
+			return w;
+		}
+
+		static NotificationSettings NotificationSettingsPrefab()
+		{
+			var n = Panel<NotificationSettings>("NotificationSettings");
+			n.input = Ui.Input(n.gameObject, "NotificationInput");
+			n.input.onValueChanged.AddPersistentListener(n.InputChanged);
+			return n;
+		}
+
+		/// <summary>The timer's panel: a dial turned clockwise (one turn: a second, a minute or an hour), its unit and random range.</summary>
+		static TimerTriggerSettings TimerSettingsPrefab()
+		{
+			var t = Panel<TimerTriggerSettings>("TimerTriggerSettings");
+			GameObject p = t.gameObject;
+			t.roundSlider = Dial(p, "TimerDial", -360, 0, t.UpdateAngleIndicators, out t.secondHandle);
+			t.roundSlider.integerStep = 6;
+			t.angleIndicator = Ui.Image(p, "TimerIndicator");
+			t.value = Ui.Text(p, "TimerTime");
+			t.msToggle = Ui.Add<Toggle>(p, "Ms");
+			t.msToggle.isOn = true;
+			t.secToggle = Ui.Add<Toggle>(p, "Sec");
+			t.minToggle = Ui.Add<Toggle>(p, "Min");
+			OneOf(t.msToggle, t.secToggle, t.minToggle);
+			t.msToggle.onValueChanged.AddPersistentListener(t.MsChanged);
+			t.secToggle.onValueChanged.AddPersistentListener(t.SecChanged);
+			t.randomToggle = Toggle(p, "TimerRandom", t.SetRandom);
+			return t;
+		}
+
+		static ObstacleTriggerSettings ObstacleSettingsPrefab()
+		{
+			var o = Panel<ObstacleTriggerSettings>("ObstacleTriggerSettings");
+			GameObject p = o.gameObject;
+			o.indicator = Ui.Image(p, "ObstacleIndicator");
+			o.current = Ui.Image(p, "ObstacleCurrent");
+			o.value = Ui.Text(p, "ObstacleDistance");
+			o.condition = Ui.Text(p, "ObstacleCondition");
+			Ui.Button(p, "ObstacleToggleCondition", o.ConditionChanged);
+			o.slider = Slider(p, "ObstacleSlider", 0, 150, o.UpdateIndicator);
+			return o;
+		}
+
+		static SoundTriggerSettings SoundTriggerSettingsPrefab()
+		{
+			var o = Panel<SoundTriggerSettings>("SoundTriggerSettings");
+			GameObject p = o.gameObject;
+			o.indicator = Ui.Image(p, "SoundIndicator");
+			o.current = Ui.Image(p, "SoundCurrent");
+			o.value = Ui.Text(p, "SoundLevel");
+			o.condition = Ui.Text(p, "SoundCondition");
+			Ui.Button(p, "SoundToggleCondition", o.ConditionChanged);
+			o.slider = Slider(p, "SoundSlider", 0, 100, o.UpdateIndicator);
+			return o;
+		}
+
+		static MotionTriggerSettings MotionSettingsPrefab()
+		{
+			var m = Panel<MotionTriggerSettings>("MotionTriggerSettings");
+			GameObject p = m.gameObject;
+			m.motion = Ui.Add<Toggle>(p, "MotionToggle");
+			m.motion.isOn = true;
+			m.noMotion = Ui.Add<Toggle>(p, "NoMotionToggle");
+			OneOf(m.motion, m.noMotion);
+			Relay.On(m.motion, m.MotionChanged);
+			m.motionLabel = Ui.Text(p, "MotionLabel", "Motion").gameObject;
+			m.noMotionLabel = Ui.Text(p, "NoMotionLabel", "No motion").gameObject;
+			return m;
+		}
+
+		static LinetrackerTriggerSettings LinetrackerTriggerSettingsPrefab()
+		{
+			var m = Panel<LinetrackerTriggerSettings>("LinetrackerTriggerSettings");
+			GameObject p = m.gameObject;
+			m.motion = Ui.Add<Toggle>(p, "LineChangeToggle");
+			m.motion.isOn = true;
+			m.noMotion = Ui.Add<Toggle>(p, "NoLineChangeToggle");
+			OneOf(m.motion, m.noMotion);
+			Relay.On(m.motion, m.MotionChanged);
+			m.motionLabel = Ui.Text(p, "LineChangeLabel", "Line").gameObject;
+			m.noMotionLabel = Ui.Text(p, "NoLineChangeLabel", "No line").gameObject;
+			return m;
+		}
+
+		static TemperatureTriggerSettings TemperatureSettingsPrefab()
+		{
+			var t = Panel<TemperatureTriggerSettings>("TemperatureTriggerSettings");
+			GameObject p = t.gameObject;
+			t.indicator = Ui.Image(p, "TemperatureIndicator");
+			t.value = Ui.Text(p, "Temperature");
+			t.type = Ui.Text(p, "TemperatureUnit", "C");
+			t.current = Ui.Image(p, "TemperatureCurrent").rectTransform;
+			t.currentText = Ui.Text(p, "TemperatureCurrentText");
+			t.lessThan = Ui.Add<Toggle>(p, "LessThan");
+			t.lessThan.isOn = true;
+			t.moreThan = Ui.Add<Toggle>(p, "MoreThan");
+			OneOf(t.lessThan, t.moreThan);
+			t.lessThan.onValueChanged.AddPersistentListener(t.LessThanChanged);
+			t.slider = Slider(p, "TemperatureSlider", -30, 50, t.UpdateIndicator);
+			Ui.Button(p, "Fahrenheit", t.ToggleFahrenheit);
+			return t;
+		}
+
+		/// <summary>The clock's panel: its hands, the time, and the gear whose drag turns the time (up: back).</summary>
+		static ClockTriggerSettings ClockSettingsPrefab()
+		{
+			var c = Panel<ClockTriggerSettings>("ClockTriggerSettings");
+			GameObject p = c.gameObject;
+			c.hourArrow = Ui.Image(p, "HourArrow").rectTransform;
+			c.minuteArrow = Ui.Image(p, "MinuteArrow").rectTransform;
+			c.time = Ui.Text(p, "ClockTime");
+			GameObject gear = Ui.Object(p, "Gear");
+			gear.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 300);
+			gear.AddComponent<Image>();
+			c.lines = Ui.Object(gear, "GearLines").GetComponent<RectTransform>();
+			c.lines.sizeDelta = new Vector2(20, 300);
+			var drag = gear.AddComponent<DragRelay>();
+			drag.onDrag = new DragRelay.DragEvent();
+			drag.onDrag.AddPersistentListener(c.GearDrag);
+			return c;
+		}
+
+		static LimiterTriggerSettings LimiterSettingsPrefab()
+		{
+			var l = Panel<LimiterTriggerSettings>("LimiterTriggerSettings");
+			GameObject p = l.gameObject;
+			l.indicator = Ui.Image(p, "LimiterIndicator");
+			l.value = Ui.Text(p, "LimiterTimes");
+			l.slider = Slider(p, "LimiterSlider", 1, 10, l.UpdateIndicator);
+			return l;
+		}
+
+		/// <summary>Toggles of which one is on, as a toggle group: turning one on turns the others off, and the one on stays on.</summary>
+		static void OneOf(params Toggle[] toggles)
+		{
+			foreach (Toggle t in toggles)
+			{
+				var one = t.gameObject.AddComponent<OneOfToggle>();
+				one.toggle = t;
+				one.others = toggles.Where(o => o != t).ToArray();
+				t.onValueChanged.AddPersistentListener(one.Changed);
+			}
+		}
+
+		public class OneOfToggle : MonoBehaviour
+		{
+			public Toggle toggle;
+			public Toggle[] others;
+
+			public void Changed(bool on)
+			{
+				if (on) foreach (Toggle o in others) o.isOn = false;
+				else if (!others.Any(o => o.isOn)) toggle.isOn = true;
+			}
+		}
+
+		/// <summary>Calls a method without arguments from an event with one (as the inspector does with a method of none).</summary>
+		public class Relay : MonoBehaviour
+		{
+			public UnityEngine.Events.UnityEvent call;
+
+			public static void On(Toggle toggle, UnityEngine.Events.UnityAction action)
+			{
+				toggle.onValueChanged.AddPersistentListener(Add(toggle.gameObject, action).Bool);
+			}
+
+			public static void On(InputField field, UnityEngine.Events.UnityAction action)
+			{
+				field.onEndEdit.AddPersistentListener(Add(field.gameObject, action).String);
+			}
+
+			static Relay Add(GameObject go, UnityEngine.Events.UnityAction action)
+			{
+				var r = go.AddComponent<Relay>();
+				r.call = new UnityEngine.Events.UnityEvent();
+				r.call.AddPersistentListener(action);
+				return r;
+			}
+
+			public void Bool(bool value) { call.Invoke(); }
+			public void String(string value) { call.Invoke(); }
+		}
+
+		/// <summary>An object's drag events to a listener (the scene's event trigger on drag).</summary>
+		public class DragRelay : MonoBehaviour, UnityEngine.EventSystems.IDragHandler
+		{
+			public class DragEvent : UnityEngine.Events.UnityEvent<UnityEngine.EventSystems.BaseEventData> { }
+
+			public DragEvent onDrag;
+
+			public void OnDrag(UnityEngine.EventSystems.PointerEventData eventData) { onDrag.Invoke(eventData); }
 		}
 	}
 }
