@@ -123,7 +123,7 @@ namespace Example
 		}
 
 		/// <summary>A notification: its message in a row of icons, on a body that slides in.</summary>
-		static Notification NotificationPrefab()
+		internal static Notification NotificationPrefab()
 		{
 			GameObject prefab = Engine.Prefab("Notification");
 			prefab.AddComponent<RectTransform>();

@@ -135,8 +135,13 @@ namespace Example
 			s.workshopSelector = new GameObject("WorkshopSelector").AddComponent<WorkshopSelector>();
 			s.workshopSelector.rollerGameRules = Ui.Inactive(s.canvas, "RollerGameRules");
 
+			// The notifications (the notification block's message, the drop's icon).
+			var notifications = new GameObject("NotificationManager").AddComponent<NotificationManager>();
+			notifications.canvas = s.canvas.GetComponent<Canvas>();
+			notifications.prefab = MyRobotParts.NotificationPrefab();
 			// After a drop in the workspace: reconnects, and restarts a running program.
-			root.AddComponent<ReconnectionManager>();
+			var reconnection = root.AddComponent<ReconnectionManager>();
+			reconnection.disconnectIcon = Ui.Image(Ui.Inactive(s.canvas, "Icons"), "DisconnectIcon").transform;
 
 			foreach (var part in Parts) part(s);
 			return s;
@@ -220,6 +225,9 @@ namespace Example
 			foreach (var item in Palette)
 			{
 				GameObject prefab = item.trigger ? triggerPrefabs[item.type].gameObject : actionPrefabs[item.type].gameObject;
+				// A block of a module the robot holds one of needs that module, also when it comes from a file.
+				if (Module.NumberForType(item.module) == 1)
+					prefab.GetComponent<ModuleRequirement>().requirement = Module.BitmaskForType(item.module, 0);
 				// The line tracker also needs two motors; the first accelerometer is the board's own.
 				Type visible = item.type == "linetracker" && !item.trigger ? typeof(ModuleVisibleLinetracker)
 					: item.module == ModuleType.Accelerometer ? typeof(ModuleVisibleAccelerometer) : typeof(ModuleVisible);

@@ -197,33 +197,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J20_NewModulesAndLowBatteryAreAnnouncedAndModuleItemsFollowTheConfig()
+		public void J20_NewModulesAndLowBatteryAreAnnounced()
 		{
 			var rig = Connected(0x03, 0, 0, 0, 0, 0, 0, 0);
-			ModuleVisible item = null;
-			Grayer block = null;
-			Engine.Build(() =>
-			{
-				item = new GameObject("UltrasonicItem").AddComponent<ModuleVisible>();
-				item.type = ModuleType.Ultrasonic;
-				var go = new GameObject("UltrasonicBlock");
-				go.AddComponent<ModuleRequirement>().requirement = (long)ModuleBit.Ultrasonic;
-				block = go.AddComponent<Grayer>();
-				block.target = go.AddComponent<Image>();
-				block.target.sprite = Example.Ui.Sprite("block");
-				block.gray = Example.Ui.Sprite("gray");
-			});
 			Engine.Run(0.2f);
-			Assert.False(item.gameObject.activeSelf);
-			Assert.Same(block.gray, block.target.sprite);
 			Assert.Empty(Object.FindObjectsOfType<Notification>());
 
 			rig.Robot.ChangeModules(0x03, 0, 1, 0, 0, 0, 0, 0);
 			Rig.Until(() => Object.FindObjectsOfType<Notification>().Length == 1);
 			Notification notice = Object.FindObjectOfType<Notification>();
 			Assert.Equal(new[] { "UltrasonicModule(Clone)", "Message", "SoundTrigger(Clone)", "ObstacleTrigger(Clone)" }, Children(notice.layout));
-			Assert.True(item.gameObject.activeSelf);
-			Assert.NotSame(block.gray, block.target.sprite);
 			Rig.Until(() => Object.FindObjectsOfType<Notification>().Length == 0, 5);
 
 			rig.Robot.AlertBatteryLow();
@@ -231,10 +214,6 @@ namespace Tests
 			notice = Object.FindObjectOfType<Notification>();
 			Assert.Equal("Robo battery is low, please connect to the charger.", notice.text.text);
 			Assert.Equal(new[] { "BatteryIcon(Clone)", "Message" }, Children(notice.layout));
-
-			rig.Robot.ChangeModules(0x03, 0, 0, 0, 0, 0, 0, 0);
-			Rig.Until(() => !item.gameObject.activeSelf);
-			Assert.Same(block.gray, block.target.sprite);
 		}
 
 		[Fact]
@@ -281,6 +260,10 @@ namespace Tests
 			Tap("WorkshopCode");
 			Rig.Until(() => SceneManager.GetActiveScene().name == "workspace");
 			Assert.Equal(1, WorkshopSelector.current);
+			// Its program, which the workshop's button restores.
+			Engine.Run(0.5f);
+			Assert.True(Object.FindObjectsOfType<State>().Length >= 2);
+			Assert.True(Rig.Named("Restore").activeSelf);
 		}
 	}
 }

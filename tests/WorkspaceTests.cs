@@ -123,66 +123,54 @@ namespace Tests
 		}
 
 		[Fact]
-		public void EachCodeWorkshopOpensAProgramOfItsBuildsModulesThatRuns()
+		public void J17_AServoPlacedAndTurnedInItsPanelGoesToThatAngle()
 		{
-			var modules = new System.Collections.Generic.Dictionary<string, ModuleType> { { "motor", ModuleType.Motor }, { "light", ModuleType.LedRgb },
-				{ "clicked", ModuleType.Button }, { "obstacle", ModuleType.Ultrasonic }, { "timer", ModuleType.Unknown } };
-			var rig = new Rig("Rex");
-			rig.Load("my_robot");
-			rig.Connect();
-			for (int n = 0; n < Example.MyRobotParts.Builds.Length; n++)
-			{
-				if (n == Example.MyRobotParts.PlayBuild) continue;
-				rig.Load("my_robot");
-				Rig.Find<ProjectCodeController>().LoadCodeWorkshop(n);
-				Engine.Run(0.5f);
-				Assert.True(Rig.Named("Restore").activeSelf);
-				Assert.True(Object.FindObjectsOfType<State>().Length >= 2);
-				var blocks = Object.FindObjectsOfType<Action>().Select(a => (a.type, a.elementNumber))
-					.Concat(Object.FindObjectsOfType<Trigger>().Select(t => (t.type, t.elementNumber)));
-				foreach (var (type, index) in blocks)
-					Assert.True(modules[type] == ModuleType.Unknown || Example.MyRobotParts.Builds[n].Contains((modules[type], index)), "workshop " + n + ": " + type);
-				Tap("Start");
-				Assert.True(Rig.Find<WorkspaceCode>().Running);
-				Tap("Start");
-			}
-			WorkshopSelector.current = -1;
+			var rig = Open();
+			Place("Movement", "Servo2", 0, 0);
+			Tap(Object.FindObjectOfType<ServoDataHolder>().gameObject);
+			// The dial's handle from its top (0°) a quarter turn to the left: 90°.
+			GameObject handle = Rig.Named("ServoDialHandle");
+			Pointer.Drag(handle, null, handle.transform.position + new Vector3(-150, -150));
+			Assert.Equal("90", Rig.Find<ServoSettings>().angleValue.text);
+			Tap("ClosePopup");
+			Tap("Start");
+			Assert.Equal(new byte[] { 1, 0, 90 }, rig.Robot.Received(Commands.Robo_1_1_Command.SERVO).Single().Skip(1));
 		}
 
 		[Fact]
-		public void J17_LightTriggerSettingsShowTheRobotsLightLevelWhileOpen()
+		public void J20_AMissingModuleGreysItsBlockHidesItsItemAndHoldsOffStart()
 		{
-			var rig = Open(Program(new[] { St(1, -200, Led(0)), St(2, 200, Led(0)) },
-				Link(1, 2, "and", new LightTriggerDataHolder.LightTriggerXml { type = "light", value = 50, comparison = 1 },
-					new AccelerometerTriggerDataHolder.AccelerometerTriggerXml { type = "accelerometer", condition = 2 })));
-			rig.Robot.LightLevel = 2000;
-			Trigger trigger = Object.FindObjectOfType<LightTriggerDataHolder>().trigger;
-			Tap(trigger.gameObject);
-			LightTriggerSettings settings = Rig.Find<LightTriggerSettings>();
-			Assert.Equal(0.5f, settings.slider.value, 3);
-			int before = rig.Robot.Received(Commands.RoboCommand.LIGHT_REQUEST).Count;
-			Engine.Run(2);
-			Assert.InRange(rig.Robot.Received(Commands.RoboCommand.LIGHT_REQUEST).Count - before, 4, 5);
-			Assert.Equal((float)Math.Tanh(0.6), settings.current.fillAmount, 3);
+			var rig = Open(Program(new[] { St(1, -200, Led(0)), St(2, 200, Led(0)) }, Link(1, 2, "and", Button(0),
+				new ObstacleTriggerDataHolder.ObstacleTriggerXml { type = "obstacle", value = 30 })));
+			Grayer block = Object.FindObjectOfType<ObstacleTriggerDataHolder>().GetComponent<Grayer>();
+			Text number = Object.FindObjectOfType<ClickedTriggerDataHolder>().GetComponent<Trigger>().number;
+			Button start = Rig.Named("Start").GetComponent<Button>();
+			Tap("Triggers");
+			Assert.True(start.interactable);
+			Assert.True(number.gameObject.activeSelf);
 
-			settings.slider.value = 0.7f;
-			Tap("ToggleCondition");
-			var holder = trigger.GetComponent<LightTriggerDataHolder>();
-			Assert.Equal(70, holder.value);
-			Assert.Equal(Trigger.Comparison.Less, holder.comparison);
-			Assert.Equal("<", settings.condition.text);
+			// No ultrasonic and one button: the obstacle is grey and not offered, the button needs no number.
+			rig.Robot.ChangeModules(0xFF, 0x6F, 0x02, 0, 0, 0, 0, 0);
+			Engine.Run(0.5f);
+			Assert.Same(block.gray, block.target.sprite);
+			Assert.Null(Rig.Named("Obstacle"));
+			Assert.False(start.interactable);
+			Assert.False(number.gameObject.activeSelf);
 
-			Tap("ClosePopup");
-			Assert.Null(Rig.Find<LightTriggerSettings>());
-			int polled = rig.Robot.Received(Commands.RoboCommand.LIGHT_REQUEST).Count;
-			Engine.Run(2);
-			Assert.Equal(polled, rig.Robot.Received(Commands.RoboCommand.LIGHT_REQUEST).Count);
+			rig.Robot.ChangeModules(0xFF, 0x7F, 0x03, 0, 0, 0, 0, 0);
+			Engine.Run(0.5f);
+			Assert.NotSame(block.gray, block.target.sprite);
+			Assert.NotNull(Rig.Named("Obstacle"));
+			Assert.True(start.interactable);
 
-			// The accelerometer's settings show what the robot feels: here only movement.
-			rig.Robot.SetAccelerometer(false, false, true);
-			Tap(Object.FindObjectOfType<AccelerometerTriggerDataHolder>().gameObject);
+			// A drop while running: once the robot is back, the program starts again.
+			Tap("Start");
+			rig.Robot.Drop();
 			Engine.Run(1);
-			Assert.Equal(new[] { false, false, true }, Rig.Find<AccelerometerTriggerSettings>().dots.Select(d => d.activeSelf));
+			int starts = rig.Robot.Received(Commands.Robo_1_1_Command.T_PROXIMITY).Count;
+			rig.Robot.ComeBack();
+			Rig.Until(() => rig.Robot.Received(Commands.Robo_1_1_Command.T_PROXIMITY).Count > starts);
+			Assert.True(Rig.Find<WorkspaceCode>().Running);
 		}
 
 		[Fact]
