@@ -832,7 +832,7 @@ namespace Example
 			var t = Panel<TemperatureTriggerSettings>("TemperatureTriggerSettings");
 			GameObject p = t.gameObject;
 			t.indicator = Ui.Image(p, "TemperatureIndicator");
-			t.value = Ui.Text(p, "Temperature");
+			t.value = Ui.Text(p, "TemperatureValue");
 			t.type = Ui.Text(p, "TemperatureUnit", "C");
 			t.current = Ui.Image(p, "TemperatureCurrent").rectTransform;
 			t.currentText = Ui.Text(p, "TemperatureCurrentText");
