@@ -179,11 +179,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J23_Tutorial2LoadsItsProgramFirst()
+		public void J23_Tutorial2LoadsItsProgramAndOpensTheLightsAgainForTheBlink()
 		{
 			var rig = new Rig("Rex");
 			rig.Load("my_robot");
 			rig.Connect();
+			rig.Robot.HoldActions = true;
+			Action<int> play = blocks => { for (int i = 0; i < blocks; i++) { rig.Robot.FinishActions(); Engine.Run(0.5f); } };
 			Assert.True(Tap("Tutorial2"));
 			Assert.Equal("Tutorial 2", Rig.Find<WorkspaceCode>().projectName.text);
 			Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<State>().Length);
@@ -194,6 +196,34 @@ namespace Tests
 			Assert.False(Drop("Blink1", 600, 0));
 			Assert.True(Drop("Light1", 600, 0));
 			Assert.NotNull(Rig.Find<LightDataHolder>().GetComponent<Action>().container);
+
+			// Its colour, the start moved to it and run; the light into the drive state and run.
+			Assert.True(Tap(Rig.Find<LightDataHolder>().gameObject));
+			Assert.True(Pointer.Drag(Rig.Named("LightWheel"), null, Pointer.Centre(Rig.Named("LightWheel")) + new Vector2(0, 50)));
+			Engine.Run(1);
+			Assert.True(Tap("Destroy"));
+			Assert.True(Pointer.Drag(Rig.Find<ProgramPointer>().gameObject, StateOf<LightDataHolder>().gameObject));
+			Engine.Run(1);
+			Assert.True(Tap(StartButton));
+			play(1);
+			State robot = StateOf<SoundAction>(a => a.elementNumber == 0), party = StateOf<SoundAction>(a => a.elementNumber == 1);
+			State drive = StateOf<MoveAction>(), turn = StateOf<TurnAction>();
+			Assert.True(Pointer.Drag(Rig.Find<LightDataHolder>().gameObject, drive.gameObject));
+			Engine.Run(1);
+			Assert.True(Tap(StartButton));
+			play(2);
+			// The four states linked in the connect mode, which closes the dock, and run.
+			Assert.True(Tap("Connect"));
+			Assert.True(Link(robot, party) && Link(party, drive) && Link(drive, turn) && Link(turn, robot));
+			Assert.True(Tap("Connect"));
+			Assert.True(Tap(StartButton));
+			Engine.Run(0.5f);
+			Assert.True(Tap(StartButton));
+			// The blink comes from the Lights category, open again.
+			Assert.Equal(1, Rig.Find<Dock>().SelectedCategory);
+			Assert.True(Pointer.Drag(Rig.Named("Blink1"), turn.gameObject));
+			Engine.Run(1);
+			Assert.NotNull(turn.GetComponentInChildren<BlinkDataHolder>());
 		}
 
 		[Fact]

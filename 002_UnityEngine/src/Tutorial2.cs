@@ -214,6 +214,12 @@ public class Tutorial2 : Tutorial
         StartButtonStep(true);
         scenario.AddDelayStep(1.0f);
         StartButtonStep(false);
+        // The connect step closed the dock: the blink creator is in the Lights category.
+        scenario.AddStep(() =>
+        {
+            dock.HightlightCategory(1);
+        });
+        scenario.AddDelayStep(0.5f);
 
         {
             var drivingState = (State)null;
