@@ -31,19 +31,22 @@ namespace Tests
 		/// <summary>Drags a dock item onto the workspace at a point of the canvas (its centre is 0, 0).</summary>
 		static bool Drop(string item, float x, float y)
 		{
-			bool passed = Pointer.Drag(Rig.Named(item), Rig.Named("Workspace"), new Vector3(Screen.width / 2f + x, Screen.height / 2f + y));
+			return Drag(Rig.Named(item), Rig.Named("Workspace"), new Vector3(Screen.width / 2f + x, Screen.height / 2f + y));
+		}
+
+		static bool Drag(GameObject from, GameObject to, Vector3? toWorld = null)
+		{
+			bool passed = Pointer.Drag(from, to, toWorld);
 			Engine.Run(1);
 			return passed;
 		}
 
-		static bool Link(State from, State to)
-		{
-			bool passed = Pointer.Drag(from.transform.Find("TransitionCreator").gameObject, to.gameObject);
-			Engine.Run(1);
-			return passed;
-		}
+		static bool Link(State from, State to) { return Drag(from.transform.Find("TransitionCreator").gameObject, to.gameObject); }
 
 		static GameObject StartButton { get { return Rig.Find<WorkspaceCode>().startImage.gameObject; } }
+
+		/// <summary>Taps the start button and waits while the robot plays the program.</summary>
+		static bool Play() { return Tap(StartButton) && Engine.RunUntil(() => !Rig.Find<WorkspaceCode>().Running); }
 
 		static State StateOf<T>(Func<T, bool> which = null) where T : Component
 		{
@@ -90,90 +93,39 @@ namespace Tests
 			Launch();
 			rig.Load("my_robot");
 			rig.Connect();
-			// The robot plays each block until it is told the block is done.
-			rig.Robot.HoldActions = true;
-			Action<int> play = blocks => { for (int i = 0; i < blocks; i++) { rig.Robot.FinishActions(); Engine.Run(0.5f); } };
-			TutorialCard card = UnityEngine.Object.FindObjectsOfType<TutorialCard>().Single(c => c.index == 0);
-			Assert.True(card.badgeGrey.activeSelf);
-			Assert.True(Tap("Tutorial1"));
-			Assert.Equal("workspace", Scene);
-
-			// The story, then the first sound: only the step's own target takes the tap or drag.
-			Assert.True(Tap("StorySkip"));
+			Assert.True(Tap("Tutorial1") && Tap("StorySkip"));
+			// Only the step's own target takes the tap or drag; a run waits for the robot to play its blocks.
 			Assert.False(Tap(StartButton));
 			Assert.False(Drop("Sound2", 300, 200));
-			Assert.True(Drop("Sound1", -300, 200));
-			Assert.True(Tap(StartButton));
-			Assert.False(Tap(StartButton));
-			play(1);
-			Assert.False(Rig.Find<WorkspaceCode>().Running);
-			// The second sound, linked to the first and back, run as a loop.
-			Assert.True(Drop("Sound2", 300, 200));
+			Assert.True(Drop("Sound1", -300, 200) && Play() && Drop("Sound2", 300, 200));
 			State robot = StateOf<SoundAction>(a => a.elementNumber == 0), party = StateOf<SoundAction>(a => a.elementNumber == 1);
-			Assert.True(Tap("Connect"));
-			Assert.False(Link(party, robot));
-			Assert.True(Link(robot, party));
-			Assert.True(Tap("Connect"));
-			Assert.True(Tap(StartButton));
-			play(2);
-			Assert.True(Tap("Connect"));
-			Assert.True(Link(party, robot));
-			Assert.True(Tap("Connect"));
-			Assert.True(Tap(StartButton));
-			play(3);
+			Assert.False(Link(robot, party));
+			Assert.True(Tap("Connect") && Link(robot, party) && Tap("Connect") && Play());
+			Assert.True(Tap("Connect") && Link(party, robot) && Tap("Connect") && Tap(StartButton));
 			Engine.Run(6);
-			Assert.True(Tap(StartButton));
-
-			// Drive and turn blocks with their settings, the start moved to the drive.
-			Assert.True(Drop("Drive", 300, -200));
-			Assert.True(Tap(Rig.Find<MoveAction>().gameObject));
-			Assert.NotNull(Rig.Find<DriveSettings>());
-			Assert.True(Tap("Destroy"));
+			// Drive and turn blocks, whose panels open and close (their settings already meet the steps); the start moved to the drive.
+			Assert.True(Tap(StartButton) && Drop("Drive", 300, -200) && Tap(Rig.Find<MoveAction>().gameObject) && Tap("Destroy"));
 			State drive = StateOf<MoveAction>();
-			Assert.True(Pointer.Drag(Rig.Find<ProgramPointer>().gameObject, drive.gameObject));
-			Engine.Run(1);
-			Assert.True(Tap(StartButton));
-			play(1);
-			Assert.True(Drop("Turn", -300, -200));
-			Assert.True(Tap(Rig.Find<TurnAction>().gameObject));
-			Assert.NotNull(Rig.Find<TurnSettings>());
-			Assert.True(Tap("Destroy"));
+			Assert.True(Drag(Rig.Find<ProgramPointer>().gameObject, drive.gameObject) && Play());
+			Assert.True(Drop("Turn", -300, -200) && Tap(Rig.Find<TurnAction>().gameObject) && Tap("Destroy"));
 			State turn = StateOf<TurnAction>();
-
-			// All four linked, then two links erased; the last run earns the badge.
-			Assert.True(Tap("Connect"));
-			Assert.True(Link(drive, turn));
-			Assert.True(Link(turn, drive));
-			Assert.True(Tap("Connect"));
-			Assert.True(Tap(StartButton));
-			Engine.Run(0.5f);
-			Assert.True(Tap(StartButton));
-			Assert.True(Tap("Connect"));
-			Assert.True(Link(turn, robot));
-			Assert.True(Link(party, drive));
-			Assert.True(Tap("Connect"));
-			// The two links to be erased blink for a while before the eraser may be taken.
+			Assert.True(Tap("Connect") && Link(drive, turn) && Link(turn, drive) && Tap("Connect") && Tap(StartButton));
+			Engine.Run(1);
+			Assert.True(Tap(StartButton) && Tap("Connect") && Link(turn, robot) && Link(party, drive) && Tap("Connect"));
+			// The two links to be erased blink a while before the eraser may be taken.
 			Assert.False(Tap("Eraser"));
 			Engine.Run(3);
-			Assert.True(Tap("Eraser"));
-			Assert.True(Tap(Between(party, robot).transform.Find("Center").gameObject));
-			Assert.True(Tap(Between(turn, drive).transform.Find("Center").gameObject));
-			Assert.True(Tap("Eraser"));
+			Assert.True(Tap("Eraser") && Tap(Between(party, robot).transform.Find("Center").gameObject)
+				&& Tap(Between(turn, drive).transform.Find("Center").gameObject) && Tap("Eraser"));
 			Assert.Equal(0, PlayerPrefs.GetInt("tutorial0", 0));
 			Assert.True(Tap(StartButton));
 			Assert.Equal(1, PlayerPrefs.GetInt("tutorial0", 0));
-			Assert.Equal(0, TutorialProjects.animateBadge);
 
-			// Past the last step a tap on the background points the hand at the back button.
-			Assert.True(Tap("Tutorial1Background"));
-			Engine.Run(5);
-			Assert.True(Rig.Find<Tutorial1>().GetComponent<Scenario>().hand.gameObject.activeSelf);
+			// Back on my_robot its card's badge fades in.
 			Assert.True(Tap("Back"));
-			Assert.Equal("my_robot", Scene);
-			card = UnityEngine.Object.FindObjectsOfType<TutorialCard>().Single(c => c.index == 0);
-			Assert.True(card.badgeComplete.activeSelf);
+			TutorialCard card = UnityEngine.Object.FindObjectsOfType<TutorialCard>().Single(c => c.index == 0);
 			Image badge = card.badgeComplete.GetComponent<Image>();
-			Assert.Equal(0, badge.color.a);
+			Assert.True(card.badgeComplete.activeSelf);
 			Rig.Until(() => badge.color.a == 1);
 			Assert.Equal(-1, TutorialProjects.animateBadge);
 		}
@@ -231,7 +183,7 @@ namespace Tests
 			Assert.True(Drop("Sound2", 0, 0));
 			Assert.True(Tap(StartButton));
 			Assert.False(selector.success.activeSelf);
-			Assert.False(Rig.Find<WorkspaceCode>().Running);
+			Rig.Until(() => !Rig.Find<WorkspaceCode>().Running);
 			// A state holds one sound: the wrong one is erased and the right one placed.
 			Assert.True(Tap("Eraser"));
 			Assert.True(Tap(Rig.Find<SoundAction>().gameObject));

@@ -37,12 +37,9 @@ namespace Tests
 		{
 			var rig = Open(Program(new[] { St(1, -200, Motor(0, 20)), St(2, 200, Led(0)) },
 				Link(1, 2, "and"), Link(2, 1, "and", new LimiterTriggerDataHolder.LimiterTriggerXml { type = "limiter", limit = 2 })));
-			rig.Robot.HoldActions = true;
 			Tap("Start");
-			Engine.Run(1);
+			// The motor still drives.
 			Assert.Equal(0, Leds(rig));
-			rig.Robot.HoldActions = false;
-			rig.Robot.FinishActions();
 			Rig.Until(() => !Rig.Find<WorkspaceCode>().Running);
 			Assert.Equal(3, rig.Robot.Received(Commands.Robo_1_1_Command.MOTOR).Count);
 			Assert.Equal(3, Leds(rig));

@@ -212,9 +212,8 @@ namespace Tests
 			Assert.Equal((byte)Commands.RoboCommand.PROGRAM_START, rig.Robot.Frames.Last().Command);
 
 			// Stopped by hand: the highlight of the trigger that fired is cleared.
-			rig.Robot.HoldActions = true;
+			Engine.Run(1);
 			Tap("Start");
-			rig.Robot.FinishActions();
 			rig.Robot.PressButton(0);
 			Rig.Until(() => rig.Robot.Received(Commands.Robo_1_1_Command.LED).Count == 2);
 			Engine.Run(0.1f);

@@ -1,5 +1,5 @@
 // Stand-in for the robot (a device, plain): its program part. It runs the app's program steps: PROGRAM_START,
-// the Robo_1_1 actions (answered with ACTION_RESPONSE) and triggers (armed, answered once a reading meets their
+// the Robo_1_1 actions (answered with ACTION_RESPONSE once played) and triggers (armed, answered once a reading meets their
 // condition), and answers the sensor requests from settable readings.
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,6 @@ public partial class Robot
 	}
 
 	private readonly List<ArmedTrigger> armed = new List<ArmedTrigger>();
-	private readonly List<byte> heldActions = new List<byte>();
 	private ushort lightLevel;
 	private byte soundLevel;
 	private uint distance;
@@ -33,10 +32,8 @@ public partial class Robot
 	/// <summary>The last PROGRAM_START value received.</summary>
 	public byte ProgramRun { get; private set; }
 
-	/// <summary>
-	/// While true, actions are not answered: their ids wait until FinishActions.
-	/// </summary>
-	public bool HoldActions { get; set; }
+	/// <summary>Seconds (engine time) the robot takes to play an action, such as a drive or a sound.</summary>
+	public const float PlaySeconds = 0.5f;
 
 	/// <summary>The raw light reading (LIGHT_LEVEL); the app's 50 % is 1831.</summary>
 	public ushort LightLevel { get { return lightLevel; } set { lock (sync) { lightLevel = value; CheckTriggers(); } } }
@@ -98,23 +95,11 @@ public partial class Robot
 		}
 	}
 
-	/// <summary>Answers the held actions.</summary>
-	public void FinishActions()
-	{
-		lock (sync)
-		{
-			foreach (byte id in heldActions) Send(Commands.RoboCommand.ACTION_RESPONSE, id, 1);
-			heldActions.Clear();
-		}
-	}
-
 	[Feature]
 	private void SetUpProgram()
 	{
 		armed.Clear();
-		heldActions.Clear();
 		ProgramRun = 0;
-		HoldActions = false;
 		lightLevel = 0;
 		soundLevel = 0;
 		distance = 100;
@@ -134,11 +119,7 @@ public partial class Robot
 			Commands.Robo_1_1_Command.RECORDED_SOUND, Commands.Robo_1_1_Command.LED_SCREEN_TEXT1,
 			Commands.Robo_1_1_Command.LINETRACKER })
 		{
-			On(action, body =>
-			{
-				if (HoldActions) heldActions.Add(body[0]);
-				else Send(Commands.RoboCommand.ACTION_RESPONSE, body[0], 1);
-			});
+			On(action, body => After(PlaySeconds, () => Send(Commands.RoboCommand.ACTION_RESPONSE, body[0], 1)));
 		}
 		// Triggers: [id, index, condition, value...] (the light value is 16 bits, low byte first).
 		On(Commands.Robo_1_1_Command.T_BUTTON, body => Arm(Commands.Robo_1_1_Command.T_BUTTON, body, 0));
