@@ -19,6 +19,7 @@ namespace Example
 	///   robot drop|back the robot drops the connection, or comes back in range
 	///   robot wifi|ask  the phone joins the robot's access point (and returns to the app), or the robot asks for Wi-Fi
 	///   robot button    the robot's button is clicked
+	///   robot copy      the update image (StreamingAssets/update.bin) is copied onto the robot mounted as USB storage
 	/// End of input ends the program.
 	/// </summary>
 	public static class Program
@@ -80,6 +81,7 @@ namespace Example
 					else if (words.Length > 1 && words[1] == "wifi") Robot.JoinAccessPoint();
 					else if (words.Length > 1 && words[1] == "ask") Robot.AskForWiFi();
 					else if (words.Length > 1 && words[1] == "button") Robot.PressButton(0);
+					else if (words.Length > 1 && words[1] == "copy") Robot.CopyImage(System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.streamingAssetsPath, "update.bin")));
 					else Robot.ComeBack();
 					break;
 				default:

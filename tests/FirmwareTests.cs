@@ -22,6 +22,8 @@ namespace Tests
 
 		static byte[][] Updates(Rig rig) { return rig.Robot.Received(Commands.RoboGui.FIRMWARE_UPDATE).ToArray(); }
 
+		static byte[] Image { get { return File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "update.bin")); } }
+
 		/// <summary>A robot with that firmware, on power, connected in my_robot; the phone on that Wi-Fi.</summary>
 		static Rig Connected(string firmware, string phoneWiFi = null, byte batteryMode = 2)
 		{
@@ -64,7 +66,7 @@ namespace Tests
 			rig.Robot.JoinAccessPoint();
 			Assert.True(Active("Installing"));
 			Rig.Until(() => rig.Robot.Uploaded != null, 300);
-			Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "update.bin")), rig.Robot.Uploaded);
+			Assert.Equal(Image, rig.Robot.Uploaded);
 			Rig.Until(() => Active("UpdateSuccess"));
 			Assert.Equal("2.3.0", RoboInterface.firmwareVersion);
 		}
@@ -156,7 +158,8 @@ namespace Tests
 			Tap("Mount");
 			Assert.Equal(new byte[] { 1 }, rig.Robot.Received(Commands.RoboGui.MOUNT_USB).Single());
 			Assert.False(Active("UsbStartUpdate"));
-			// The user swipes to the last step.
+			// The user copies the image onto the mounted robot and swipes to the last step.
+			rig.Robot.CopyImage(Image);
 			Rig.Find<NewFirmwareUpdate>().usbPages.SelectPage(2, true);
 			Tap("UsbStartUpdate");
 
@@ -253,15 +256,22 @@ namespace Tests
 		public void TheOlderUsbPanelAndTheConfigPanelMountAndInstall()
 		{
 			var rig = Connected("1.2.0");
-			OlderDialogsOnly();
+			FirmwareUpdateDialog d = OlderDialogsOnly();
 			var usb = Rig.Find<FirmwareUSBUpdate>();
 			Assert.True(usb.mount.interactable);
+			// Nothing copied: the robot has no image to install.
 			Tap("LegacyMount");
 			Tap("LegacyUnmount");
 			Assert.Equal(new[] { new byte[] { 1 }, new byte[] { 0 } }, rig.Robot.Received(Commands.RoboGui.MOUNT_USB));
-			Rig.Until(() => Updates(rig).Length == 1);
-			Assert.Equal(new byte[] { 1, 1 }, Updates(rig)[0]);
+			Rig.Until(() => d.updateMessage.text == "Failed to install update, please try again!");
+			Assert.Equal(new byte[] { 1, 1 }, Updates(rig).Single());
+			Assert.False(usb.finish.gameObject.activeSelf);
+			Tap("LegacyUpdateOk");
+			Tap("LegacyMount");
+			rig.Robot.CopyImage(Image);
+			Tap("LegacyUnmount");
 			Rig.Until(() => usb.finish.gameObject.activeSelf);
+			Assert.Equal(new byte[] { 1, 1 }, Updates(rig)[1]);
 			Assert.Equal("Your Robo is now up to date!", usb.finishText.text);
 
 			Tap("Config");
@@ -272,7 +282,7 @@ namespace Tests
 			Tap("ConfigMount");
 			Assert.False(rig.Robot.UsbMounted);
 			Tap("ConfigUpdate");
-			Assert.Equal(new byte[] { 1, 1 }, Updates(rig)[1]);
+			Assert.Equal(new byte[] { 1, 1 }, Updates(rig)[2]);
 		}
 
 		[Fact]

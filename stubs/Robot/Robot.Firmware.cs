@@ -26,6 +26,7 @@ public partial class Robot
 	public const byte UpdateAvailable = 3;
 	public const byte UpdateBatteryNotInRange = 5;
 	public const byte UpdateCheckingError = 6;
+	public const byte UpdateFailed = 8;
 
 	// WIFI_STATUS values.
 	public const byte WiFiDisconnected = 1;
@@ -55,6 +56,8 @@ public partial class Robot
 	private static Robot accessPointOwner;
 
 	private int firmwareGeneration;
+	// The update image it holds for the install step: uploaded, downloaded or copied over USB (null: none).
+	private byte[] image;
 
 	/// <summary>The one network the robot knows, and its password.</summary>
 	public string Network { get; set; }
@@ -115,6 +118,7 @@ public partial class Robot
 		NewFirmware = null;
 		AccessPointOpen = false;
 		Uploaded = null;
+		image = null;
 		UploadsRefused = 0;
 
 		On(Commands.RoboGui.SET_SSID, body => SSID = Encoding.ASCII.GetString(body, 1, body[0]));
@@ -139,7 +143,7 @@ public partial class Robot
 		});
 		On(Commands.RoboGui.GET_WIFI_STATUS, body => ReportWiFi(WiFiStatus));
 		On(Commands.RoboGui.MOUNT_USB, body => UsbMounted = body[0] != 0);
-		// [start, local]: start 0 cancels; local 1 installs the copy the robot holds (downloaded or
+		// [start, local]: start 0 cancels; local 1 installs the image the robot holds (downloaded or
 		// copied over USB); else a robot on Wi-Fi downloads the package, a new board off Wi-Fi opens
 		// its access point for the PUT, and an old one cannot reach the server.
 		On(Commands.RoboGui.FIRMWARE_UPDATE, body =>
@@ -167,6 +171,17 @@ public partial class Robot
 				SendStatus(UpdateCheckingError);
 			}
 		});
+	}
+
+	/// <summary>
+	/// The user copies an update image onto the robot while it is mounted as USB storage; unmounted, nothing is copied.
+	/// </summary>
+	public void CopyImage(byte[] data)
+	{
+		if (UsbMounted)
+		{
+			image = data;
+		}
 	}
 
 	/// <summary>
@@ -227,16 +242,25 @@ public partial class Robot
 			After(StepSeconds * (2 + i), () =>
 				Send(Commands.RoboCommand.DOWNLOAD_PROGRESS, BitConverter.GetBytes(PackageSize).Concat(BitConverter.GetBytes(current)).ToArray()));
 		}
-		After(StepSeconds * 7, () => SendStatus(UpdateAvailable));
+		After(StepSeconds * 7, () =>
+		{
+			image = new byte[PackageSize];
+			SendStatus(UpdateAvailable);
+		});
 	}
 
 	/// <summary>
-	/// Unless on power (mode 2 or 3) with 30 % or more, the robot refuses (status 5); else it
-	/// flashes, reboots and reports its new version.
+	/// Without an image the install fails (status 8); unless on power (mode 2 or 3) with 30 % or more,
+	/// the robot refuses (status 5); else it flashes, reboots and reports its new version.
 	/// </summary>
 	private void Install()
 	{
 		CloseAccessPoint();
+		if (image == null)
+		{
+			SendStatus(UpdateFailed);
+			return;
+		}
 		if (BatteryMode != 2 && BatteryMode != 3 || Battery < 30)
 		{
 			SendStatus(UpdateBatteryNotInRange);
@@ -399,7 +423,7 @@ public partial class Robot
 				{
 					lock (robot.sync)
 					{
-						robot.Uploaded = body;
+						robot.Uploaded = robot.image = body;
 						Debug.Log("Robot: received an update image of " + body.Length + " bytes");
 						robot.Install();
 					}
