@@ -11,8 +11,6 @@ namespace Tests
 		public void FindsAndConnectsToARobot()
 		{
 			var rig = new Rig("Rex");
-			rig.Robot.Battery = 41;
-			rig.Robot.Config = new byte[] { 0x43, 0, 1, 0, 0, 0, 0, 0 };
 			rig.Plugin.AddDevice("Headphones");
 			string unnamed = rig.Plugin.AddDevice("");
 			rig.Load("my_robot");
@@ -31,8 +29,6 @@ namespace Tests
 			Assert.Equal(new byte[] { 1 }, rig.Robot.Received(Commands.RoboGui.APPLICATION)[0]);
 			MyRobot my = Rig.Find<MyRobot>();
 			Assert.Equal("Rex", my.name.text);
-			Assert.Equal(0.6f, my.battery.fillAmount, 3);
-			Assert.Equal("4", my.blocks.text);
 			Assert.False(my.disconnectedScreen.activeSelf);
 		}
 

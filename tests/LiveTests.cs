@@ -100,11 +100,13 @@ namespace Tests
 		{
 			var rig = NewPanel();
 			RoboComponent joystick = Place("AddJoystick1", 1, 3, 2, 2);
+			Place("AddMotorSlider2", 4, 0, 1, 2);
 			RoboComponent dial = Place("AddServoDial1", 4, 4);
 			Pointer.Drag(dial.gameObject, LiveScene.Current.deleteArea.gameObject);
 			Engine.Run(0.2f);
 			Pointer.Tap(Child(joystick, "JoystickSettings"));
 			Pointer.Tap(Rig.Named("Reverse"));
+			Pointer.Tap(Rig.Named("Rotation3"));
 			Pointer.Tap(Rig.Named("CloseSettings"));
 			Rig.Named("PanelName").GetComponent<InputField>().Submit("Rover");
 			Pointer.Tap(Rig.Named("Exit"));
@@ -117,10 +119,12 @@ namespace Tests
 			Pointer.Tap(Rig.Named("OpenLiveProject"));
 			Rig.Until(() => Rig.Find<WorkspaceLive>() != null);
 			Engine.Run(0.2f);
-			joystick = Rig.Find<RoboComponent>();
-			Assert.Single(Object.FindObjectsOfType<RoboComponent>());
+			joystick = Rig.Find<MotorSetup>().GetComponent<RoboComponent>();
+			Assert.Equal(2, Object.FindObjectsOfType<RoboComponent>().Length);
 			Assert.Equal((1, 3, 0), (joystick.x, joystick.y, joystick.index));
 			Assert.True(joystick.GetComponent<MotorSetup>().reverse);
+			Assert.Equal(new[] { Rotation.Left, Rotation.Right, Rotation.Ignore, Rotation.Right }, joystick.GetComponent<MotorSetup>().rotations);
+			Assert.Equal(1, Rig.Find<MotorController>().GetComponent<RoboComponent>().index);
 			Assert.Same(joystick, Rig.Named("AddJoystick1").GetComponent<ComponentCreator>().component);
 			Pointer.Tap(Rig.Named("Start"));
 			Engine.Run(0.2f);
@@ -189,35 +193,6 @@ namespace Tests
 			service.ClearFlags();
 			service.Send();
 			Assert.Equal(motors + 5, rig.Robot.Received(Commands.RoboCommand.SET_MOTOR).Count);
-		}
-
-		[Fact]
-		public void LiveXmlKeepsEachControlsMotorSetup()
-		{
-			var rig = new Rig("Rex");
-			ProjectLive.current = null;
-			WorkshopSelector.current = -1;
-			rig.Load("live");
-			Engine.Run(0.2f);
-			RoboComponent slider = Place("AddMotorSlider2", 0, 0, 1, 2);
-			RoboComponent joystick = Place("AddJoystick1", 2, 0, 2, 2);
-			slider.GetComponent<MotorController>().rotation = Rotation.Left;
-			joystick.GetComponent<MotorSetup>().SetRotation(2, Rotation.Ignore);
-			Pointer.Tap(Rig.Named("Exit"));
-			Engine.Frame();
-
-			ProjectLiveXml xml = ProjectLive.Load().Single();
-			MotorData.MotorXml motor = xml.controls.OfType<MotorData.MotorXml>().Single();
-			Assert.Equal(("motor", 1, 0, 0, Rotation.Left), (motor.type, motor.index, motor.x, motor.y, motor.rotation));
-			DriveData.DriveXml drive = xml.controls.OfType<DriveData.DriveXml>().Single();
-			Assert.Equal(new[] { Rotation.Left, Rotation.Right, Rotation.Ignore, Rotation.Right }, drive.setup);
-
-			ProjectLive.current = xml;
-			rig.Load("live");
-			Engine.Run(0.2f);
-			Assert.Equal(Rotation.Left, Rig.Find<MotorController>().rotation);
-			Assert.Equal(Rotation.Ignore, Rig.Find<MotorSetup>().GetRotation(2));
-			Assert.Equal(1, Rig.Find<MotorController>().GetComponent<RoboComponent>().index);
 		}
 
 		[Fact]

@@ -49,6 +49,7 @@ namespace Tests
 			GameObject screens = my.transform.parent.gameObject;
 			Assert.Equal("4", my.blocks.text);
 			Assert.Equal(new Color32(0x01, 0xA3, 0x7C, 0xFF), (Color32)my.battery.color);
+			Assert.Equal(0.6f, my.battery.fillAmount, 3);
 			Assert.Equal(new[] { "Motor1Module", "Motor2Module", "Led1Module", "UltrasonicModule" }, Children(status.modules.transform));
 			Assert.Equal("Rex", status.name.text);
 			Assert.Equal(0.41f, status.batteryCapacity.fillAmount, 3);
