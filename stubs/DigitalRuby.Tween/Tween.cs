@@ -289,26 +289,8 @@ namespace DigitalRuby.Tween
             return TweenFactory.Tween(key, start, end, duration, scaleFunc, progress, completion);
         }
 
-        public static ITween<Vector2> Tween(this Component key, Vector2 start, Vector2 end, float duration, Func<float, float> scaleFunc,
-            Action<ITween<Vector2>> progress, Action<ITween<Vector2>> completion = null)
-        {
-            return TweenFactory.Tween(key, start, end, duration, scaleFunc, progress, completion);
-        }
-
         public static ITween<Vector3> Tween(this Component key, Vector3 start, Vector3 end, float duration, Func<float, float> scaleFunc,
             Action<ITween<Vector3>> progress, Action<ITween<Vector3>> completion = null)
-        {
-            return TweenFactory.Tween(key, start, end, duration, scaleFunc, progress, completion);
-        }
-
-        public static ITween<Color> Tween(this Component key, Color start, Color end, float duration, Func<float, float> scaleFunc,
-            Action<ITween<Color>> progress, Action<ITween<Color>> completion = null)
-        {
-            return TweenFactory.Tween(key, start, end, duration, scaleFunc, progress, completion);
-        }
-
-        public static ITween<Quaternion> Tween(this Component key, Quaternion start, Quaternion end, float duration, Func<float, float> scaleFunc,
-            Action<ITween<Quaternion>> progress, Action<ITween<Quaternion>> completion = null)
         {
             return TweenFactory.Tween(key, start, end, duration, scaleFunc, progress, completion);
         }

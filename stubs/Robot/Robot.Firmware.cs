@@ -78,9 +78,6 @@ public partial class Robot
 	/// </summary>
 	public string NewFirmware { get; set; }
 
-	/// <summary>The access point is open (a new board asked to update over it).</summary>
-	public bool AccessPointOpen { get; private set; }
-
 	/// <summary>The bytes of the last update image PUT to the robot (null: none).</summary>
 	public byte[] Uploaded { get; private set; }
 
@@ -116,7 +113,6 @@ public partial class Robot
 		WiFiStatus = WiFiDisconnected;
 		UsbMounted = false;
 		NewFirmware = null;
-		AccessPointOpen = false;
 		Uploaded = null;
 		image = null;
 		UploadsRefused = 0;
@@ -163,7 +159,6 @@ public partial class Robot
 			}
 			else if (NewBoard)
 			{
-				AccessPointOpen = true;
 				accessPointOwner = this;
 			}
 			else
@@ -280,7 +275,6 @@ public partial class Robot
 
 	private void CloseAccessPoint()
 	{
-		AccessPointOpen = false;
 		if (accessPointOwner == this)
 		{
 			accessPointOwner = null;

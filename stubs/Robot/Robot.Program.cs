@@ -29,9 +29,6 @@ public partial class Robot
 	private bool pickUp;
 	private bool movement;
 
-	/// <summary>The last PROGRAM_START value received.</summary>
-	public byte ProgramRun { get; private set; }
-
 	/// <summary>Seconds (engine time) the robot takes to play an action, such as a drive or a sound.</summary>
 	public const float PlaySeconds = 0.5f;
 
@@ -76,12 +73,6 @@ public partial class Robot
 		}
 	}
 
-	/// <summary>The triggers armed and not yet answered.</summary>
-	public IList<ArmedTrigger> Armed
-	{
-		get { lock (sync) return armed.ToList(); }
-	}
-
 	/// <summary>
 	/// The robot's button is clicked (pressed and released) that many times: it answers the armed button
 	/// triggers of that button for press (0), release (255) or that number of clicks.
@@ -99,7 +90,6 @@ public partial class Robot
 	private void SetUpProgram()
 	{
 		armed.Clear();
-		ProgramRun = 0;
 		lightLevel = 0;
 		soundLevel = 0;
 		distance = 100;
@@ -110,7 +100,6 @@ public partial class Robot
 		// A new program step starts with PROGRAM_START 0: the armed triggers are dropped.
 		On(Commands.RoboCommand.PROGRAM_START, body =>
 		{
-			ProgramRun = body[0];
 			armed.Clear();
 		});
 		foreach (Commands.Robo_1_1_Command action in new[] {

@@ -84,12 +84,6 @@ public partial class Robot
 	/// <summary>8 bytes, one bit per module (RoboInterface.configInt).</summary>
 	public byte[] Config { get; set; }
 	public byte Loudness { get; set; }
-	/// <summary>The app mode from the last APPLICATION frame.</summary>
-	public byte AppMode { get; set; }
-	/// <summary>Unix seconds from the last SET_TIME frame.</summary>
-	public int Clock { get; set; }
-	/// <summary>UTC offset in half hours from the last SET_TIME frame.</summary>
-	public sbyte ClockOffset { get; set; }
 
 	/// <summary>In range of the phone (see Drop and ComeBack).</summary>
 	public bool Visible { get; private set; }
@@ -150,9 +144,6 @@ public partial class Robot
 			BatteryMode = 0;
 			Config = ParseConfig(DefaultConfig);
 			Loudness = DefaultLoudness;
-			AppMode = 0;
-			Clock = 0;
-			ClockOffset = 0;
 			Visible = true;
 			SetUpCore();
 			foreach (MethodInfo feature in features)
@@ -164,12 +155,6 @@ public partial class Robot
 
 	private void SetUpCore()
 	{
-		On(Commands.RoboGui.APPLICATION, body => AppMode = body[0]);
-		On(Commands.RoboGui.SET_TIME, body =>
-		{
-			Clock = BitConverter.ToInt32(body, 0);
-			ClockOffset = (sbyte)body[4];
-		});
 		On(Commands.RoboGui.SET_ROBO_NAME, body => Name = Encoding.ASCII.GetString(body));
 		On(Commands.RoboCommand.FIRMWARE_VERSION_REQUEST, body =>
 			Send(Commands.RoboCommand.FIRMWARE_VERSION, Encoding.ASCII.GetBytes(FirmwareVersion)));

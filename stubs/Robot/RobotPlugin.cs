@@ -85,19 +85,10 @@ public class RobotPlugin : AndroidJavaObject
 
 	public Robot Connected { get { return connected; } }
 
-	public bool Scanning { get { return scanning; } }
-
-	public IList<Robot> Robots
-	{
-		get { lock (sync) return devices.Where(d => d.Robot != null).Select(d => d.Robot).ToList(); }
-	}
-
 	/// <summary>
 	/// The name of the access point the phone is joined to (null: none).
 	/// </summary>
 	public string WiFiSSID { get; set; }
-
-	public bool LongMessageEnabled { get; private set; }
 
 	/// <summary>
 	/// How many times the phone's Wi-Fi settings were opened.
@@ -167,7 +158,6 @@ public class RobotPlugin : AndroidJavaObject
 			}
 		}
 		WiFiSSID = null;
-		LongMessageEnabled = false;
 		WiFiSettingsOpened = 0;
 	}
 
@@ -256,9 +246,9 @@ public class RobotPlugin : AndroidJavaObject
 		return new JavaData(bytes);
 	}
 
+	// Long messages need nothing of the robot stand-in.
 	public void enableLongMessage()
 	{
-		LongMessageEnabled = true;
 	}
 
 	/// <summary>

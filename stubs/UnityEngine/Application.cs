@@ -5,9 +5,6 @@
 // Host API:
 //   Application.lastOpenedURL           the last URL given to OpenURL.
 //   Screen.width/height/dpi {set}        the screen (default 1080 x 1920, dpi 400).
-//   PlayerPrefs.DeleteAll()              removes every key (and the file's content).
-//   Input.SetMouseButton(button, down), Input.mousePosition {set}, Input.touches {set}: what is pressed
-//                                        (default nothing; cleared by Engine.Reset).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -186,14 +183,6 @@ namespace UnityEngine
 		}
 
 		// Host API: forgets every key, on disk too.
-		public static void DeleteAll()
-		{
-			lock (gate)
-			{
-				Values.Clear();
-				Write();
-			}
-		}
 	}
 
 	public class WWW
@@ -211,44 +200,15 @@ namespace UnityEngine
 		public Vector2 deltaPosition { get; set; }
 	}
 
+	// The pointer reaches the UI through Pointer (EventSystems); Input sees nothing pressed.
 	public static class Input
 	{
-		static readonly HashSet<int> buttons = new HashSet<int>();
-		static Touch[] touchList = new Touch[0];
+		public static bool GetMouseButton(int button) { return false; }
 
-		static Input()
-		{
-			Engine.Resetting += () =>
-			{
-				buttons.Clear();
-				mousePosition = Vector3.zero;
-				touchList = new Touch[0];
-			};
-		}
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-		// Host API: presses or releases a mouse button (0 = left).
-		public static void SetMouseButton(int button, bool down)
-		{
-			if (down)
-				buttons.Add(button);
-			else
-				buttons.Remove(button);
-		}
+		public static int touchCount { get { return 0; } }
 
-		public static bool GetMouseButton(int button)
-		{
-			return buttons.Contains(button);
-		}
-
-		public static Vector3 mousePosition { get; set; }
-
-		public static int touchCount { get { return touchList.Length; } }
-
-		// A copy each time, as in Unity; the setter (host API) sets the current touches.
-		public static Touch[] touches
-		{
-			get { return (Touch[])touchList.Clone(); }
-			set { touchList = value == null ? new Touch[0] : (Touch[])value.Clone(); }
-		}
+		public static Touch[] touches { get { return new Touch[0]; } }
 	}
 }

@@ -28,5 +28,5 @@ namespace UnityEngine
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1 }
+	public enum HideFlags { HideInHierarchy = 1 }
 }

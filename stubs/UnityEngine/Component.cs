@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-
 		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
 
 		public T GetComponentInChildren<T>(bool includeInactive) { T[] found = transform.GetComponentsInChildren<T>(includeInactive); return found.Length > 0 ? found[0] : default(T); }
@@ -38,8 +36,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options) { Engine.SendMessage(owner, methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.SendMessage(owner, methodName, value, options); }
-
-		public void SendMessage(string methodName, object value) { Engine.SendMessage(owner, methodName, value, SendMessageOptions.RequireReceiver); }
 
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
 		{

@@ -41,8 +41,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public GameObject currentSelectedGameObject { get { return selected; } }
-
 		public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }
 
 		protected override void OnEnable()
@@ -101,8 +99,6 @@ namespace UnityEngine.EventSystems
 		public BaseRaycaster module;
 		public int depth;
 		public Vector2 screenPosition;
-
-		public bool isValid { get { return module != null && gameObject != null; } }
 	}
 
 	public class BaseEventData

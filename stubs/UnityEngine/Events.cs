@@ -25,18 +25,13 @@ namespace UnityEngine.Events
 
 		protected void Add(Delegate d, bool persistentListener) { (persistentListener ? persistent : runtime).Add(d); }
 
-		protected void Remove(Delegate d) { runtime.Remove(d); persistent.Remove(d); }
-
 		protected Delegate[] Listeners() { return persistent.Concat(runtime).ToArray(); }
-
-		public void RemoveAllListeners() { runtime.Clear(); }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call, false); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void AddPersistentListener(UnityAction call) { Add(call, true); }
 		public void Invoke() { foreach (UnityAction a in Listeners()) a(); }
 	}
@@ -45,7 +40,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call, false); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void AddPersistentListener(UnityAction<T0> call) { Add(call, true); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Listeners()) a(arg0); }
 	}
@@ -53,7 +47,6 @@ namespace UnityEngine.Events
 	[Serializable]
 	public abstract class UnityEvent<T0, T1> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0, T1> call) { Add(call, false); }
 		public void AddPersistentListener(UnityAction<T0, T1> call) { Add(call, true); }
 		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Listeners()) a(arg0, arg1); }
 	}

@@ -11,16 +11,13 @@ namespace UnityEngine
 		[NonSerialized] internal bool activeSelfValue = true;
 		[NonSerialized] internal bool persistent;
 		[NonSerialized] internal bool isAsset;
-		[NonSerialized] internal bool awoken;
 		[NonSerialized] private Transform transformValue;
 
 		public string tag { get; set; } = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 
-		public GameObject(string name) : this(name, false) { }
-
-		internal GameObject(string name, bool raw)
+		public GameObject(string name)
 		{
 			this.name = name;
 			transformValue = new Transform();
@@ -28,8 +25,6 @@ namespace UnityEngine
 			components.Add(transformValue);
 			Engine.Register(this);
 		}
-
-		public GameObject gameObject { get { return this; } }
 
 		public Transform transform { get { return transformValue; } }
 
@@ -116,8 +111,6 @@ namespace UnityEngine
 		{
 			Engine.SendMessage(this, methodName, value, options);
 		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 
 		public static GameObject Find(string name)
 		{

@@ -5,7 +5,6 @@
 //   ROBO_ROBOT_HTTP_PORT   when set, replaces port 8032 of a URL on the robot's address.
 // Host API:
 //   UnityWebRequest.MapUrl (Func<string,string>)   maps each URL before it is sent.
-//   NetworkTransport.GetHostPort(hostId)           the UDP port a host is bound to (as in UNET).
 //
 // NetworkTransport wire format: one UDP datagram per message, first byte the kind, then its body.
 //   [1][0]                   connect request. The receiver adds the sender as a connection (ConnectEvent,
@@ -272,16 +271,6 @@ namespace UnityEngine.Networking
 			return id;
 		}
 
-		// Host API (as in UNET).
-		public static int GetHostPort(int hostId)
-		{
-			byte error;
-			lock (gate)
-			{
-				Host host = Find(hostId, out error);
-				return host == null ? -1 : ((IPEndPoint)host.udp.Client.LocalEndPoint).Port;
-			}
-		}
 
 		public static void SetBroadcastCredentials(int hostId, int key, int version, int subversion, out byte error)
 		{

@@ -85,7 +85,7 @@ namespace UnityEngine
 	{
 		public static GameObject CloneHierarchy(GameObject source, Dictionary<object, object> map)
 		{
-			var copy = new GameObject(source.name, true);
+			var copy = new GameObject(source.name);
 			copy.tag = source.tag;
 			copy.activeSelfValue = source.activeSelfValue;
 			map[source] = copy;

@@ -3,7 +3,7 @@
 // blank PNG of the texture's size.
 // Host API:
 //   Camera.targetTexture {set}; new RenderTexture(width, height, depth); Sprite.Create(texture, rect, pivot);
-//   new Material(); Material.GetColor(name).
+//   new Material().
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,18 +151,9 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
+		// Nothing is drawn: a colour changes nothing that the code reads.
 		public void SetColor(string name, Color color)
 		{
-			colors[name] = color;
-		}
-
-		// Host API: the colour last set under that name (white if none).
-		public Color GetColor(string name)
-		{
-			Color color;
-			return colors.TryGetValue(name, out color) ? color : Color.white;
 		}
 	}
 

@@ -184,7 +184,7 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
+		public enum Axis { Horizontal }
 
 		[SerializeField] internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		[SerializeField] internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);

@@ -2,9 +2,6 @@
 // their values and call their events; nothing is drawn or laid out.
 // Host API:
 //   InputField.Submit(text)   a user types text and closes the keyboard: sets text, then calls onEndEdit.
-//   Graphic.fadeAlpha         the alpha last set with CrossFadeAlpha (1 at first).
-//   Graphic.mesh              the mesh built by OnPopulateMesh at the last Canvas.ForceUpdateCanvases after
-//                             SetAllDirty (null before); VertexHelper.vertices lists its vertices.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -16,16 +13,9 @@ namespace UnityEngine.UI
 	{
 		readonly List<UIVertex> verts = new List<UIVertex>();
 
-		public int currentVertCount { get { return verts.Count; } }
-
-		// Host API: the vertices added since the last Clear.
-		public IReadOnlyList<UIVertex> vertices { get { return verts; } }
-
 		public void Clear() { verts.Clear(); }
 
 		public void AddUIVertexQuad(UIVertex[] verts) { this.verts.AddRange(verts); }
-
-		public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = verts[i]; }
 	}
 
 	public abstract class Graphic : UIBehaviour
@@ -54,12 +44,8 @@ namespace UnityEngine.UI
 
 		public virtual Texture mainTexture { get { return s_WhiteTexture; } }
 
-		public float fadeAlpha { get; private set; } = 1;
-
-		public VertexHelper mesh { get; private set; }
-
-		// Sets the fade alpha at once (the fade factor is kept apart from color, as Unity's renderer alpha).
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { fadeAlpha = alpha; }
+		// Nothing is drawn: a fade changes nothing that the code reads.
+		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
 
 		public Rect GetPixelAdjustedRect() { return rectTransform.rect; }
 
@@ -105,7 +91,6 @@ namespace UnityEngine.UI
 				try
 				{
 					g.OnPopulateMesh(vh);
-					g.mesh = vh;
 				}
 				catch (Exception e)
 				{
@@ -121,7 +106,7 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum Type { Simple, Sliced }
 		public enum OriginHorizontal { Left, Right }
 
 		[SerializeField] Sprite m_Sprite;
@@ -172,7 +157,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetAllDirty(); } }
 
 		public TextGenerator cachedTextGeneratorForLayout { get { return layoutGenerator ?? (layoutGenerator = new TextGenerator()); } }
 
@@ -260,7 +244,6 @@ namespace UnityEngine.UI
 
 		[SerializeField] float m_MinValue = 0;
 		[SerializeField] float m_MaxValue = 1;
-		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -268,9 +251,8 @@ namespace UnityEngine.UI
 
 		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
 
-		// Clamped to [minValue, maxValue] (rounded with wholeNumbers); a new value calls onValueChanged.
+		// Clamped to [minValue, maxValue]; a new value calls onValueChanged.
 		public virtual float value { get { return m_Value; } set { Set(value); } }
 
 		public float normalizedValue
@@ -282,7 +264,6 @@ namespace UnityEngine.UI
 		protected virtual void Set(float input)
 		{
 			float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-			if (m_WholeNumbers) v = Mathf.Round(v);
 			if (m_Value == v) return;
 			m_Value = v;
 			m_OnValueChanged.Invoke(v);
@@ -362,59 +343,18 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
-		[Serializable]
-		public class ScrollRectEvent : UnityEvent<Vector2> { }
-
 		[SerializeField] RectTransform m_Content;
 		[SerializeField] RectTransform m_Viewport;
-		[SerializeField] bool m_Horizontal = true;
-		[SerializeField] bool m_Vertical = true;
-		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		[NonSerialized] Vector2 m_Velocity;
 		[NonSerialized] bool dragging;
 		[NonSerialized] Vector2 cursorStart, contentStart;
-		[NonSerialized] Vector3 previous;
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
-
-		// (0, 0) with the content's bottom left corner in view, (1, 1) with its top right one.
-		public Vector2 normalizedPosition
-		{
-			get
-			{
-				var corners = new Vector3[4];
-				m_Content.GetWorldCorners(corners);
-				Vector2 min = viewRect.InverseTransformPoint(corners[0]), max = min;
-				for (int i = 1; i < 4; i++)
-				{
-					Vector2 p = viewRect.InverseTransformPoint(corners[i]);
-					min = Vector2.Min(min, p);
-					max = Vector2.Max(max, p);
-				}
-				Rect view = viewRect.rect;
-				return new Vector2(Normalized(view.xMin, view.width, min.x, max.x - min.x), Normalized(view.yMin, view.height, min.y, max.y - min.y));
-			}
-		}
-
-		static float Normalized(float viewMin, float viewSize, float contentMin, float contentSize)
-		{
-			if (contentSize <= viewSize || Mathf.Approximately(contentSize, viewSize)) return viewMin > contentMin ? 1 : 0;
-			return (viewMin - contentMin) / (contentSize - viewSize);
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			if (m_Content != null) previous = m_Content.localPosition;
-		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { m_Velocity = Vector2.zero; }
 
@@ -426,28 +366,17 @@ namespace UnityEngine.UI
 			dragging = true;
 		}
 
-		// The content follows the pointer along the enabled axes.
+		// The content follows the pointer.
 		public virtual void OnDrag(PointerEventData eventData)
 		{
 			if (!dragging || !IsActive()) return;
 			Vector2 cursor;
 			RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, eventData.pressEventCamera, out cursor);
 			Vector2 position = contentStart + (cursor - cursorStart);
-			Vector2 now = m_Content.anchoredPosition;
-			if (!m_Horizontal) position.x = now.x;
-			if (!m_Vertical) position.y = now.y;
 			m_Content.anchoredPosition = position;
 		}
 
 		public virtual void OnEndDrag(PointerEventData eventData) { dragging = false; }
-
-		// A moved content calls onValueChanged with normalizedPosition.
-		protected virtual void LateUpdate()
-		{
-			if (m_Content == null || m_Content.localPosition == previous) return;
-			previous = m_Content.localPosition;
-			m_OnValueChanged.Invoke(normalizedPosition);
-		}
 	}
 
 	public interface ILayoutController
@@ -487,7 +416,7 @@ namespace UnityEngine.UI
 
 	public class AspectRatioFitter : UIBehaviour
 	{
-		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+		public enum AspectMode { EnvelopeParent }
 
 		[SerializeField] AspectMode m_AspectMode;
 		[SerializeField] float m_AspectRatio = 1;
