@@ -22,6 +22,7 @@ namespace Example
 	///   robot drop|back the robot drops the connection, or comes back in range
 	///   robot wifi|ask  the phone joins the robot's access point (and returns to the app), or the robot asks for Wi-Fi
 	///   robot button    the robot's button is clicked
+	///   robot copy      the update image (StreamingAssets/update.bin) is copied onto the robot mounted as USB storage
 	///   robot power on|off, battery N, modules HEX: the charger, the battery level, the modules attached
 	///   robot light N, sound N, distance N, motion on|off, line on|off, moved putdown|pickup|movement: its readings
 	/// NAME#K is the K-th (from 1) active object of that name or text.
@@ -112,7 +113,22 @@ namespace Example
 			int d = byDelta ? 2 : 3;
 			Vector2 centre = Pointer.Centre(target);
 			Vector3? to = words.Length > d + 1 ? new Vector3(centre.x + Number(words[d]), centre.y + Number(words[d + 1]), 0) : (Vector3?)null;
-			if (!Pointer.Drag(item, target, to)) Console.WriteLine("the press on " + words[1] + " was not taken");
+			// As a finger moves: frames run between the moves (half a second in all), over the item, then over
+			// the target.
+			PointerEventData e = Pointer.Down(item);
+			if (e == null)
+			{
+				Console.WriteLine("the press on " + words[1] + " was not taken");
+				return;
+			}
+			Vector2 start = e.position, end = to.HasValue ? (Vector2)to.Value : centre;
+			const int steps = 10;
+			for (int i = 1; i <= steps; i++)
+			{
+				Pointer.Move(e, Vector2.Lerp(start, end, (float)i / steps), i > steps / 2 ? target : item);
+				Engine.Frame(0.05f);
+			}
+			Pointer.Up(e);
 		}
 
 		/// <summary>What a person does to the robot, or what it senses.</summary>
@@ -125,6 +141,7 @@ namespace Example
 				case "wifi": Robot.JoinAccessPoint(); break;
 				case "ask": Robot.AskForWiFi(); break;
 				case "button": Robot.PressButton(0); break;
+				case "copy": Robot.CopyImage(System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.streamingAssetsPath, "update.bin"))); break;
 				case "power": Robot.ChangeBattery(Robot.Battery, (byte)(on ? 2 : 1)); break;
 				case "battery": Robot.ChangeBattery(byte.Parse(value), Robot.BatteryMode); break;
 				case "modules": Robot.ChangeModules(Convert.FromHexString(value)); break;
