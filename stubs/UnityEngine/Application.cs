@@ -200,12 +200,19 @@ namespace UnityEngine
 		public Vector2 deltaPosition { get; set; }
 	}
 
-	// The pointer reaches the UI through Pointer (EventSystems); Input sees nothing pressed.
+	// A press of Pointer (EventSystems) holds the mouse button 0 down where it is, until its release.
 	public static class Input
 	{
-		public static bool GetMouseButton(int button) { return false; }
+		internal static bool pressed;
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		static Input()
+		{
+			Engine.Resetting += () => pressed = false;
+		}
+
+		public static bool GetMouseButton(int button) { return button == 0 && pressed; }
+
+		public static Vector3 mousePosition { get; internal set; }
 
 		public static int touchCount { get { return 0; } }
 

@@ -7,7 +7,8 @@
 //   Drag(target, dropOn, toWorld, steps)  down on target, then steps moves from its centre to toWorld or
 //                                         dropOn's centre (over target in the first half, then over dropOn,
 //                                         or over whatever RaycastAll hits there when dropOn is null), then up.
-//   Down(target) / Move(e, world, over) / Up(e)   the same in single steps, so that frames can run between.
+//   Down(target) / Move(e, world, over) / Up(e)   the same in single steps, so that frames can run between;
+//                                         Input's mouse button 0 is down from Down to Up, at the pointer.
 //   Send<T>(go, e)                        runs handler T on the components of go; Handler<T>(go) finds the
 //                                         first object from go up that has one.
 //   Centre(go)                            the screen point of an object's centre.
@@ -67,6 +68,8 @@ namespace UnityEngine.EventSystems
 			e.dragging = false;
 			e.useDragThreshold = true;
 			e.pressPosition = e.position;
+			Input.pressed = true;
+			Input.mousePosition = e.position;
 			e.pointerPressRaycast = e.pointerCurrentRaycast;
 			Hover(e, over);
 			GameObject pressed = Handler<IPointerDownHandler>(over);
@@ -85,6 +88,7 @@ namespace UnityEngine.EventSystems
 			Vector2 p = RectTransformUtility.WorldToScreenPoint(null, world);
 			e.delta = p - e.position;
 			e.position = p;
+			Input.mousePosition = p;
 			e.forcedTarget = over;
 			Raycast(e);
 			Hover(e, e.pointerCurrentRaycast.gameObject);
@@ -107,6 +111,7 @@ namespace UnityEngine.EventSystems
 		// still eligible and the pointer is over the pressed object's click handler, then the end of a drag.
 		public static void Up(PointerEventData e)
 		{
+			Input.pressed = false;
 			Raycast(e);
 			GameObject over = e.pointerCurrentRaycast.gameObject;
 			Send<IPointerUpHandler>(e.pointerPress, e);
