@@ -288,8 +288,7 @@ namespace Example
 			d.speedIndicator = Ui.Text(p, "DriveSpeed");
 			d.distanceSlider = WorkspaceScene.Slider(p, "DriveDistanceSlider", -110, 110, d.UpdateDistanceIndicators);
 			d.speedSlider = WorkspaceScene.Slider(p, "DriveSpeedSlider", 0, 100, d.UpdateSpeedIndicators);
-			d.reverseToggle = Ui.Add<Toggle>(p, "DriveReverse");
-			d.reverseToggle.onValueChanged.AddPersistentListener(d.SetReverse);
+			d.reverseToggle = WorkspaceScene.Toggle(p, "DriveReverse", d.SetReverse);
 
 			return Block<MoveAction, DriveDataHolder>(s, "drive", d);
 		}
@@ -322,8 +321,7 @@ namespace Example
 			t.speedValue = Ui.Text(p, "TurnSpeed");
 			t.slider = WorkspaceScene.Slider(p, "TurnSpeedSlider", 0, 1, t.UpdateSpeedIndicators);
 			t.slider.integerValue = false;
-			t.randomToggle = Ui.Add<Toggle>(p, "TurnRandom");
-			t.randomToggle.onValueChanged.AddPersistentListener(t.SetRandom);
+			t.randomToggle = WorkspaceScene.Toggle(p, "TurnRandom", t.SetRandom);
 
 			return Block<TurnAction, TurnDataHolder>(s, "turn", t);
 		}

@@ -113,22 +113,8 @@ namespace Example
 			int d = byDelta ? 2 : 3;
 			Vector2 centre = Pointer.Centre(target);
 			Vector3? to = words.Length > d + 1 ? new Vector3(centre.x + Number(words[d]), centre.y + Number(words[d + 1]), 0) : (Vector3?)null;
-			// As a finger moves: frames run between the moves (half a second in all), over the item, then over
-			// the target.
-			PointerEventData e = Pointer.Down(item);
-			if (e == null)
-			{
-				Console.WriteLine("the press on " + words[1] + " was not taken");
-				return;
-			}
-			Vector2 start = e.position, end = to.HasValue ? (Vector2)to.Value : centre;
-			const int steps = 10;
-			for (int i = 1; i <= steps; i++)
-			{
-				Pointer.Move(e, Vector2.Lerp(start, end, (float)i / steps), i > steps / 2 ? target : item);
-				Engine.Frame(0.05f);
-			}
-			Pointer.Up(e);
+			// As a finger moves: a frame runs after each of its ten moves (half a second in all).
+			if (!Pointer.Drag(item, target, to, 10, () => Engine.Frame(0.05f))) Console.WriteLine("the press on " + words[1] + " was not taken");
 		}
 
 		/// <summary>What a person does to the robot, or what it senses.</summary>

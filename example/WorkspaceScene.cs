@@ -523,8 +523,7 @@ namespace Example
 			m.speedIndicator = Ui.Text(p, "Speed");
 			m.distanceSlider = Slider(p, "DistanceSlider", -110, 110, m.UpdateDistanceIndicators);
 			m.speedSlider = Slider(p, "SpeedSlider", 0, 100, m.UpdateSpeedIndicators);
-			m.reverseToggle = Ui.Add<Toggle>(p, "Reverse");
-			m.reverseToggle.onValueChanged.AddPersistentListener(m.SetReverse);
+			m.reverseToggle = Toggle(p, "Reverse", m.SetReverse);
 			return m;
 		}
 
@@ -617,7 +616,7 @@ namespace Example
 			return wheel;
 		}
 
-		static Toggle Toggle(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> changed)
+		public static Toggle Toggle(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> changed)
 		{
 			Toggle t = Ui.Add<Toggle>(parent, name);
 			if (changed != null) t.onValueChanged.AddPersistentListener(changed);

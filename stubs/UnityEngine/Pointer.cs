@@ -4,9 +4,10 @@
 // touch input sends them.
 // Host API (static class UnityEngine.EventSystems.Pointer):
 //   Tap(target)                           down, up, click on target; false when the hit was filtered out.
-//   Drag(target, dropOn, toWorld, steps)  down on target, then steps moves from its centre to toWorld or
-//                                         dropOn's centre (over target in the first half, then over dropOn,
-//                                         or over whatever RaycastAll hits there when dropOn is null), then up.
+//   Drag(target, dropOn, toWorld, steps, afterMove)  down on target, then steps moves from its centre to
+//                                         toWorld or dropOn's centre (over target in the first half, then over
+//                                         dropOn, or over whatever RaycastAll hits there when dropOn is null),
+//                                         each followed by afterMove (e.g. a frame), then up.
 //   Down(target) / Move(e, world, over) / Up(e)   the same in single steps, so that frames can run between;
 //                                         Input's mouse button 0 is down from Down to Up, at the pointer.
 //   Send<T>(go, e)                        runs handler T on the components of go; Handler<T>(go) finds the
@@ -41,7 +42,7 @@ namespace UnityEngine.EventSystems
 			return true;
 		}
 
-		public static bool Drag(GameObject target, GameObject dropOn, Vector3? toWorld = null, int steps = 5)
+		public static bool Drag(GameObject target, GameObject dropOn, Vector3? toWorld = null, int steps = 5, Action afterMove = null)
 		{
 			PointerEventData e = Down(target);
 			if (e == null) return false;
@@ -49,7 +50,10 @@ namespace UnityEngine.EventSystems
 			Vector2 end = toWorld.HasValue ? RectTransformUtility.WorldToScreenPoint(null, toWorld.Value) : dropOn != null ? Centre(dropOn) : start;
 			steps = Math.Max(1, steps);
 			for (int i = 1; i <= steps; i++)
+			{
 				Move(e, Vector2.Lerp(start, end, (float)i / steps), i > steps / 2 ? dropOn : target);
+				afterMove?.Invoke();
+			}
 			Up(e);
 			return true;
 		}
