@@ -340,8 +340,9 @@ namespace Example
 				Challenge c = selector.challenges[i] = Ui.Add<Challenge>(go, "Challenge" + i);
 				c.challengeIndex = i;
 				c.rewards = i + 1;
-				// Sounds only, and the first four sounds.
+				// Sounds, the triggers where the solution links its states (challenges 1 and 2), and the first four sounds.
 				c.availableCategories = 1 << Array.IndexOf(WorkspaceScene.Categories, "Sounds");
+				if (i > 0) c.availableCategories |= 1 << Array.IndexOf(WorkspaceScene.Categories, "Triggers");
 				c.availableSounds = 15;
 				c.gameObject.SetActive(false);
 			}

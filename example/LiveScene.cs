@@ -175,6 +175,8 @@ namespace Example
 			var dial = c.gameObject.AddComponent<RoboDial>();
 			dial.limit = 90;
 			dial.dial = Ui.Image(c.gameObject, "Dial").rectTransform;
+			// The dial's grip, at its rim: a drag on it turns the dial around its centre.
+			Place(Ui.Image(dial.dial.gameObject, "DialGrip").gameObject, 0, 70, 40, 40);
 			dial.progress = Ui.Image(c.gameObject, "Progress");
 			dial.onDial = new RoboDial.DialEvent();
 			dial.onDial.AddPersistentListener(c.SetServo);

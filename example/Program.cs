@@ -16,7 +16,7 @@ namespace Example
 	///   tap NAME        a tap on the active object of that name (or showing that text)
 	///   type NAME TEXT  types TEXT into that input field and closes the keyboard
 	///   drag NAME TARGET [DX DY]  press on NAME, drag and release over TARGET (DX,DY from its centre)
-	///   drag NAME DX DY press on NAME, move by DX,DY and release
+	///   drag NAME DX DY press on NAME (which may hold spaces), move by DX,DY and release
 	///   wait SECONDS    lets time pass
 	///   scene NAME      opens a scene that nothing in the app opens
 	///   robot drop|back the robot drops the connection, or comes back in range
@@ -99,11 +99,17 @@ namespace Example
 
 		static float Number(string word) { return float.Parse(word, System.Globalization.CultureInfo.InvariantCulture); }
 
+		static bool IsNumber(string word) { return float.TryParse(word, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _); }
+
 		/// <summary>drag NAME TARGET [DX DY] drops NAME on TARGET; drag NAME DX DY moves NAME's press by DX,DY.</summary>
 		static void Drag(string[] words)
 		{
+			// drag NAME DX DY, where NAME may hold spaces ("Round Handle"): the words before two numbers, when they name one object.
+			int n = words.Length;
+			if (n > 4 && IsNumber(words[n - 2]) && IsNumber(words[n - 1]) && Find(string.Join(" ", words, 1, n - 3)) != null)
+				words = new[] { words[0], string.Join(" ", words, 1, n - 3), words[n - 2], words[n - 1] };
 			GameObject item = words.Length > 2 ? Find(words[1]) : null;
-			bool byDelta = words.Length == 4 && float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _);
+			bool byDelta = words.Length == 4 && IsNumber(words[2]);
 			GameObject target = byDelta ? item : words.Length > 2 ? Find(words[2]) : null;
 			if (item == null || target == null)
 			{

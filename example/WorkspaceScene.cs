@@ -567,6 +567,9 @@ namespace Example
 			a.putDown = Ui.Add<Toggle>(p, "PutDownToggle");
 			a.pickUp = Ui.Add<Toggle>(p, "PickUpToggle");
 			a.movement = Ui.Add<Toggle>(p, "MovementToggle");
+			a.putDown.isOn = true;
+			OneOf(a.putDown, a.pickUp, a.movement);
+			foreach (Toggle t in new[] { a.putDown, a.pickUp, a.movement }) Relay.On(t, a.TypeChanged);
 			a.dots = new[] { Ui.Image(p, "PutDownDot").gameObject, Ui.Image(p, "PickUpDot").gameObject, Ui.Image(p, "MovementDot").gameObject };
 			return a;
 		}

@@ -248,6 +248,7 @@ namespace Tests
 
 			// Challenge 2's preview stops in its state 1, whose id the child's start state takes: a run still plays it.
 			Assert.True(Tap("Challenge2"));
+			Assert.True(Rig.Named("Triggers").GetComponent<Button>().interactable);
 			int previewed = rig.Robot.Received(Commands.Robo_1_1_Command.SOUND).Count;
 			Assert.True(Tap("Sounds"));
 			Assert.True(Drop("Sound1", 0, 0));

@@ -45,12 +45,14 @@ namespace Tests
 			return e;
 		}
 
-		/// <summary>Turns a dial a quarter turn, from its right edge to its top.</summary>
+		/// <summary>Turns a dial a quarter turn to the left by its grip, from the rim's top.</summary>
 		static void Turn(GameObject dial)
 		{
-			PointerEventData e = Pointer.Down(dial);
-			Pointer.Move(e, dial.transform.position + new Vector3(90, 0, 0), dial);
-			Pointer.Move(e, dial.transform.position + new Vector3(0, 90, 0), dial);
+			GameObject grip = dial.transform.Find("Dial/DialGrip").gameObject;
+			Vector3 rim = grip.transform.position - dial.transform.position;
+			PointerEventData e = Pointer.Down(grip);
+			Pointer.Move(e, grip.transform.position, dial);
+			Pointer.Move(e, dial.transform.position + new Vector3(-rim.y, rim.x, 0), dial);
 			Pointer.Up(e);
 		}
 

@@ -48,10 +48,10 @@ namespace Tests
 			return rig;
 		}
 
-		/// <summary>Drags a dock item into the workspace and taps the new block: its settings popup opens.</summary>
+		/// <summary>Drags a dock item into the workspace (none: the block is there) and taps the block: its settings popup opens.</summary>
 		static void OpenBlock<T>(string item) where T : Action
 		{
-			Pointer.Drag(Rig.Named(item), null, new Vector3(0, 200, 0));
+			if (item != null) Pointer.Drag(Rig.Named(item), null, new Vector3(0, 200, 0));
 			Engine.Run(0.5f);
 			Pointer.Tap(Rig.Find<T>().gameObject);
 			Engine.Run(0.5f);
@@ -86,6 +86,9 @@ namespace Tests
 			Assert.All(chunks, c => Assert.True(c.Length <= 255));
 			Assert.Equal(file, rig.Robot.Files["2.ogg"]);
 
+			// Opened again, the block shows the slot full: a tap plays it.
+			Tap("ClosePopup");
+			OpenBlock<UserSoundAction>(null);
 			Tap("Slot2");
 			Rig.Until(() => rig.Robot.Played.Contains("user sound 2"));
 			Tap("DeleteSlot2");

@@ -123,10 +123,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J17_AServoPlacedAndTurnedInItsPanelGoesToThatAngle()
+		public void J17_AServoTurnedAndAnAccelerometerTypeTappedInTheirPanelsRunAsSet()
 		{
-			var rig = Open();
-			Place("Movement", "Servo2", 0, 0);
+			var rig = Open(Program(new[] { St(1, -200, new ServoDataHolder.ServoActionXml { type = "servo", index = 1 }), St(2, 200) },
+				Link(1, 2, "and", new AccelerometerTriggerDataHolder.AccelerometerTriggerXml { type = "accelerometer", condition = 0 })));
+			// The accelerometer trigger's panel: a tap on its movement toggle.
+			Tap(Object.FindObjectOfType<AccelerometerTriggerDataHolder>().gameObject);
+			Tap("MovementToggle");
+			Tap("ClosePopup");
 			Tap(Object.FindObjectOfType<ServoDataHolder>().gameObject);
 			// The dial's handle from its top (0°) a quarter turn to the left: 90°.
 			GameObject handle = Rig.Named("ServoDialHandle");
@@ -135,6 +139,7 @@ namespace Tests
 			Tap("ClosePopup");
 			Tap("Start");
 			Assert.Equal(new byte[] { 1, 0, 90 }, rig.Robot.Received(Commands.Robo_1_1_Command.SERVO).Single().Skip(1));
+			Assert.Equal(2, rig.Robot.Received(Commands.Robo_1_1_Command.T_ACCELEROMETER).Single().Last());
 		}
 
 		[Fact]

@@ -122,6 +122,8 @@ public class RecordButton : MonoBehaviour {
         // Reached through TransferFinishedEvent, which calls Press once the file has been sent.
         case State.Transferring:
         state = State.Full;
+        // The slot now holds a sound, as the robot's userSounds mask will report it.
+        RoboInterface.userSounds |= (byte)(1 << number);
         settings.StopTransfer();
         break;
 
