@@ -68,11 +68,14 @@ public static class RoboPlugin
 	private static AndroidJavaObject activity;
 	
 	/// <summary>
-	/// Runs on first use of the class: registers the callback with the current activity and creates
-	/// a helper object.
+	/// Runs on first use of the class, on the main thread: readies the main-thread runner before any
+	/// callback can arrive on the Java thread, registers the callback with the current activity and
+	/// creates a helper object.
 	/// </summary>
 	static RoboPlugin()
 	{
+		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(UnityThreadRunner).TypeHandle);
+
 		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
 			activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
@@ -87,11 +90,14 @@ public static class RoboPlugin
 	[MonoPInvokeCallback(typeof(DeviceDiscoveredEventHandler))]
 	public static void onDeviceDiscovered(string identifier, string name)
 	{
-		if (!names.ContainsKey(identifier))
+		lock (names)
 		{
-			// Stores the name without a leading "RW_", e.g. "RW_Rex" becomes "Rex"; the first name
-			// seen for an identifier is kept.
-			names[identifier] = name.StartsWith("RW_") ? name.Substring(3) : name;
+			if (!names.ContainsKey(identifier))
+			{
+				// Stores the name without a leading "RW_", e.g. "RW_Rex" becomes "Rex"; the first name
+				// seen for an identifier is kept.
+				names[identifier] = name.StartsWith("RW_") ? name.Substring(3) : name;
+			}
 		}
 
 		if (DeviceDiscoveredEvent != null)
@@ -185,9 +191,9 @@ public static class RoboPlugin
 	public static string LastName
 	{
         // Falls back to "Robo" when no device has been connected or it has no known name.
-        get { return lastDevice != null && names.ContainsKey(lastDevice) ? names[lastDevice] : "Robo"; }
+        get { lock (names) return lastDevice != null && names.ContainsKey(lastDevice) ? names[lastDevice] : "Robo"; }
 		// Requires a prior ConnectDevice, since a null key throws.
-		set { names[lastDevice] = value; }
+		set { lock (names) names[lastDevice] = value; }
 	}
 	
 	public static void ConnectDevice(string identifier)

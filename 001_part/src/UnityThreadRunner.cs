@@ -12,7 +12,8 @@ public class UnityThreadRunner : MonoBehaviour
 	private static Queue<Command> commands;
 	
 	/// <summary>
-	/// Creates its own persistent host object the first time the class is used.
+	/// Creates its own persistent host object the first time the class is used, which has to be on the
+	/// main thread: RoboPlugin sees to that before its callbacks can arrive on the Java thread.
 	/// </summary>
 	static UnityThreadRunner()
 	{

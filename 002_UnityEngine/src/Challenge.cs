@@ -51,6 +51,7 @@ public class Challenge : MonoBehaviour {
             var www = UnityWebRequest.Get(path);
             yield return www.SendWebRequest();
             contents = www.downloadHandler.text;
+            www.Dispose();
         } else {
             contents = File.ReadAllText(path);
         }

@@ -113,7 +113,7 @@ public class ConnectionManager : MonoBehaviour {
 
 		// Names over 16 characters are cut and ellipsised, e.g. 20 characters become 16 plus
 		// "...".
-		button.GetComponentInChildren<Text>().text = name.Length > 16 ? name.Substring(0, 16) + "..." : name;
+		button.GetComponentInChildren<Text>(true).text = name.Length > 16 ? name.Substring(0, 16) + "..." : name;
 		// Refreshed on every sighting; Update drops buttons not seen for 5 seconds.
 		button.time = Time.time;
 
@@ -176,8 +176,8 @@ public class ConnectionManager : MonoBehaviour {
 			}
 		}
 
-		// With no devices listed the spinner shows again.
-		if (buttons.Count == 0 && spinner) {
+		// With no devices shown the spinner shows again.
+		if (!buttons.Values.Any(b => b.robo || showAllDevices) && spinner) {
 			spinner.SetActive(true);
 		}
 	}

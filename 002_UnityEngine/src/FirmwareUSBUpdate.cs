@@ -27,6 +27,11 @@ public class FirmwareUSBUpdate : MonoBehaviour
     {
         RoboInterface.BatteryEvent -= BatteryEvent;
         RoboInterface.FirmwareVersionEvent -= UpdateFinished;
+        // An install that never reported its new version lets the screen sleep again.
+        if (updateStarted)
+        {
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
+        }
     }
 
     void BatteryEvent(byte capacity, byte mode)

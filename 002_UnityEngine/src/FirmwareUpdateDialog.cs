@@ -287,13 +287,14 @@ public class FirmwareUpdateDialog : MonoBehaviour
 
         updating = true;
         // Keeps the tablet awake during the download and install; undone in
-        // FirmwareVersionChanged.
+        // FirmwareVersionChanged, UpdateOk and Cancel.
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
     }
 
     public void UpdateOk()
     {
         updating = false;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
         CloseAllDialogs();
         gameObject.SetActive(false);
     }
@@ -315,6 +316,7 @@ public class FirmwareUpdateDialog : MonoBehaviour
     public void Cancel()
     {
         RoboInterface.FirmwareUpdate(false, false);
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
         CloseAllDialogs();
         gameObject.SetActive(false);
     }

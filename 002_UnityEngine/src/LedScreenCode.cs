@@ -127,9 +127,9 @@ public class LedScreenCode : UIBehaviour, IPointerDownHandler, IDragHandler, IIn
     /// </summary>
     public void SetMatrix(bool[,] matrix)
     {
-        for (int y = 0; y < 8; y++)
+        for (int y = 0; y < size; y++)
         {
-            for (int x = 0; x < 8; x++)
+            for (int x = 0; x < size; x++)
             {
                 value[y,x] = matrix[y, x];
                 RefreshImage(x, y);

@@ -227,6 +227,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
             var www = UnityWebRequest.Get(path);
             yield return www.SendWebRequest();
             data = www.downloadHandler.data;
+            www.Dispose();
         } else {
             data = File.ReadAllBytes(path);
         }
@@ -241,11 +242,13 @@ public class NewFirmwareUpdate : MonoBehaviour {
                 // Polled each frame instead of awaited so errors are seen before isDone.
                 if (www.isNetworkError || www.isHttpError) {
                     Debug.Log("error: " + www.error + " code: " + www.responseCode);
+                    www.Dispose();
                     break;
                 }
 
                 if (www.isDone) {
                     Debug.Log("Put upload complete!");
+                    www.Dispose();
                     yield break;
                 }
 

@@ -106,6 +106,7 @@ public class NewTestScenario : MonoBehaviour {
             var www = UnityWebRequest.Get(path);
             yield return www.SendWebRequest();
             data = www.downloadHandler.data;
+            www.Dispose();
         } else {
             data = File.ReadAllBytes(path);
         }
@@ -119,8 +120,10 @@ public class NewTestScenario : MonoBehaviour {
 
             if (www.isNetworkError || www.isHttpError) {
                 Debug.Log("error: " + www.error + " code: " + www.responseCode);
+                www.Dispose();
             } else {
                 Debug.Log("Put upload complete!");
+                www.Dispose();
                 break;
             }
         }

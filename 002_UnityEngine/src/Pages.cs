@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// Horizontal pager: pages sit side by side one width apart, and offset is the scroll distance in
 /// local units (page index times width when settled).
 /// </summary>
-public class Pages : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHandler, IEventSystemHandler
+public class Pages : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHandler, IInitializePotentialDragHandler, IEventSystemHandler
 {
 	/// <summary>
 	/// Swipe speed in local units per second above which a release moves one page further than

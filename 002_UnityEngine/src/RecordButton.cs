@@ -147,7 +147,7 @@ public class RecordButton : MonoBehaviour {
       settings.StartRecord(clip);
       yield return new WaitForSeconds(5);
       // An auto stop happens only if the user has not already pressed stop.
-      if(Microphone.IsRecording(null)) {
+      if(state == State.Recording && Microphone.IsRecording(null)) {
         Microphone.End(null);
         Press();
       }

@@ -93,11 +93,10 @@ public class RemoteService
 	/// <param name="value"></param>
 	public void SetMatrix(int index, byte[] value)
 	{
-		// The stored array is the caller's own instance, so later edits to it by the caller are
-		// not seen as changes.
+		// A copy is stored, so later edits by the caller to its own array are seen as changes.
 		if (!matrices[index].SequenceEqual(value))
 		{
-			matrices[index] = value;
+			matrices[index] = (byte[])value.Clone();
 			matricesChanged[index] = true;
 		}
 	}

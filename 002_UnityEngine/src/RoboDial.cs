@@ -59,6 +59,7 @@ public class RoboDial : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
         // The stored value is clamped only at the end, so overshooting past limit mid-drag does
         // not shift where the dial returns from.
         current = Mathf.Clamp(current, -limit, limit);
+        dial.localRotation = Quaternion.Euler(0, 0, current);
 
         if (onDialEnd != null)
         {

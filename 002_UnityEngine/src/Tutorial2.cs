@@ -44,6 +44,7 @@ public class Tutorial2 : Tutorial
             var www = UnityWebRequest.Get(path);
             yield return www.SendWebRequest();
             contents = www.downloadHandler.text;
+            www.Dispose();
         }
         else contents = File.ReadAllText(path);
 

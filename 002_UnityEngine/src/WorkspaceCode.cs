@@ -266,6 +266,7 @@ public class WorkspaceCode : MonoBehaviour {
 			UnityWebRequest www = UnityWebRequest.Get(path);
 			yield return www.SendWebRequest ();
 			contents = www.downloadHandler.text;
+			www.Dispose();
 		} else
 			contents = File.ReadAllText(path);
 		try {

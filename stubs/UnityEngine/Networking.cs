@@ -52,8 +52,8 @@ namespace UnityEngine.Networking
 	}
 
 	// A file path or file:// URL reads (GET) or writes (PUT) the file; http and https go through HttpClient.
-	// The work runs on a background task; isDone turns true when it has finished.
-	public class UnityWebRequest
+	// The work runs on a background task; isDone turns true when it has finished. Dispose lets go of the download handler.
+	public class UnityWebRequest : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
@@ -93,6 +93,8 @@ namespace UnityEngine.Networking
 
 		// Seconds; 0 waits without limit.
 		public int timeout { get; set; }
+
+		public void Dispose() { downloadHandler = null; }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
