@@ -21,11 +21,11 @@ public class DataHolder : MonoBehaviour
 	}
 
     /// <summary>
-    /// Always returns false, so no two holders ever compare equal, not even a holder with itself.
+    /// A holder equals only itself; subclasses may compare their settings instead.
     /// </summary>
     public override bool Equals(object other)
     {
-        return false;
+        return base.Equals(other);
     }
 
 	public virtual void RefreshService(StateService service)
