@@ -216,6 +216,15 @@ namespace Tests
 			// The last module taken off hides the overlay.
 			rig.Robot.ChangeModules(0xFC, 0x7F, 3, 0, 0, 0, 0, 0);
 			Rig.Until(() => !update.canvas.gameObject.activeSelf);
+
+			// A failed update (status 5) keeps the module waiting and offers the button again.
+			rig.Robot.Send(Commands.RoboCommand.MODULE_UPDATE, 0x23, 2, Robot.ModuleNeedsUpdate, (byte)ModuleType.Motor);
+			Rig.Until(() => update.canvas.gameObject.activeSelf);
+			Tap("UpdateModules");
+			Assert.False(update.button.gameObject.activeSelf);
+			rig.Robot.Send(Commands.RoboCommand.MODULE_UPDATE, 0x23, 2, 5, (byte)ModuleType.Motor);
+			Rig.Until(() => update.button.gameObject.activeSelf);
+			Assert.Equal("Some of the connected modules need an update!", update.message.text);
 		}
 
 		[Fact]

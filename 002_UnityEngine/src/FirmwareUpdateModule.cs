@@ -89,6 +89,13 @@ public class FirmwareUpdateModule : MonoBehaviour
                     }
                 }
                 break;
+            case Status.Failed:
+                // A failed head stays in the queue, and the button offers its update again.
+                if (modules.First != null && modules.First.Value.address == address && modules.First.Value.type == type)
+                {
+                    CheckModules();
+                }
+                break;
             default:
                 break;
         }
