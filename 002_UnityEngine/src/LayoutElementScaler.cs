@@ -25,6 +25,5 @@ public class LayoutElementScaler : MonoBehaviour
 	{
 		element.preferredWidth = width * transform.localScale.x;
 		element.preferredHeight = height * transform.localScale.y;
-		Debug.Break();
 	}
 }
