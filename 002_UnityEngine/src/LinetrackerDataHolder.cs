@@ -51,11 +51,13 @@ public class LinetrackerDataHolder : DataHolder
 
 	public override ActionXml CreateActionXml()
 	{
-		// kp, kd and index are not saved, so after loading they keep their Inspector values.
 		return new LinetrackerXml {
 			type = action.type,
+			index = action.elementNumber,
 			reverse = reverse,
-			speed = speed
+			speed = speed,
+			kp = kp,
+			kd = kd
 		};
 	}
 
@@ -64,6 +66,8 @@ public class LinetrackerDataHolder : DataHolder
 		base.ReadActionXml (xml);
 		reverse = ((LinetrackerXml)xml).reverse;
 		speed = ((LinetrackerXml)xml).speed;
+		kp = ((LinetrackerXml)xml).kp;
+		kd = ((LinetrackerXml)xml).kd;
 	}
 
 	public class LinetrackerXml : ActionXml
@@ -73,5 +77,11 @@ public class LinetrackerDataHolder : DataHolder
 
 		[XmlAttribute("reverse")]
 		public bool reverse;
+
+		[XmlAttribute("kp")]
+		public int kp;
+
+		[XmlAttribute("kd")]
+		public int kd;
 	}
 }
