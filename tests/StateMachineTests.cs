@@ -54,7 +54,7 @@ namespace Tests
 				new ServoDataHolder.ServoActionXml { type = "servo", index = 1, angle = -45, angle2 = 30, speed = 50 },
 				new TurnDataHolder.TurnActionXml { type = "turn", angle = 90, angle2 = 45, speed = 70 },
 				new DriveDataHolder.DriveActionXml { type = "drive", distance = 40, speed = 80, reverse = true },
-				new LinetrackerDataHolder.LinetrackerXml { type = "linetracker", index = 1, speed = 60, reverse = true, kp = 12, kd = 5 },
+				new LinetrackerDataHolder.LinetrackerXml { type = "linetracker", index = 1, speed = 60, reverse = true, kp = 12, kpSpecified = true, kd = 5, kdSpecified = true },
 				new LightDataHolder.LightActionXml { type = "light", index = 1, red = 1, green = 0.5f, brightness = 60, time = 3, random = true },
 				new BlinkDataHolder.BlinkActionXml { type = "blink", blue = 1, times = 4, frequency = 2 },
 				new ScreenDataHolder.ScreenActionXml { type = "screen", time = 2, rows = new[] { 1, 2, 4, 8, 16, 32, 64, 128 } },

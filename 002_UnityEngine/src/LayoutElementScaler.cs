@@ -25,5 +25,6 @@ public class LayoutElementScaler : MonoBehaviour
 	{
 		element.preferredWidth = width * transform.localScale.x;
 		element.preferredHeight = height * transform.localScale.y;
+		Debug.Break();
 	}
 }

@@ -57,7 +57,9 @@ public class LinetrackerDataHolder : DataHolder
 			reverse = reverse,
 			speed = speed,
 			kp = kp,
-			kd = kd
+			kpSpecified = true,
+			kd = kd,
+			kdSpecified = true
 		};
 	}
 
@@ -66,8 +68,9 @@ public class LinetrackerDataHolder : DataHolder
 		base.ReadActionXml (xml);
 		reverse = ((LinetrackerXml)xml).reverse;
 		speed = ((LinetrackerXml)xml).speed;
-		kp = ((LinetrackerXml)xml).kp;
-		kd = ((LinetrackerXml)xml).kd;
+		// A block saved without its gains keeps the prefab's.
+		if (((LinetrackerXml)xml).kpSpecified) kp = ((LinetrackerXml)xml).kp;
+		if (((LinetrackerXml)xml).kdSpecified) kd = ((LinetrackerXml)xml).kd;
 	}
 
 	public class LinetrackerXml : ActionXml
@@ -80,8 +83,12 @@ public class LinetrackerDataHolder : DataHolder
 
 		[XmlAttribute("kp")]
 		public int kp;
+		[XmlIgnore]
+		public bool kpSpecified;
 
 		[XmlAttribute("kd")]
 		public int kd;
+		[XmlIgnore]
+		public bool kdSpecified;
 	}
 }
