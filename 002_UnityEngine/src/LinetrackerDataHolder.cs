@@ -51,11 +51,15 @@ public class LinetrackerDataHolder : DataHolder
 
 	public override ActionXml CreateActionXml()
 	{
-		// kp, kd and index are not saved, so after loading they keep their Inspector values.
 		return new LinetrackerXml {
 			type = action.type,
+			index = action.elementNumber,
 			reverse = reverse,
-			speed = speed
+			speed = speed,
+			kp = kp,
+			kpSpecified = true,
+			kd = kd,
+			kdSpecified = true
 		};
 	}
 
@@ -64,6 +68,9 @@ public class LinetrackerDataHolder : DataHolder
 		base.ReadActionXml (xml);
 		reverse = ((LinetrackerXml)xml).reverse;
 		speed = ((LinetrackerXml)xml).speed;
+		// A block saved without its gains keeps the prefab's.
+		if (((LinetrackerXml)xml).kpSpecified) kp = ((LinetrackerXml)xml).kp;
+		if (((LinetrackerXml)xml).kdSpecified) kd = ((LinetrackerXml)xml).kd;
 	}
 
 	public class LinetrackerXml : ActionXml
@@ -73,5 +80,15 @@ public class LinetrackerDataHolder : DataHolder
 
 		[XmlAttribute("reverse")]
 		public bool reverse;
+
+		[XmlAttribute("kp")]
+		public int kp;
+		[XmlIgnore]
+		public bool kpSpecified;
+
+		[XmlAttribute("kd")]
+		public int kd;
+		[XmlIgnore]
+		public bool kdSpecified;
 	}
 }
