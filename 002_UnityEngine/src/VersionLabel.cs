@@ -6,10 +6,8 @@ public class VersionLabel : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        // The second call immediately overwrites the first, so the label starts with an empty
-        // firmware field until the event fires.
+        // Shows the version already known at start, then follows later changes.
         RefreshVersion(RoboInterface.firmwareVersion);
-        RefreshVersion(string.Empty);
         RoboInterface.FirmwareVersionEvent += RefreshVersion;
     }
 
