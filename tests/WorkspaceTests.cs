@@ -110,6 +110,10 @@ namespace Tests
 			Assert.Equal(new[] { "clicked", "timer" }, link.Triggers.Select(t => t.type).OrderBy(t => t));
 			Assert.Same(states[0], Object.FindObjectOfType<ProgramPointer>().GetComponentInParent<State>());
 			Assert.True(WorkspaceCode.projectChanged);
+			// A trigger dropped where nothing is hit, far from the link, is discarded.
+			Pointer.Drag(link.Triggers.Single(t => t.type == "timer").gameObject, null, new Vector3(Screen.width * 3, 0));
+			Engine.Run(0.5f);
+			Assert.Equal("clicked", Object.FindObjectsOfType<Trigger>().Single().type);
 
 			// The eraser removes a tapped link; the start state dropped on the bin goes, and the start moves on.
 			Tap("Eraser");

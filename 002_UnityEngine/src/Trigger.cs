@@ -131,8 +131,9 @@ public class Trigger : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragH
         canvasGroup.blocksRaycasts = true;
         FindObjectOfType<DeleteAreaCode>().Animate(false);
         // The trash-bin hit test comes before snapping, so a drop on the bin always destroys the
-        // trigger even if a link is near.
-        if (eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<DeleteAreaCode>() != null)
+        // trigger even if a link is near. A drop over nothing hits no object.
+        GameObject hit = eventData.pointerCurrentRaycast.gameObject;
+        if (hit && hit.GetComponentInParent<DeleteAreaCode>() != null)
         {
             Debug.Log("trigger removed with trash bin");
             Destroy(gameObject);
