@@ -46,6 +46,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheStatesOfALoopRunInTurnAndATextNeverTypedIsSentEmpty()
+		{
+			StateXml loop = new StateXml { id = 2, loop = true, states = { St(3, -100, Led(0)), St(4, 100, Led(1)) } };
+			var rig = Open(Program(new[] { St(1, -400, new ScreenTextDataHolder.ScreenTextActionXml { type = "screentext" }), loop }, Link(1, 2, "and")));
+			Tap("Start");
+			Rig.Until(() => !Rig.Find<WorkspaceCode>().Running);
+			Assert.Equal(0, rig.Robot.Received(Commands.Robo_1_1_Command.LED_SCREEN_TEXT1).Single()[5]);
+			Assert.Equal(new byte[] { 0, 1 }, rig.Robot.Received(Commands.Robo_1_1_Command.LED).Select(f => f[1]));
+		}
+
+		[Fact]
 		public void EveryActionAndTriggerTypeIsSavedAsItWasLoaded()
 		{
 			ActionXml[] actions =

@@ -22,8 +22,8 @@ public class ScreenTextDataHolder : DataHolder
 	public override StateMachine.Action GetStateMachineAction()
 	{
 		return new StateMachine.Action ((id) => {
-			// ASCII encoding turns any character outside ASCII into '?'. A null text throws here.
-			byte[] bytes = Encoding.ASCII.GetBytes (text);
+			// ASCII encoding turns any character outside ASCII into '?'. A text never typed is sent empty.
+			byte[] bytes = Encoding.ASCII.GetBytes (text ?? "");
 			// The header call has to come before the text payload call.
 			RoboInterface.Robo_1_1_SetLedScreenText1 (id, this.action.elementNumber, rotation, repeat, rate, bytes);
 			RoboInterface.Robo_1_1_SetLedScreenText2 (bytes);

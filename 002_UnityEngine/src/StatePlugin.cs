@@ -22,15 +22,16 @@ public class StatePlugin : MonoBehaviour
 	{
 		LoopStateContainer loopContainer = GetComponentInParent<LoopStateContainer>();
 		int index = 0;
+		int transitionId = 0;
 		State currentState = state;
 		if (loopContainer != null)
 		{
 			index = System.Array.IndexOf(loopContainer.states, state);
-			// A loop state that is not the last one just moves on to the next state in the loop.
+			// A loop state that is not the last one moves on to the next state in the loop when its
+			// actions finish.
 			if (index != (loopContainer.states.Length - 1))
 			{
-				service.Transition = loopContainer.states[index + 1].GetComponentInChildren<StatePlugin>().Service.Id;
-				return;
+				transitionId = loopContainer.states[index + 1].GetComponentInChildren<StatePlugin>().Service.Id;
 			}
 			else
 			{
@@ -52,13 +53,12 @@ public class StatePlugin : MonoBehaviour
 			transitionPrefab = t;
 		}
 		StateMachine.Transition stateMachineTransition = null;
-		int transitionId = 0;
 		if (transitionPrefab)
-		{
 			transitionId = transitionPrefab.to.GetComponentInChildren<StatePlugin>().Service.Id;
+		if (transitionId != 0)
 			stateMachineTransition = new StateMachine.Transition(transitionId, StateMachine.Transition.Operator.And);
-			service.Transition = (byte)transitionId;
-		}
+		// 0 when no transition is taken once the actions finish.
+		service.Transition = (byte)transitionId;
 
 		StateMachine.State stateMachineState = new StateMachine.State(stateMachineTransition);
 		foreach (Action action in container.Actions)
