@@ -345,5 +345,25 @@ namespace Tests
 			Assert.Equal(new byte[] { 100 }, rig.Robot.Received(Commands.RoboGui.LONG_TEST).Single());
 			Assert.Equal("connection", Engine.ActiveScene);
 		}
+
+		[Fact]
+		public void TheBoardTestTellsOfAnUpdateThatLeftTheOldVersion()
+		{
+			var rig = Connected("2.1.0", batteryMode: 1);
+			rig.Robot.NewFirmware = "2.1.0";
+			rig.Load(Example.BoardTestScene.Name);
+			var t = Rig.Find<NewTestScenario>();
+			Engine.Run(0.5f);
+			rig.Robot.ChangeBattery(80, 2);
+			Rig.Until(() => t.batteryButtonDone.interactable);
+			Tap("BatteryDone");
+			Tap("OtaWiFiSettings");
+			rig.Robot.JoinAccessPoint();
+			Assert.True(t.spinner.activeSelf);
+			Rig.Until(() => rig.Robot.Uploaded != null, 300);
+			Rig.Until(() => !t.spinner.activeSelf);
+			Assert.Equal("更新不成功，请再试一次 - update not successful, try again!", t.otaLabel.text);
+			Assert.False(Active("LongTermTest"));
+		}
 	}
 }

@@ -68,8 +68,8 @@ public class NewTestScenario : MonoBehaviour {
         }
 
         // The first report (oldVersion null) is the version before the update; a later different
-        // version is the result.
-        if (oldVersion != version) {
+        // version, or any version once the upload is done, is the result.
+        if (oldVersion != version || updateStarted) {
             spinner.SetActive(false);
             if (version == "2.3.0") {
                 if (oldVersion == null) {
