@@ -489,9 +489,8 @@ public class StateService
 		this.transition = 0;
 		this.transitionInLoop = 0;
 		this.loopCount = 0;
-		// Leaves 2 action bytes where construction gives 5, which changes the length of the data
-		// written by Send.
-		this.actions = new byte[2];
+		// 5 action bytes, as at construction, so Send writes a record of the same length.
+		this.actions = new byte[5];
 		this.motors = new MotorInfo[2];
 		this.servos = new ServoInfo[1];
 		this.leds = new LedInfo[1];
