@@ -98,7 +98,7 @@ public class ScrollSnap : UIBehaviour, IBeginDragHandler, IEndDragHandler, ILayo
 	}
 
     public void SetTarget(int index) {
-        // The index is not range-checked; it must be below the child count captured in Awake.
+        // An index past the child count captured in Awake keeps the content where it is.
         target = index;
         force = true;
 
@@ -149,7 +149,8 @@ public class ScrollSnap : UIBehaviour, IBeginDragHandler, IEndDragHandler, ILayo
     }
 
     Vector3 GetTargetPosition(int index) {
-        Vector3 target = snapPositions[index];
+        // Content without children at Awake has no snap position: the current one stands.
+        Vector3 target = index < snapPositions.Length ? snapPositions[index] : scrollRect.content.localPosition;
         Vector3 pos = scrollRect.content.localPosition;
 
         // Axes that are not snapped keep the current content coordinate, so snapping never moves
