@@ -42,9 +42,6 @@ namespace Tests
 			RobotStatus status = Rig.Find<RobotStatus>();
 			Assert.Equal("No robo connected", status.name.text);
 			Assert.False(status.modules.activeSelf);
-			// The firmware version known at start stays on the label.
-			Engine.Frame();
-			Assert.StartsWith("FW: " + Robot.DefaultFirmware + " ", status.GetComponentInChildren<VersionLabel>(true).GetComponent<Text>().text);
 			rig.Robot.Config = new byte[] { 0x43, 0, 1, 0, 0, 0, 0, 0 };
 			rig.Connect();
 

@@ -6,8 +6,10 @@ public class VersionLabel : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        // Shows the version already known at start, then follows later changes.
+        // The second call immediately overwrites the first, so the label starts with an empty
+        // firmware field until the event fires.
         RefreshVersion(RoboInterface.firmwareVersion);
+        RefreshVersion(string.Empty);
         RoboInterface.FirmwareVersionEvent += RefreshVersion;
     }
 
