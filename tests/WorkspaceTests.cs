@@ -120,6 +120,12 @@ namespace Tests
 			Engine.Run(0.5f);
 			Assert.Same(states[1], Object.FindObjectsOfType<State>().Single());
 			Assert.Same(states[1], Object.FindObjectOfType<ProgramPointer>().GetComponentInParent<State>());
+
+			// A loop made around the state inside a loop: each loop lays out and sizes by its own row.
+			for (int i = 0; i < 2; i++) { Tap("Loop"); Tap(states[1].gameObject); }
+			LoopStateContainer inner = states[1].GetComponentInParent<LoopStateContainer>();
+			Assert.Equal(new Vector2(360, 360), inner.transform.parent.GetComponentInParent<LoopStateContainer>().GetComponent<RectTransform>().sizeDelta);
+			Assert.Equal(Vector3.zero, states[1].transform.localPosition);
 		}
 
 		[Fact]

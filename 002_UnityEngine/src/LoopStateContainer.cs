@@ -23,7 +23,7 @@ public class LoopStateContainer : StateContainer
         if (!parentContainer) return;
 
         // move all states that are in this loop into the parent container
-        State[] states = GetComponentsInChildren<State>();
+        State[] states = this.states;
         foreach (State state in states)
         {
             parentContainer.PinState(state);
@@ -46,7 +46,7 @@ public class LoopStateContainer : StateContainer
 
     public override void PlaceStates()
     {
-        State[] states = GetComponentsInChildren<State>();
+        State[] states = this.states;
         // Sorting by world x keeps the row order matching where states were dropped.
         System.Array.Sort(
             states, 
@@ -56,7 +56,7 @@ public class LoopStateContainer : StateContainer
         float height = 0;
         foreach (State state in states)
         {
-            // Skips the loop's own State, which the search also returns.
+            // Skips the loop's own State, should it be among the states.
             if (state.gameObject == gameObject)
             {
                 continue;
