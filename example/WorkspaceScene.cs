@@ -333,7 +333,8 @@ namespace Example
 			Settings(triggerPrefabs["linetracker_trigger"], LinetrackerTriggerSettingsPrefab());
 			Settings(triggerPrefabs["clock"], ClockSettingsPrefab());
 			Settings(triggerPrefabs["limiter"], LimiterSettingsPrefab());
-			Settings(loopPrefab, LoopSettingsPrefab());
+			// The loop's panel opens from its counter: a press on the loop itself picks it up.
+			Settings(loopPrefab.GetComponent<LoopDataHolder>().counter, LoopSettingsPrefab());
 		}
 
 		/// <summary>A state: a circle of up to five blocks, with its start step, link handle and loop tool.</summary>
@@ -580,7 +581,7 @@ namespace Example
 			GameObject p = l.gameObject;
 			l.indicator = Ui.Image(p, "Indicator");
 			l.value = Ui.Text(p, "Count");
-			l.slider = Slider(p, "CountSlider", 1, 10, l.UpdateIndicator);
+			l.slider = Slider(p, "CountSlider", 1, 11, l.UpdateIndicator);
 			return l;
 		}
 

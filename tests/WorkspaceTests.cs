@@ -146,6 +146,20 @@ namespace Tests
 			Tap("Start");
 			Assert.Equal(new byte[] { 1, 0, 90 }, rig.Robot.Received(Commands.Robo_1_1_Command.SERVO).Single().Skip(1));
 			Assert.Equal(2, rig.Robot.Received(Commands.Robo_1_1_Command.T_ACCELEROMETER).Single().Last());
+
+			// Stopped: a loop set endless in its panel stays endless when the panel opens again.
+			Tap("Start");
+			Tap("Loop");
+			Tap(Object.FindObjectOfType<ServoDataHolder>().GetComponentInParent<State>().gameObject);
+			LoopDataHolder loop = Object.FindObjectOfType<LoopDataHolder>();
+			Tap(loop.counter.gameObject);
+			handle = Rig.Named("CountSliderHandle");
+			Pointer.Drag(handle, null, handle.transform.position + new Vector3(0, 400));
+			Tap("ClosePopup");
+			Assert.Equal("∞", loop.counter.text);
+			Tap(loop.counter.gameObject);
+			Tap("ClosePopup");
+			Assert.Equal(-1, loop.count);
 		}
 
 		[Fact]

@@ -30,8 +30,8 @@ public class LoopSettings : SettingsCode
 		{
 			base.holder = value;
 			
-			// A stored -1 puts the slider at its lower end, not in the endless range.
-			slider.value = ((LoopDataHolder)holder).count;
+			// An endless count (-1) puts the slider at its upper end, the endless step.
+			slider.value = ((LoopDataHolder)holder).count > 0 ? ((LoopDataHolder)holder).count : slider.maxValue;
 		}
 	}
 	
