@@ -275,6 +275,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void J19_AScreenBlockKeepsItsRotationThroughSaveAndOpen()
+		{
+			var rig = Open(Program(new[] { St(1, 0, new ScreenDataHolder.ScreenActionXml { type = "screen", index = 0, rows = new[] { 1, 0, 0, 0, 0, 0, 0, 0 } }) }));
+			Tap(Object.FindObjectOfType<ScreenDataHolder>().gameObject);
+			Tap("ScreenRotate");
+			Tap("ClosePopup");
+			Tap("Back");
+			Tap("OpenProject");
+			Tap("Start");
+			// Turned a quarter, the first row's first pixel is its last.
+			Assert.Equal(128, rig.Robot.Received(Commands.Robo_1_1_Command.LED_SCREEN).Single()[2]);
+		}
+
+		[Fact]
 		public void J15_ListsRenamesAndDeletesProjects()
 		{
 			var rig = new Rig("Rex");

@@ -72,7 +72,7 @@ public class ScreenDataHolder : DataHolder
 		sxml.type = action.type;
 		sxml.index = action.elementNumber;
 		// Saves the matrix without rotation, one int per row packed the same way as
-		// ByteValueFromMatrix.
+		// ByteValueFromMatrix, and the rotation beside it.
 		for (int y = 0; y < 8; y++) {
 			for (int x = 0; x < 8; x++) {
 				if (matrix [y, x]) {
@@ -81,6 +81,7 @@ public class ScreenDataHolder : DataHolder
 			}
 		}
 		sxml.time = time;
+		sxml.rotation = rotation;
 		return sxml;
 	}
 
@@ -94,12 +95,16 @@ public class ScreenDataHolder : DataHolder
 			}
 		}
 		time = sxml.time;
+		rotation = sxml.rotation;
 	}
 
 	public class ScreenActionXml : ActionXml
 	{
 		[XmlAttribute("time")]
 		public int time;
+
+		[XmlAttribute("rotation")]
+		public int rotation;
 
 		[XmlArray("rows")]
 		[XmlArrayItem("row")]
