@@ -71,12 +71,12 @@ public class SlicedSprite : Graphic
 		vertices[2].position = new Vector2(rect.xMin + rect.width * fmax, rect.yMax);
 		vertices[3].position = new Vector2(rect.xMin + rect.width * fmin, rect.yMax);
 
-		// UVs are pixel positions divided by the sprite's own size, so fill 0.5 on a 100 px sprite
-		// that starts at x 0 gives u 0.5.
-		vertices[0].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmin) / spriteRect.width, spriteRect.yMin / spriteRect.height);
-		vertices[1].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmax) / spriteRect.width, spriteRect.yMin / spriteRect.height);
-		vertices[2].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmax) / spriteRect.width, spriteRect.yMax / spriteRect.height);
-		vertices[3].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmin) / spriteRect.width, spriteRect.yMax / spriteRect.height);
+		// UVs are pixel positions divided by the texture's size, so fill 0.5 on a 100 px sprite
+		// that starts at x 0 of a 200 px texture gives u 0.25.
+		vertices[0].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmin) / sprite.texture.width, spriteRect.yMin / sprite.texture.height);
+		vertices[1].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmax) / sprite.texture.width, spriteRect.yMin / sprite.texture.height);
+		vertices[2].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmax) / sprite.texture.width, spriteRect.yMax / sprite.texture.height);
+		vertices[3].uv0 = new Vector2((spriteRect.xMin + spriteRect.width * fmin) / sprite.texture.width, spriteRect.yMax / sprite.texture.height);
 		
 		vh.Clear();
 		vh.AddUIVertexQuad(vertices);
