@@ -122,12 +122,11 @@ public class Tutorial : ScenarioHelper
 
     protected void ShowFromToTarget(Func<GameObject> a, Vector3 position, System.Action start, System.Action end, Func<bool> predicate)
     {
-        // The target position is set at build time, so the last call wins if several of these
-        // steps share targetGraphic.
-        targetGraphic.transform.localPosition = position;
-
+        // The target position is set when the step starts, so steps sharing targetGraphic each
+        // show their own.
         ShowFromTo(a, () => targetGraphic, () =>
         {
+            targetGraphic.transform.localPosition = position;
             targetGraphic.SetActive(true);
             if (start != null) start();
         }, () =>
