@@ -21,11 +21,10 @@ public class ToggleGraphicColor : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Syncs the toggle's own graphic with isOn; target's color changes only on later value
-	/// changes.
+	/// Syncs target's color with isOn; later value changes keep it in step.
 	/// </summary>
 	void OnEnable() {
-		toggle.targetGraphic.enabled = !toggle.isOn;
+		OnTargetToggleValueChanged(toggle.isOn);
 	}
 
 	void OnTargetToggleValueChanged(bool on) {
