@@ -124,6 +124,12 @@ namespace Tests
 			Engine.Run(0.5f);
 			Assert.Same(states[1], Object.FindObjectsOfType<State>().Single());
 			Assert.Same(states[1], Object.FindObjectOfType<ProgramPointer>().GetComponentInParent<State>());
+
+			// A loop made around the state inside a loop: each loop lays out and sizes by its own row.
+			for (int i = 0; i < 2; i++) { Tap("Loop"); Tap(states[1].gameObject); }
+			LoopStateContainer inner = states[1].GetComponentInParent<LoopStateContainer>();
+			Assert.Equal(new Vector2(360, 360), inner.transform.parent.GetComponentInParent<LoopStateContainer>().GetComponent<RectTransform>().sizeDelta);
+			Assert.Equal(Vector3.zero, states[1].transform.localPosition);
 		}
 
 		[Fact]
@@ -144,6 +150,20 @@ namespace Tests
 			Tap("Start");
 			Assert.Equal(new byte[] { 1, 0, 90 }, rig.Robot.Received(Commands.Robo_1_1_Command.SERVO).Single().Skip(1));
 			Assert.Equal(2, rig.Robot.Received(Commands.Robo_1_1_Command.T_ACCELEROMETER).Single().Last());
+
+			// Stopped: a loop set endless in its panel stays endless when the panel opens again.
+			Tap("Start");
+			Tap("Loop");
+			Tap(Object.FindObjectOfType<ServoDataHolder>().GetComponentInParent<State>().gameObject);
+			LoopDataHolder loop = Object.FindObjectOfType<LoopDataHolder>();
+			Tap(loop.counter.gameObject);
+			handle = Rig.Named("CountSliderHandle");
+			Pointer.Drag(handle, null, handle.transform.position + new Vector3(0, 400));
+			Tap("ClosePopup");
+			Assert.Equal("∞", loop.counter.text);
+			Tap(loop.counter.gameObject);
+			Tap("ClosePopup");
+			Assert.Equal(-1, loop.count);
 		}
 
 		[Fact]
@@ -256,6 +276,20 @@ namespace Tests
 			Place("Lights", "Light1", 0, 0);
 			Tap("Back");
 			Assert.True(File.Exists(CodeFolder + "Rover0.xml"));
+		}
+
+		[Fact]
+		public void J19_AScreenBlockKeepsItsRotationThroughSaveAndOpen()
+		{
+			var rig = Open(Program(new[] { St(1, 0, new ScreenDataHolder.ScreenActionXml { type = "screen", index = 0, rows = new[] { 1, 0, 0, 0, 0, 0, 0, 0 } }) }));
+			Tap(Object.FindObjectOfType<ScreenDataHolder>().gameObject);
+			Tap("ScreenRotate");
+			Tap("ClosePopup");
+			Tap("Back");
+			Tap("OpenProject");
+			Tap("Start");
+			// Turned a quarter, the first row's first pixel is its last.
+			Assert.Equal(128, rig.Robot.Received(Commands.Robo_1_1_Command.LED_SCREEN).Single()[2]);
 		}
 
 		[Fact]
