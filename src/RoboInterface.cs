@@ -299,8 +299,8 @@ public static class RoboInterface
     {
         System.Text.RegularExpressions.Match match =
             System.Text.RegularExpressions.Regex.Match(version, @"(?<major>\d+)\.(?<minor>\d+)\.(?<build>\d+)");
-        int version2;
-        if (match.Success && Int32.TryParse(match.Groups["major"].Value, out version2) && version2 >= 2)
+        int major;
+        if (match.Success && Int32.TryParse(match.Groups["major"].Value, out major) && major >= 2)
         {
             return true;
         }
@@ -491,10 +491,10 @@ public static class RoboInterface
     {
         Debug.Log("Sending command: " + command.ToString("X") + " data: " + BitConverter.ToString(body));
 
-        byte[] commandByte = Serialize(new CommandHeader { command = command, bodySize = (byte)body.Length });
+        byte[] header = Serialize(new CommandHeader { command = command, bodySize = (byte)body.Length });
         byte[] serializedCommand = new byte[CommandHeaderSize + body.Length];
 
-        commandByte.CopyTo(serializedCommand, 0);
+        header.CopyTo(serializedCommand, 0);
         body.CopyTo(serializedCommand, CommandHeaderSize);
 
         if (RoboNetwork.link != null)
@@ -512,9 +512,9 @@ public static class RoboInterface
     public static void SendTime()
     {
         // This is whole seconds since 1970-01-01 UTC. The int cast drops the fraction.
-        int bytes = (int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+        int seconds = (int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
         byte[] body = new byte[5];
-        Array.Copy(BitConverter.GetBytes(bytes), body, 4);
+        Array.Copy(BitConverter.GetBytes(seconds), body, 4);
 
         double hours = (DateTime.Now - DateTime.UtcNow).TotalHours;
         // A negative offset such as UTC-3 gives -6, which the byte cast stores as 0xFA. The
@@ -532,13 +532,13 @@ public static class RoboInterface
 
     public static void SetRunCommand(byte run)
     {
-        byte[] body = new byte[] { (byte)run };
+        byte[] body = new byte[] { run };
         SendCommand((byte)Commands.RoboCommand.PROGRAM_START, body);
     }
 
     public static void SetCurrentState(byte state)
     {
-        byte[] body = new byte[] { (byte)state };
+        byte[] body = new byte[] { state };
         SendCommand((byte)Commands.RoboCommand.CURRENT_STATE, body);
     }
 

@@ -48,7 +48,7 @@ public class RoboNetwork : MonoBehaviour
 	
 	void Update()
 	{
-		int source, destination;
+		int connection, channel;
 		
 		// Messages longer than 1024 bytes do not fit this buffer.
 		byte[] buffer = new byte[1024];
@@ -56,7 +56,7 @@ public class RoboNetwork : MonoBehaviour
 		byte error;
 		
 		// Only one event is taken per frame, so a burst of packets drains over several frames.
-		switch (NetworkTransport.ReceiveFromHost(hostId, out source, out destination, buffer, buffer.Length, out count, out error))
+		switch (NetworkTransport.ReceiveFromHost(hostId, out connection, out channel, buffer, buffer.Length, out count, out error))
 		{
 			case NetworkEventType.Nothing:
 				break;

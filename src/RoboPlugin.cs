@@ -60,7 +60,7 @@ public static class RoboPlugin
 	
 	
 	
-	private static int connectionState = 0;
+	private static int connectionState = StateDisconnected;
 	public static int ConnectionState { get { return connectionState; }}
 	
 	private static Dictionary<string, string> names = new Dictionary<string, string>();

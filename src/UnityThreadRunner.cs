@@ -19,11 +19,11 @@ public class UnityThreadRunner : MonoBehaviour
 	{
 		commands = new Queue<Command>();
 		
-		var uiHelper = new GameObject();
-		uiHelper.name = "Unity Thread Runner";
-		uiHelper.AddComponent<UnityThreadRunner>();
+		var host = new GameObject();
+		host.name = "Unity Thread Runner";
+		host.AddComponent<UnityThreadRunner>();
 		
-		DontDestroyOnLoad(uiHelper);
+		DontDestroyOnLoad(host);
 	}
 	
 	void Update()
