@@ -25,10 +25,10 @@ public class ClickedTriggerSettings : SettingsCode
 	public void UpdateIndicator(RoboSlider slider)
 	{
 		// The slider value is rounded, so the stored times is always a whole number.
-		int num = Mathf.RoundToInt(slider.value);
+		int times = Mathf.RoundToInt(slider.value);
 		indicator.fillAmount = slider.normalizedValue;
-		value.text = num.ToString();
-		((ClickedTriggerDataHolder)holder).times = num;
+		value.text = times.ToString();
+		((ClickedTriggerDataHolder)holder).times = times;
 	}
 
 	/// <summary>
@@ -36,30 +36,30 @@ public class ClickedTriggerSettings : SettingsCode
 	/// </summary>
 	public void TypeChanged()
 	{
-		int num = 1;
+		int type = 1;
 		if (pressed.isOn)
 		{
-			num = 0;
+			type = 0;
 		}
 		if (released.isOn)
 		{
-			num = -1;
+			type = -1;
 		}
-		((ClickedTriggerDataHolder)holder).type = num;
+		((ClickedTriggerDataHolder)holder).type = type;
 		// Only the clicked mode uses a count, so the slider and its value are shown just for it.
-		if (num == 1)
+		if (type == 1)
 		{
-			((Component)value).gameObject.SetActive(true);
-			((Component)slider).gameObject.SetActive(true);
-			((Component)message).gameObject.SetActive(false);
+			value.gameObject.SetActive(true);
+			slider.gameObject.SetActive(true);
+			message.gameObject.SetActive(false);
 			name.text = "Button clicked";
 		}
 		else
 		{
-			((Component)value).gameObject.SetActive(false);
-			((Component)slider).gameObject.SetActive(false);
-			((Component)message).gameObject.SetActive(true);
-			if (num == 0)
+			value.gameObject.SetActive(false);
+			slider.gameObject.SetActive(false);
+			message.gameObject.SetActive(true);
+			if (type == 0)
 			{
 				name.text = "Button pressed";
 			}

@@ -29,17 +29,17 @@ public class ClockTriggerSettings : SettingsCode
 			// Wraps into one day, so dragging past midnight gives 0-1439; for example, -30 becomes
 			// 1410, shown as 23:30.
 			minutes_ = Mathf.Repeat(value, 1440f);
-			int num = Mathf.FloorToInt(minutes_ / 60f);
-			int num2 = Mathf.FloorToInt(minutes_) % 60;
-			((Transform)hourArrow).localEulerAngles = new Vector3(0f, 0f, -360f * Mathf.Repeat(minutes_ / 60f, 12f) / 12f);
-			((Transform)minuteArrow).localEulerAngles = new Vector3(0f, 0f, -360f * Mathf.Repeat(minutes_, 60f) / 60f);
-			time.text = $"{num:D2}:{num2:D2}";
-			lines.anchoredPosition = new Vector2(0f, Mathf.Repeat(0f - minutes_, lines.sizeDelta.x));
+			int hour = Mathf.FloorToInt(minutes_ / 60f);
+			int minute = Mathf.FloorToInt(minutes_) % 60;
+			hourArrow.localEulerAngles = new Vector3(0f, 0f, -360f * Mathf.Repeat(minutes_ / 60f, 12f) / 12f);
+			minuteArrow.localEulerAngles = new Vector3(0f, 0f, -360f * Mathf.Repeat(minutes_, 60f) / 60f);
+			time.text = $"{hour:D2}:{minute:D2}";
+			lines.anchoredPosition = new Vector2(0f, Mathf.Repeat(-minutes_, lines.sizeDelta.x));
 			// Minutes is also set before a holder exists, so the write-back is skipped until then.
-			if ((bool)(Object)holder)
+			if (holder)
 			{
-				((ClockTriggerDataHolder)holder).hours = num;
-				((ClockTriggerDataHolder)holder).minutes = num2;
+				((ClockTriggerDataHolder)holder).hours = hour;
+				((ClockTriggerDataHolder)holder).minutes = minute;
 			}
 		}
 	}

@@ -45,17 +45,17 @@ public class LightTriggerSettings : SettingsCode
 	/// </summary>
 	private void LightChanged(ushort value, int index)
 	{
-		current.fillAmount = (float)Math.Tanh((double)value * 0.0003);
+		current.fillAmount = (float)Math.Tanh(value * 0.0003);
 	}
 
 	public void UpdateIndicator(RoboSlider slider)
 	{
 		// The slider runs 0..1 and is stored as a percent; for example, 0.374 is stored as 37.
-		int num = Mathf.RoundToInt(slider.value * 100f);
+		int percent = Mathf.RoundToInt(slider.value * 100f);
 		// For More the bar fills the part above the threshold, and for Less the part below it.
-		indicator.fillAmount = ((((LightTriggerDataHolder)holder).comparison != 0) ? (1f - slider.normalizedValue) : slider.normalizedValue);
-		value.text = num + "%";
-		((LightTriggerDataHolder)holder).value = num;
+		indicator.fillAmount = ((((LightTriggerDataHolder)holder).comparison != Trigger.Comparison.Less) ? (1f - slider.normalizedValue) : slider.normalizedValue);
+		value.text = percent + "%";
+		((LightTriggerDataHolder)holder).value = percent;
 	}
 
 	public override DataHolder holder
@@ -63,14 +63,14 @@ public class LightTriggerSettings : SettingsCode
 		set
 		{
 			base.holder = value;
-			slider.value = (float)((LightTriggerDataHolder)holder).value / 100f;
+			slider.value = ((LightTriggerDataHolder)holder).value / 100f;
 			RefreshCondition();
 		}
 	}
 
 	public void ConditionChanged()
 	{
-		((LightTriggerDataHolder)holder).comparison = (Trigger.Comparison)((((LightTriggerDataHolder)holder).comparison == Trigger.Comparison.More) ? 0 : 1);
+		((LightTriggerDataHolder)holder).comparison = (((LightTriggerDataHolder)holder).comparison == Trigger.Comparison.More) ? Trigger.Comparison.Less : Trigger.Comparison.More;
 		RefreshCondition();
 	}
 
@@ -80,13 +80,13 @@ public class LightTriggerSettings : SettingsCode
 		{
 			condition.text = ">";
 			indicator.fillOrigin = 1;
-			indicator.fillAmount = 1f - (float)((LightTriggerDataHolder)holder).value / 100f;
+			indicator.fillAmount = 1f - ((LightTriggerDataHolder)holder).value / 100f;
 		}
 		else
 		{
 			condition.text = "<";
 			indicator.fillOrigin = 0;
-			indicator.fillAmount = (float)((LightTriggerDataHolder)holder).value / 100f;
+			indicator.fillAmount = ((LightTriggerDataHolder)holder).value / 100f;
 		}
 	}
 }

@@ -15,10 +15,10 @@ public class LimiterTriggerSettings : SettingsCode
 	public void UpdateIndicator(RoboSlider slider)
 	{
 		// Rounded, so the limit stored is always a whole number.
-		int num = Mathf.RoundToInt(slider.value);
+		int limit = Mathf.RoundToInt(slider.value);
 		indicator.fillAmount = slider.normalizedValue;
-		value.text = num + " times";
-		((LimiterTriggerDataHolder)holder).limit = num;
+		value.text = limit + " times";
+		((LimiterTriggerDataHolder)holder).limit = limit;
 	}
 
 	public override DataHolder holder

@@ -44,16 +44,16 @@ public class ObstacleTriggerSettings : SettingsCode
 	/// </summary>
 	private void ProximityChanged(uint value, int index)
 	{
-		current.fillAmount = (float)value / 150f;
+		current.fillAmount = value / 150f;
 	}
 
 	public void UpdateIndicator(RoboSlider slider)
 	{
-		int num = Mathf.RoundToInt(slider.value);
+		int distance = Mathf.RoundToInt(slider.value);
 		// Fills the side above the threshold for More and below it for Less.
-		indicator.fillAmount = ((((ObstacleTriggerDataHolder)holder).comparison != 0) ? (1f - slider.normalizedValue) : slider.normalizedValue);
-		value.text = num + " cm";
-		((ObstacleTriggerDataHolder)holder).value = num;
+		indicator.fillAmount = ((((ObstacleTriggerDataHolder)holder).comparison != Trigger.Comparison.Less) ? (1f - slider.normalizedValue) : slider.normalizedValue);
+		value.text = distance + " cm";
+		((ObstacleTriggerDataHolder)holder).value = distance;
 	}
 
 	public override DataHolder holder
@@ -68,7 +68,7 @@ public class ObstacleTriggerSettings : SettingsCode
 
 	public void ConditionChanged()
 	{
-		((ObstacleTriggerDataHolder)holder).comparison = (Trigger.Comparison)((((ObstacleTriggerDataHolder)holder).comparison == Trigger.Comparison.More) ? 0 : 1);
+		((ObstacleTriggerDataHolder)holder).comparison = (((ObstacleTriggerDataHolder)holder).comparison == Trigger.Comparison.More) ? Trigger.Comparison.Less : Trigger.Comparison.More;
 		RefreshCondition();
 	}
 

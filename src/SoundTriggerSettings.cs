@@ -43,16 +43,16 @@ public class SoundTriggerSettings : SettingsCode
 	{
 		// The live level is mapped onto the slider's own range; for example, with a range of
 		// 40..120, 80 gives 0.5.
-		current.fillAmount = ((float)(int)value - slider.minValue) / (slider.maxValue - slider.minValue);
+		current.fillAmount = (value - slider.minValue) / (slider.maxValue - slider.minValue);
 	}
 
 	public void UpdateIndicator(RoboSlider slider)
 	{
-		int num = Mathf.RoundToInt(slider.value);
+		int level = Mathf.RoundToInt(slider.value);
 		// Fills the side above the threshold for More and below it for Less.
-		indicator.fillAmount = ((((SoundTriggerDataHolder)holder).comparison != 0) ? (1f - slider.normalizedValue) : slider.normalizedValue);
-		value.text = num + " db";
-		((SoundTriggerDataHolder)holder).value = num;
+		indicator.fillAmount = ((((SoundTriggerDataHolder)holder).comparison != Trigger.Comparison.Less) ? (1f - slider.normalizedValue) : slider.normalizedValue);
+		value.text = level + " db";
+		((SoundTriggerDataHolder)holder).value = level;
 	}
 
 	public override DataHolder holder
@@ -67,7 +67,7 @@ public class SoundTriggerSettings : SettingsCode
 
 	public void ConditionChanged()
 	{
-		((SoundTriggerDataHolder)holder).comparison = (Trigger.Comparison)((((SoundTriggerDataHolder)holder).comparison == Trigger.Comparison.More) ? 0 : 1);
+		((SoundTriggerDataHolder)holder).comparison = (((SoundTriggerDataHolder)holder).comparison == Trigger.Comparison.More) ? Trigger.Comparison.Less : Trigger.Comparison.More;
 		RefreshCondition();
 	}
 
@@ -78,13 +78,13 @@ public class SoundTriggerSettings : SettingsCode
 			condition.text = ">";
 			indicator.fillOrigin = 1;
 			// Uses the same range as the live bar, so both line up on one scale.
-			indicator.fillAmount = 1f - (((float)(int)((SoundTriggerDataHolder)holder).value - slider.minValue) / (slider.maxValue - slider.minValue));
+			indicator.fillAmount = 1f - ((((SoundTriggerDataHolder)holder).value - slider.minValue) / (slider.maxValue - slider.minValue));
 		}
 		else
 		{
 			condition.text = "<";
 			indicator.fillOrigin = 0;
-			indicator.fillAmount = ((float)(int)((SoundTriggerDataHolder)holder).value - slider.minValue) / (slider.maxValue - slider.minValue);
+			indicator.fillAmount = (((SoundTriggerDataHolder)holder).value - slider.minValue) / (slider.maxValue - slider.minValue);
 		}
 	}
 }

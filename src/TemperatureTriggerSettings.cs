@@ -42,7 +42,7 @@ public class TemperatureTriggerSettings : SettingsCode
 
 	public void LessThanChanged(bool on)
 	{
-		((TemperatureTriggerDataHolder)holder).comparison = (Trigger.Comparison)((!on) ? 1 : 0);
+		((TemperatureTriggerDataHolder)holder).comparison = ((!on) ? Trigger.Comparison.More : Trigger.Comparison.Less);
 		indicator.fillOrigin = ((!on) ? 1 : 0);
 		indicator.fillAmount = ((!lessThan.isOn) ? (1f - slider.normalizedValue) : slider.normalizedValue);
 	}
@@ -50,24 +50,23 @@ public class TemperatureTriggerSettings : SettingsCode
 	private void SetCurrent(float c)
 	{
 		// Maps -30..50 °C onto 0..1 along the bar; for example, 10 °C gives 0.5.
-		Vector2 anchorMin = current.anchorMax = new Vector2((c + 30f) / 80f, 0f);
-		current.anchorMin = anchorMin;
-		int num = Mathf.RoundToInt(c);
-		currentText.text = "Current: " + num + "°C";
+		current.anchorMin = current.anchorMax = new Vector2((c + 30f) / 80f, 0f);
+		int degrees = Mathf.RoundToInt(c);
+		currentText.text = "Current: " + degrees + "°C";
 	}
 
 	private void SetValue(float c)
 	{
 		// Celsius is kept so switching units can redraw the label without a loss from rounding.
 		celsius = c;
-		float num = c;
+		float degrees = c;
 		if (fahrenheit)
 		{
 			// For example, 20 °C is shown as 68 °F.
-			num = c * 9f / 5f + 32f;
+			degrees = c * 9f / 5f + 32f;
 		}
-		int num2 = Mathf.RoundToInt(num);
-		value.text = num2 + ((!fahrenheit) ? "°C" : "°F");
+		int shown = Mathf.RoundToInt(degrees);
+		value.text = shown + ((!fahrenheit) ? "°C" : "°F");
 	}
 
 	public void ToggleFahrenheit()

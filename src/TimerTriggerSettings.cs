@@ -34,18 +34,18 @@ public class TimerTriggerSettings : SettingsCode
 		RefreshAngles();
 		if (msToggle.isOn)
 		{
-			value = (0f - value) * 100f / 36f;
+			value = -value * 100f / 36f;
 		}
 		else if (secToggle.isOn)
 		{
-			value = (0f - value) * 1000f / 6f;
+			value = -value * 1000f / 6f;
 		}
 		else
 		{
 			// For example, -12° in minute mode gives 2 × 60000 = 120000 ms.
-			value = (0f - value) * 60f * 1000f / 6f;
+			value = -value * 60f * 1000f / 6f;
 		}
-		if ((bool)(Object)holder)
+		if (holder)
 		{
 			// In random mode each handle writes its own bound, and otherwise both bounds get the
 			// same value.
@@ -62,10 +62,9 @@ public class TimerTriggerSettings : SettingsCode
 			}
 			else
 			{
-				TimerTriggerDataHolder obj = (TimerTriggerDataHolder)holder;
-				int num = Mathf.RoundToInt(value);
-				((TimerTriggerDataHolder)holder).value = num;
-				obj.value2 = num;
+				int ms = Mathf.RoundToInt(value);
+				((TimerTriggerDataHolder)holder).value = ms;
+				((TimerTriggerDataHolder)holder).value2 = ms;
 			}
 		}
 		// The text is read back from the dial angles, not from the stored ms values.
@@ -76,15 +75,15 @@ public class TimerTriggerSettings : SettingsCode
 	{
 		if (random)
 		{
-			((Component)angleIndicator).transform.localScale = Vector3.one;
+			angleIndicator.transform.localScale = Vector3.one;
 			angleIndicator.fillAmount = Mathf.Abs(roundSlider.Get(0) - roundSlider.Get(1)) / 360f;
-			((Component)angleIndicator).transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Max(roundSlider.Get(0), roundSlider.Get(1)));
+			angleIndicator.transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Max(roundSlider.Get(0), roundSlider.Get(1)));
 		}
 		else
 		{
-			((Component)angleIndicator).transform.localScale = new Vector3((roundSlider.value > 0f) ? (-1) : 1, 1f, 1f);
+			angleIndicator.transform.localScale = new Vector3((roundSlider.value > 0f) ? (-1) : 1, 1f, 1f);
 			angleIndicator.fillAmount = Mathf.Abs(roundSlider.value) / 360f;
-			((Component)angleIndicator).transform.localRotation = Quaternion.identity;
+			angleIndicator.transform.localRotation = Quaternion.identity;
 		}
 	}
 
@@ -112,7 +111,7 @@ public class TimerTriggerSettings : SettingsCode
 		{
 			roundSlider.integerStep = 6;
 		}
-		if ((bool)(Object)holder)
+		if (holder)
 		{
 			SetMsValue(((TimerTriggerDataHolder)holder).value);
 			SetMsValue2(((TimerTriggerDataHolder)holder).value2);
@@ -121,35 +120,35 @@ public class TimerTriggerSettings : SettingsCode
 
 	private void RefreshText()
 	{
-		string empty = string.Empty;
-		int num = (random ? Mathf.Max((int)roundSlider.Get(0), (int)roundSlider.Get(1)) : ((int)roundSlider.Get(0)));
-		int num2 = Mathf.Min((int)roundSlider.Get(0), (int)roundSlider.Get(1));
+		string label = string.Empty;
+		int first = (random ? Mathf.Max((int)roundSlider.Get(0), (int)roundSlider.Get(1)) : ((int)roundSlider.Get(0)));
+		int second = Mathf.Min((int)roundSlider.Get(0), (int)roundSlider.Get(1));
 		if (msToggle.isOn)
 		{
 			// The same unit for seconds and minutes: 6° per unit, so only the suffix differs.
-			num = (0 - num) * 100 / 36;
-			num2 = (0 - num2) * 100 / 36;
+			first = -first * 100 / 36;
+			second = -second * 100 / 36;
 		}
 		else
 		{
-			num = (0 - num) / 6;
-			num2 = (0 - num2) / 6;
+			first = -first / 6;
+			second = -second / 6;
 		}
 		// Shows the larger bound first.
-		string text = (random ? (num + "-" + num2) : num.ToString());
+		string text = (random ? (first + "-" + second) : first.ToString());
 		if (msToggle.isOn)
 		{
-			empty = text + " ms";
+			label = text + " ms";
 		}
 		if (secToggle.isOn)
 		{
-			empty = text + " sec";
+			label = text + " sec";
 		}
 		if (minToggle.isOn)
 		{
-			empty = text + " min";
+			label = text + " min";
 		}
-		value.text = empty;
+		value.text = label;
 	}
 
 	/// <summary>
@@ -198,10 +197,10 @@ public class TimerTriggerSettings : SettingsCode
 		secondHandle.SetActive(random);
 		if (random)
 		{
-			float num = roundSlider.value;
-			float num2 = roundSlider.integerStep * 2;
-			roundSlider.Set(num - num2, 0, bounce: true);
-			roundSlider.Set(num + num2, 1, bounce: true);
+			float angle = roundSlider.value;
+			float spread = roundSlider.integerStep * 2;
+			roundSlider.Set(angle - spread, 0, bounce: true);
+			roundSlider.Set(angle + spread, 1, bounce: true);
 		}
 		else
 		{
@@ -217,14 +216,14 @@ public class TimerTriggerSettings : SettingsCode
 	{
 		set
 		{
-			int num = ((TimerTriggerDataHolder)value).value;
-			int num2 = ((TimerTriggerDataHolder)value).value2;
+			int ms = ((TimerTriggerDataHolder)value).value;
+			int ms2 = ((TimerTriggerDataHolder)value).value2;
 			// Over 60000 ms uses minutes, over 1000 ms uses seconds, and otherwise ms.
-			if (num > 60000)
+			if (ms > 60000)
 			{
 				minToggle.isOn = true;
 			}
-			else if (num > 1000)
+			else if (ms > 1000)
 			{
 				secToggle.isOn = true;
 			}
@@ -235,15 +234,15 @@ public class TimerTriggerSettings : SettingsCode
 			FormatChanged();
 			// Different bounds mean a random range, so random mode is switched on first to get the
 			// second handle.
-			if (num == num2)
+			if (ms == ms2)
 			{
-				SetMsValue(num);
+				SetMsValue(ms);
 			}
 			else
 			{
 				randomToggle.isOn = true;
-				SetMsValue(num);
-				SetMsValue2(num2);
+				SetMsValue(ms);
+				SetMsValue2(ms2);
 			}
 			base.holder = value;
 		}

@@ -34,7 +34,7 @@ public class TurnSettings : SettingsCode
 	public void UpdateAngleIndicators(float value, int index)
 	{
 		RefreshAngles();
-		if ((bool)(Object)holder)
+		if (holder)
 		{
 			if (random)
 			{
@@ -49,10 +49,9 @@ public class TurnSettings : SettingsCode
 			}
 			else
 			{
-				TurnDataHolder obj = (TurnDataHolder)holder;
-				int num = Mathf.RoundToInt(roundSlider.Get(0));
-				((TurnDataHolder)holder).angle = num;
-				obj.angle2 = num;
+				int angle = Mathf.RoundToInt(roundSlider.Get(0));
+				((TurnDataHolder)holder).angle = angle;
+				((TurnDataHolder)holder).angle2 = angle;
 			}
 		}
 	}
@@ -61,11 +60,11 @@ public class TurnSettings : SettingsCode
 	{
 		// The slider runs 0..1, and speed is stored as a percent; for example, 0.42 gives 42.
 		speedIndicator.fillAmount = slider.value;
-		int num = Mathf.RoundToInt(slider.value * 100f);
-		speedValue.text = num.ToString();
-		if ((bool)(Object)holder)
+		int speed = Mathf.RoundToInt(slider.value * 100f);
+		speedValue.text = speed.ToString();
+		if (holder)
 		{
-			((TurnDataHolder)holder).speed = num;
+			((TurnDataHolder)holder).speed = speed;
 		}
 	}
 
@@ -76,10 +75,10 @@ public class TurnSettings : SettingsCode
 		dot.SetActive(!random);
 		if (random)
 		{
-			float num = roundSlider.value;
+			float angle = roundSlider.value;
 			// The handles are spread 15° each side, with bounce off so they sit exactly there.
-			roundSlider.Set(num - 15f, 0, bounce: false);
-			roundSlider.Set(num + 15f, 1, bounce: false);
+			roundSlider.Set(angle - 15f, 0, bounce: false);
+			roundSlider.Set(angle + 15f, 1, bounce: false);
 		}
 		else
 		{
@@ -92,29 +91,29 @@ public class TurnSettings : SettingsCode
 		float z;
 		if (random)
 		{
-			((Component)angleIndicator).transform.localScale = Vector3.one;
+			angleIndicator.transform.localScale = Vector3.one;
 			angleIndicator.fillAmount = Mathf.Abs(roundSlider.Get(0) - roundSlider.Get(1)) / 360f;
-			((Component)angleIndicator).transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Max(roundSlider.Get(0), roundSlider.Get(1)));
+			angleIndicator.transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Max(roundSlider.Get(0), roundSlider.Get(1)));
 			// Negated to show clockwise as positive, and swapped so the smaller bound comes first.
-			int num = Mathf.RoundToInt(0f - roundSlider.Get(0));
-			int num2 = Mathf.RoundToInt(0f - roundSlider.Get(1));
-			if (num > num2)
+			int angle1 = Mathf.RoundToInt(-roundSlider.Get(0));
+			int angle2 = Mathf.RoundToInt(-roundSlider.Get(1));
+			if (angle1 > angle2)
 			{
-				int num3 = num;
-				num = num2;
-				num2 = num3;
+				int tmp = angle1;
+				angle1 = angle2;
+				angle2 = tmp;
 			}
-			angleValue.text = num + " - " + num2;
+			angleValue.text = angle1 + " - " + angle2;
 			// The cube preview turns to the middle of the range.
 			z = (roundSlider.Get(0) + roundSlider.Get(1)) / 2f;
 		}
 		else
 		{
-			((Component)angleIndicator).transform.localScale = new Vector3((roundSlider.value > 0f) ? (-1) : 1, 1f, 1f);
+			angleIndicator.transform.localScale = new Vector3((roundSlider.value > 0f) ? (-1) : 1, 1f, 1f);
 			angleIndicator.fillAmount = Mathf.Abs(roundSlider.value) / 360f;
-			((Component)angleIndicator).transform.localRotation = Quaternion.identity;
-			int num4 = Mathf.RoundToInt(0f - roundSlider.value);
-			angleValue.text = num4.ToString();
+			angleIndicator.transform.localRotation = Quaternion.identity;
+			int angle = Mathf.RoundToInt(-roundSlider.value);
+			angleValue.text = angle.ToString();
 			z = roundSlider.value;
 		}
 		cube.localEulerAngles = new Vector3(0f, 0f, z);
@@ -135,7 +134,7 @@ public class TurnSettings : SettingsCode
 				roundSlider.Set(((TurnDataHolder)value).angle, 0, bounce: false);
 				roundSlider.Set(((TurnDataHolder)value).angle2, 1, bounce: false);
 			}
-			slider.value = (float)((TurnDataHolder)value).speed / 100f;
+			slider.value = ((TurnDataHolder)value).speed / 100f;
 			// Assigned last, so the callbacks fired while the controls are set up see no holder
 			// and do not overwrite the saved data.
 			base.holder = value;
