@@ -57,19 +57,19 @@ public class Pages : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHan
 
 	private RectTransform CreateDot(int index)
 	{
-		GameObject gameObject = new GameObject("Dot");
-		gameObject.transform.SetParent(indicatorContainer, false);
-		Image image = gameObject.AddComponent<Image>();
+		GameObject dotObject = new GameObject("Dot");
+		dotObject.transform.SetParent(indicatorContainer, false);
+		Image image = dotObject.AddComponent<Image>();
 		image.sprite = dot;
 		image.color = new Color(1f, 1f, 1f, 0.5f);
 		image.type = Image.Type.Sliced;
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		component.anchorMax = (component.anchorMin = new Vector2(0.5f, 0f));
-		component.sizeDelta = new Vector2(dot.rect.width, dot.rect.height);
+		RectTransform rect = dotObject.GetComponent<RectTransform>();
+		rect.anchorMax = rect.anchorMin = new Vector2(0.5f, 0f);
+		rect.sizeDelta = new Vector2(dot.rect.width, dot.rect.height);
 		// Dots are centred and spaced two dot widths apart; with 3 pages and 20 px dots they sit
 		// at -40, 0 and 40.
-		component.localPosition = new Vector3(((float)index - ((float)pages.Length - 1f) / 2f) * dot.rect.width * 2f, 0f);
-		return component;
+		rect.localPosition = new Vector3((index - (pages.Length - 1f) / 2f) * dot.rect.width * 2f, 0f);
+		return rect;
 	}
 
 	private void OnDestroy()
@@ -80,7 +80,7 @@ public class Pages : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHan
 	{
 		if (animated)
 		{
-			TweenFactory.Tween(indicator, offset, (float)index * rectTransform.rect.width, 0.5f, TweenScaleFunctions.QuadraticEaseInOut, delegate (ITween<float> t)
+			TweenFactory.Tween(indicator, offset, index * rectTransform.rect.width, 0.5f, TweenScaleFunctions.QuadraticEaseInOut, delegate (ITween<float> t)
 			{
 				offset = t.CurrentValue;
 				PlaceElements();
@@ -88,7 +88,7 @@ public class Pages : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHan
 		}
 		else
 		{
-			offset = (float)index * rectTransform.rect.width;
+			offset = index * rectTransform.rect.width;
 			PlaceElements();
 		}
 		// Fires at once, even when animated, so listeners get the target page before the tween
@@ -112,13 +112,13 @@ public class Pages : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHan
 		{
 			position = 0f;
 		}
-		if (position > (float)(pages.Length - 1))
+		if (position > pages.Length - 1)
 		{
-			position = (float)(pages.Length - 1);
+			position = pages.Length - 1;
 		}
 		for (int i = 0; i < pages.Length; i++)
 		{
-			pages[i].localPosition = new Vector2(width * ((float)i - position), 0f);
+			pages[i].localPosition = new Vector2(width * (i - position), 0f);
 		}
 		int fromIndex = Mathf.Clamp(Mathf.FloorToInt(position), 0, dots.Length - 1);
 		int toIndex = Mathf.Clamp(Mathf.CeilToInt(position), 0, dots.Length - 1);
@@ -170,7 +170,7 @@ public class Pages : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHan
 		}
 		// Clamped to the first and last page.
 		target = Mathf.Max(target, 0f);
-		target = Mathf.Min(target, (float)(pages.Length - 1) * width);
+		target = Mathf.Min(target, (pages.Length - 1) * width);
 		TweenFactory.Tween(indicator, offset, target, 0.5f, TweenScaleFunctions.QuadraticEaseInOut, delegate (ITween<float> t)
 		{
 			offset = t.CurrentValue;

@@ -94,11 +94,11 @@ public class Story : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHan
 		img.sprite = dot;
 		img.color = new Color(1, 1, 1, 0.5f);
 		img.type = Image.Type.Simple;
-		var page = obj.GetComponent<RectTransform>();
-		page.anchorMin = page.anchorMax = new Vector2(.5f, 0);
-		page.sizeDelta = new Vector2(dot.rect.width, dot.rect.height);
-		page.localPosition = new Vector3((index - (sprites.Length - 1) / 2f) * DotDistance, 0);
-		return page;
+		var rect = obj.GetComponent<RectTransform>();
+		rect.anchorMin = rect.anchorMax = new Vector2(.5f, 0);
+		rect.sizeDelta = new Vector2(dot.rect.width, dot.rect.height);
+		rect.localPosition = new Vector3((index - (sprites.Length - 1) / 2f) * DotDistance, 0);
+		return rect;
 	}
 
 	void OnDestroy() {
