@@ -90,7 +90,7 @@ public class NewFirmwareUpdate : MonoBehaviour {
     }
 
     private void ConnectionStateChanged(int state) {
-        if (state == 2) { // connected
+        if (state == RoboPlugin.StateConnected) {
             wifiConnect.interactable = true;
             wifiSpinner.SetActive(false);
         }
@@ -283,9 +283,9 @@ public class NewFirmwareUpdate : MonoBehaviour {
                 StopCoroutine(coroutine);
                 coroutine = null;
 
-                // For this model, reaching exactly 2.3.0 selects updateScreen[3], any other
-                // version updateScreen[4].
-                if (version == "2.3.0") {
+                // For this model, reaching exactly LastRoboVersion selects updateScreen[3], any
+                // other version updateScreen[4].
+                if (version == RoboInterface.LastRoboVersion) {
                     ShowScreen(updateScreen[3]);
                 } else {
                     ShowScreen(updateScreen[4]);
