@@ -14,7 +14,7 @@ public class ReconnectionManager : MonoBehaviour {
 	private WorkspaceCode workspace;
 	private MyRobot myRobot;
 
-	private float timeout_;
+	private float deadline;
 	private bool reconnecting = false;
 
 	private int oldState;
@@ -40,7 +40,7 @@ public class ReconnectionManager : MonoBehaviour {
 
 	void Update() {
 		// On timeout scanning stops and the robot is disconnected for good.
-		if (reconnecting && timeout_ < Time.time) {
+		if (reconnecting && deadline < Time.time) {
 			Debug.Log("reconnection timeout");
 
 			RoboPlugin.StopScan();
@@ -90,17 +90,17 @@ public class ReconnectionManager : MonoBehaviour {
 	}
 
 	private void StateChanged(int state) {
-		if (enabled && state == 0) {
-			// Only a drop from state 2 is announced, so failed reconnect attempts do not repeat
+		if (enabled && state == RoboPlugin.StateDisconnected) {
+			// Only a drop from StateConnected is announced, so failed reconnect attempts do not repeat
 			// the message.
-			if (oldState == 2 && disconnectIcon != null) {
+			if (oldState == RoboPlugin.StateConnected && disconnectIcon != null) {
 				NotificationManager.Instance.Notify("Your robot was disconnected.", 2.0f, new Transform[] { disconnectIcon }, null);
 			}
 
 			Debug.Log("trying to reconnect");
 
 			reconnecting = true;
-			timeout_ = Time.time + timeout;
+			deadline = Time.time + timeout;
 
 			RoboPlugin.StartScan();
 		}

@@ -85,8 +85,8 @@ public class RobotStatus : MonoBehaviour {
 
     void ConnectionStateChanged(int state)
     {
-        // State 2 is treated as connected; every other value shows the disconnected layout.
-        if (state == 2)
+        // Only StateConnected counts as connected; other values show the disconnected layout.
+        if (state == RoboPlugin.StateConnected)
         {
             name.characterLimit = 16;
             name.text = RoboPlugin.LastName;
