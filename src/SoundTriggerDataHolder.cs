@@ -30,7 +30,7 @@ public class SoundTriggerDataHolder : DataHolder
 		info.level = (byte)value_;
 		// The service codes Less as 5 and others as 1, but the robot command below sends the raw
 		// enum value.
-		info.comparison = (byte)( ( comparison_ == Trigger.Comparison.Less ) ? 5 : 1 );
+		info.comparison = (byte)( ( comparison_ == Trigger.Comparison.Less ) ? StateService.TriggerComparison.Less : StateService.TriggerComparison.More );
 		service.Microphone = info;
 	}
 
