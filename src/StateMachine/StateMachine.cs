@@ -152,9 +152,9 @@ namespace StateMachine
 		{
 			get
 			{
-				int temp = counter++;
+				int id = counter++;
 				counter &= 0xFF;
-				return temp;
+				return id;
 			}
 		}
 
@@ -233,9 +233,9 @@ namespace StateMachine
 			if (!states.ContainsKey(current))
 				return;
 
-			var std = states[current];
+			var nextState = states[current];
 			if (running)
-				std.Perform();
+				nextState.Perform();
  			if (alert)
 				RoboInterface.InvokeCurrentState((byte)state);
 		}
@@ -300,16 +300,16 @@ namespace StateMachine
 
 		public bool CheckTriggers()
 		{
-			bool and = (op == Operator.And);
+			bool result = (op == Operator.And);
 			foreach (Trigger trigger in triggers)
 			{
 				bool check = trigger.CheckCondition();
 				if (op == Operator.And)
-					and = and && check;
+					result = result && check;
 				else
-					and = and || check;
+					result = result || check;
 			}
-			return and;
+			return result;
 		}
 
 		private List<Trigger> triggers = new List<Trigger>();
