@@ -43,18 +43,18 @@ public class StatePlugin : MonoBehaviour
 			}
 		}
 
-		Transition transitionPrefab = null;
+		Transition finishTransition = null;
 		foreach (Transition t in currentState.outs)
 		{
 			// Only a transition without triggers is taken when the actions finish; with more than
 			// one, the last one counts.
 			if (t.Triggers.Count > 0)
 				continue;
-			transitionPrefab = t;
+			finishTransition = t;
 		}
 		StateMachine.Transition stateMachineTransition = null;
-		if (transitionPrefab)
-			transitionId = transitionPrefab.to.GetComponentInChildren<StatePlugin>().Service.Id;
+		if (finishTransition)
+			transitionId = finishTransition.to.GetComponentInChildren<StatePlugin>().Service.Id;
 		if (transitionId != 0)
 			stateMachineTransition = new StateMachine.Transition(transitionId, StateMachine.Transition.Operator.And);
 		// 0 when no transition is taken once the actions finish.
@@ -70,7 +70,7 @@ public class StatePlugin : MonoBehaviour
 		}
 		foreach (Transition transition in currentState.outs)
 		{
-			StateMachine.Transition stateMachineTransition_ = new StateMachine.Transition(transition.to.GetComponentInChildren<StatePlugin>().Service.Id, transition.or ? StateMachine.Transition.Operator.Or : StateMachine.Transition.Operator.And);
+			StateMachine.Transition triggerTransition = new StateMachine.Transition(transition.to.GetComponentInChildren<StatePlugin>().Service.Id, transition.or ? StateMachine.Transition.Operator.Or : StateMachine.Transition.Operator.And);
 			foreach (Trigger trigger in transition.Triggers)
 			{
 				DataHolder dataHolder = trigger.GetComponent<DataHolder>();
@@ -81,12 +81,12 @@ public class StatePlugin : MonoBehaviour
 				{
 					stateMachineTrigger.State = new System.WeakReference(stateMachineState);
 					stateMachineTrigger.behaviourTrigger = trigger;
-					stateMachineTransition_.AddTrigger(stateMachineTrigger);
+					triggerTransition.AddTrigger(stateMachineTrigger);
 				}
 			}
 			// Transitions with no usable triggers are left out so they never fire.
-			if (stateMachineTransition_.HasTriggers)
-				stateMachineState.AddTransition(stateMachineTransition_);
+			if (triggerTransition.HasTriggers)
+				stateMachineState.AddTransition(triggerTransition);
 		}
 
 		// A state that is registered again replaces the old entry with the same id.
