@@ -201,20 +201,20 @@ public class RecordButton : MonoBehaviour {
     }
 
     // Use new array with samples from start to end
-    float[] array;
+    float[] trimmed;
     // A lone loud sample, where start equals end, is also treated as silence.
     if (start < end) {
-      array = new float[end - start + 1];
-      System.Array.Copy(samples, start, array, 0, end - start + 1);
+      trimmed = new float[end - start + 1];
+      System.Array.Copy(samples, start, trimmed, 0, end - start + 1);
     }
     else {
       // No sound, create empty array
-      array = new float[0];
+      trimmed = new float[0];
     }
 
-    byte[] byteArray = RoboPlugin.CompressAudio(array);
+    byte[] compressed = RoboPlugin.CompressAudio(trimmed);
     Debug.Log("path " + Application.persistentDataPath + "/encoded.ogg");
-    stream.Write(byteArray, 0, byteArray.Length);
+    stream.Write(compressed, 0, compressed.Length);
     Debug.Log("wrote");
 
     // Sent under the slot's file name, which TransferFinishedEvent matches on.
