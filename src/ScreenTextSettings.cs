@@ -148,12 +148,12 @@ public class ScreenTextSettings : SettingsCode
 		byte[] matrix = new byte[8];
 		if (text.text.Length > 0)
 		{
-			int i = text.text[0];
-			if (i >= 32 && i <= 126)
+			int charCode = text.text[0];
+			if (charCode >= 32 && charCode <= 126)
 			{
 				// The glyph row is used as it stands, not copied. RotateMatrix only ever writes
 				// into new arrays, so the table is not altered.
-				matrix = Alphabet[i-32];
+				matrix = Alphabet[charCode-32];
 			}
 		}
 		RoboInterface.SetMatrix(RotateMatrix (matrix, ((ScreenTextDataHolder)holder).rotation), holder.action.elementNumber);
