@@ -384,7 +384,7 @@ public class RoboComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
             {
                 creator.GetComponent<CanvasGroup>().alpha = 0.5f;
                 creator.GetComponent<UnityEngine.UI.LayoutElement>().ignoreLayout = false;
-                RectTransform cnt = (RectTransform)creator.transform;
+                RectTransform creatorRect = (RectTransform)creator.transform;
                 RectTransform root = ((RectTransform)creator.transform.parent);
                 RectTransform viewport = ((RectTransform)creator.GetComponentInParent<UnityEngine.UI.ScrollRect>().transform);
 
@@ -394,13 +394,13 @@ public class RoboComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
                 // Scrolls the creator list so the creator is fully inside the viewport, clamping
                 // at its top edge and then its bottom edge.
-                if (-(cnt.anchoredPosition.y) - cnt.rect.height / 2f < root.anchoredPosition.y)
+                if (-(creatorRect.anchoredPosition.y) - creatorRect.rect.height / 2f < root.anchoredPosition.y)
                 {
-                    root.anchoredPosition = new Vector2(root.anchoredPosition.x, -cnt.anchoredPosition.y - cnt.rect.height / 2f);
+                    root.anchoredPosition = new Vector2(root.anchoredPosition.x, -creatorRect.anchoredPosition.y - creatorRect.rect.height / 2f);
                 }
-                if (-(cnt.anchoredPosition.y) + cnt.rect.height / 2f > root.anchoredPosition.y + viewport.rect.height)
+                if (-(creatorRect.anchoredPosition.y) + creatorRect.rect.height / 2f > root.anchoredPosition.y + viewport.rect.height)
                 {
-                    root.anchoredPosition = new Vector2(root.anchoredPosition.x, -cnt.anchoredPosition.y + cnt.rect.height / 2f - viewport.rect.height);
+                    root.anchoredPosition = new Vector2(root.anchoredPosition.x, -creatorRect.anchoredPosition.y + creatorRect.rect.height / 2f - viewport.rect.height);
                 }
                 grid.EndDrag();
                 return;
