@@ -175,9 +175,8 @@ public class RoboSlider : UIBehaviour, IPointerDownHandler, IPointerUpHandler, I
 			Vector2 min = Vector2.zero;
 			Vector2 max = Vector2.one;
 
-			var _axis = axis;
 			float valueLocal = animateValue ? visualValue : normalizedValue;
-			min[(int)_axis] = max[(int)_axis] = valueLocal;
+			min[(int)axis] = max[(int)axis] = valueLocal;
 
 			handle.anchorMin = min;
 			handle.anchorMax = max;
