@@ -197,7 +197,7 @@ public class RobotWorkshop : MonoBehaviour {
 			for (int i = 0; i < builds.Length; i++) {
 				// Spreads the other builds three times further apart, relative to the chosen one,
 				// and cancels the scroll offset so the chosen build lands at the origin.
-				builds [i].SetPosition ((positions [i] - positions [build])*3 - (Vector3)scrollRect.content.localPosition);
+				builds [i].SetPosition ((positions [i] - positions [build])*3 - scrollRect.content.localPosition);
 			}
 			builds [build].SetScale (DeviceScaler.SmallScreen ? 0.6f : 0.8f);
 			builds [build].SetRotation (builds [build].explodedRotation);
