@@ -21,7 +21,7 @@ public class MainBlockLed : MonoBehaviour
         // Robo_2 uses green and orange, otherwise yellow and red. Warning colours need battery
         // mode 2 or 3 together with connection state 2.
         if(RoboInterface.Robo_2) {
-            if ((RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == 2) {
+            if ((RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == RoboPlugin.StateConnected) {
                 // |sin(πt/3)| repeats every 3 s, so orange fades in and out on that cycle.
                 float t = Mathf.Abs(Mathf.Sin(Time.time * Mathf.PI / 3.0f));
                 Color c = Color.Lerp(Color.clear, orange, t);
@@ -30,7 +30,7 @@ public class MainBlockLed : MonoBehaviour
                 material.SetColor("_Color", green);
             }
         } else {
-            if ((RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == 2) {
+            if ((RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == RoboPlugin.StateConnected) {
                 material.SetColor("_Color", red);
             } else {
                 material.SetColor("_Color", yellow);

@@ -10,7 +10,7 @@ public class MovementTriggerDataHolder : DataHolder
 	{
 		return new StateMachine.Trigger( ( int id ) => {
 			// Mode 2 is passed for movement; pick-up uses 1 and put-down 0.
-			RoboInterface.Robo_1_1_SetAccelerometerTrigger( id, trigger.elementNumber, 2 );
+			RoboInterface.Robo_1_1_SetAccelerometerTrigger( id, trigger.elementNumber, (int)AccelerometerTriggerDataHolder.Condition.Movement );
 		} );
 	}
 }

@@ -63,14 +63,14 @@ public class MyRobot : MonoBehaviour {
 		connectionManager.RoboConnectedEvent += OnRoboConnected;
 		// A ConnectionState of 2 is treated as connected: the UI is filled from the current state
 		// and the reconnection manager keeps running.
-		if (RoboPlugin.ConnectionState == 2) {
+		if (RoboPlugin.ConnectionState == RoboPlugin.StateConnected) {
 			connectionManager.enabled = false;
 			RoboConfigurationEvent(RoboInterface.config);
 			BatteryEvent(RoboInterface.batteryCapacity, RoboInterface.batteryMode);
 		} else {
             reconnectionManager.enabled = false;
         }
-		ShowConnectedScreen(RoboPlugin.ConnectionState == 2);
+		ShowConnectedScreen(RoboPlugin.ConnectionState == RoboPlugin.StateConnected);
 		SelectScreen(ScreenOnStartup, false);
 
 		CompareFirmwareVersions();
@@ -301,7 +301,7 @@ public class MyRobot : MonoBehaviour {
 				if (RoboInterface.SupportLongMessage(RoboInterface.firmwareVersion)) {
 					Version version = new Version(RoboInterface.firmwareVersion);
 					Version minVersion = new Version(remoteFirmwareVersion);
-					newFirmware = version.CompareTo(minVersion) < 0 && RoboPlugin.ConnectionState == 2;
+					newFirmware = version.CompareTo(minVersion) < 0 && RoboPlugin.ConnectionState == RoboPlugin.StateConnected;
 				} else {
 					// Firmware without long-message support is always treated as outdated.
 					newFirmware = true;

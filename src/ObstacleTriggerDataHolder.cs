@@ -24,7 +24,7 @@ public class ObstacleTriggerDataHolder : DataHolder
 
 		StateService.UltrasonicInfo info = new StateService.UltrasonicInfo ();
 		// In the service, Less becomes 5 and any other comparison becomes 1.
-		info.comparison = (byte)( ( comparison_ == Trigger.Comparison.Less ) ? 5 : 1 );
+		info.comparison = (byte)( ( comparison_ == Trigger.Comparison.Less ) ? StateService.TriggerComparison.Less : StateService.TriggerComparison.More );
 		// The byte cast keeps only the low 8 bits, so distances above 255 wrap.
 		info.distance = (byte)value_;
 		info.transition = t.to.GetComponentInChildren<StatePlugin> ().Service.Id;

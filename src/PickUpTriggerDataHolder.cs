@@ -13,7 +13,7 @@ public class PickUpTriggerDataHolder : DataHolder
 	{
 		return new StateMachine.Trigger( ( int id ) => {
 			// Mode 1 means pick-up; put-down uses 0 and movement 2.
-			RoboInterface.Robo_1_1_SetAccelerometerTrigger( id, trigger.elementNumber, 1 );
+			RoboInterface.Robo_1_1_SetAccelerometerTrigger( id, trigger.elementNumber, (int)AccelerometerTriggerDataHolder.Condition.PickUp );
 		} );
 	}
 }
