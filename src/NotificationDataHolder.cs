@@ -29,13 +29,13 @@ public class NotificationDataHolder : DataHolder
 	}
 
 	/// <summary>
-	/// s is the state id reported by the robot. It is compared with the service id of the parent
+	/// stateId is the state id reported by the robot. It is compared with the service id of the parent
 	/// StatePlugin.
 	/// </summary>
-	private void StateChanged(byte s)
+	private void StateChanged(byte stateId)
 	{
 		var plugin = GetComponentInParent<StatePlugin> ();
-		if (plugin != null && plugin.Service != null && plugin.Service.Id == s) {
+		if (plugin != null && plugin.Service != null && plugin.Service.Id == stateId) {
 			// Shown for 2 seconds.
 			NotificationManager.Instance.Notify (message_, 2.0f);
 		}

@@ -54,9 +54,9 @@ public class ProgramPointer : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
 	public void OnDrag(PointerEventData eventData)
 	{
 		ProgramStep programStep = FindNearestProgramStep();
-		if ((bool)programStep)
+		if (programStep)
 		{
-			if ((bool)current)
+			if (current)
 			{
 				current.Hide();
 			}

@@ -44,18 +44,18 @@ public class ProgramStep : MonoBehaviour
 				nearest = other;
 			}
 		}
-		if ((bool)nearest)
+		if (nearest)
 		{
 			RefreshStart(nearest);
 		}
 	}
 
-	private void StateChanged(byte s)
+	private void StateChanged(byte stateId)
 	{
-		StatePlugin componentInParent = GetComponentInParent<StatePlugin>();
-		if ((bool)componentInParent && componentInParent.Service != null)
+		StatePlugin plugin = GetComponentInParent<StatePlugin>();
+		if (plugin && plugin.Service != null)
 		{
-			if (componentInParent.Service.Id == s)
+			if (plugin.Service.Id == stateId)
 			{
 				Show();
 				// When the running step is off screen, the container pans so the step is centred.
