@@ -13,7 +13,7 @@ public class GroupsScroll : MonoBehaviour
 
     ScrollRect scrollRect;
 
-    bool old = false;
+    bool wasVisible = false;
 
     private bool Visible
     {
@@ -37,11 +37,11 @@ public class GroupsScroll : MonoBehaviour
         }
         // When content first becomes wider than the viewport, it is centered once; later scrolling
         // is left alone.
-        if (!old && Visible)
+        if (!wasVisible && Visible)
         {
             scrollRect.content.localPosition = new Vector3((scrollRect.content.rect.width - scrollRect.viewport.rect.width) / 2, 0, 0);
         }
-        old = Visible;
+        wasVisible = Visible;
     }
 
     public void ShowScroll(bool visible)

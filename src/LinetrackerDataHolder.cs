@@ -28,24 +28,24 @@ public class LinetrackerDataHolder : DataHolder
 	public override StateMachine.Action GetStateMachineAction()
 	{
 		return new StateMachine.Action ((id) => {
-			int flag = 0;
+			int motors = 0;
 			int dir = 0;
 			var motorSetup = GameObject.FindObjectOfType<MotorSetupWindow>().MotorSetup;
 			for (int i = 0; i < Module.NumberForType(ModuleType.Motor); i++) {
 				if (!Module.ModuleAvailable(ModuleType.Motor, i))
 					continue;
 				if (motorSetup.GetRotation(i) == MotorController.Rotation.Left) {
-					flag |= 1 << i;
+					motors |= 1 << i;
 				} else if (motorSetup.GetRotation(i) == MotorController.Rotation.Right) {
-					flag |= 1 << i;
+					motors |= 1 << i;
 					dir |= 1 << i;
 				}
 			}
 			if (reverse) {
-				// Flips every bit of dir, as in Drive. Only the bits set in flag should matter.
+				// Flips every bit of dir, as in Drive. Only the bits set in motors should matter.
 				dir = ~dir;
 			}
-			RoboInterface.Robo_1_1_SetLinetracker (id, action.elementNumber, flag, dir, speed, kp, kd);
+			RoboInterface.Robo_1_1_SetLinetracker (id, action.elementNumber, motors, dir, speed, kp, kd);
 		});
 	}
 

@@ -249,7 +249,7 @@ public class MyRobot : MonoBehaviour {
 	public Text editButton;
 	public Text editButtonLive;
 	bool edit;
-	bool edit2;
+	bool editLive;
 
 	public void ToggleEdit() {
 		edit = !edit;
@@ -261,12 +261,12 @@ public class MyRobot : MonoBehaviour {
 	}
 
 	public void ToggleEdit2() {
-		edit2 = !edit2;
+		editLive = !editLive;
 		CardLive[] cards = FindObjectsOfType<CardLive>();
 		foreach (CardLive card in cards) {
-			card.ShowCross(edit2);
+			card.ShowCross(editLive);
 		}
-		editButtonLive.text = edit2 ? "Done" : "Edit";
+		editButtonLive.text = editLive ? "Done" : "Edit";
 	}
 
 	public static string RemoteFirmwareVersion {

@@ -28,9 +28,9 @@ public class ObjectCreator : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
     private readonly float CreateDistance = 40;
 
     /// <summary>
-    /// Hides Component.gameObject; inside this class it is the created copy, not this object.
+    /// The created copy, not this object.
     /// </summary>
-    private GameObject gameObject;
+    private GameObject copy;
 
     private bool neverCreate = false;
 
@@ -67,7 +67,7 @@ public class ObjectCreator : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
     public void OnDrag(PointerEventData eventData) {
         if (verticalDragEvent) {
             // Vertical drag started - create toolbox element scrolling
-            if (gameObject == null) {
+            if (copy == null) {
                 // In vertical mode the toolbox scrolls until the pointer moves vertically, then
                 // PassDrag is turned off so the copy takes the drag.
                 if (Mathf.Abs(eventData.position.y - eventData.pressPosition.y) >= CreateDistance / 5 && !neverCreate) {
@@ -91,55 +91,55 @@ public class ObjectCreator : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
     }
 
     private void PointerDown(PointerEventData eventData) {
-        if (gameObject != null)
+        if (copy != null)
             return;
 
-        gameObject = Instantiate(prefab);
+        copy = Instantiate(prefab);
 
-        gameObject.transform.SetParent(canvas.transform, false);
-        gameObject.transform.position = transform.position;
+        copy.transform.SetParent(canvas.transform, false);
+        copy.transform.position = transform.position;
 
-        var action = gameObject.GetComponentInChildren<Action>();
+        var action = copy.GetComponentInChildren<Action>();
         if (action) {
             action.elementNumber = elementIndex;
         }
 
-        var trigger = gameObject.GetComponentInChildren<Trigger>();
+        var trigger = copy.GetComponentInChildren<Trigger>();
         if (trigger) {
             trigger.elementNumber = elementIndex;
         }
 
-        var module = gameObject.GetComponentInChildren<ModuleRequirement>();
+        var module = copy.GetComponentInChildren<ModuleRequirement>();
         if (module) {
             // Without a set requirement the bitmask is derived from the module type and index.
             module.requirement = requirement == 0 ? Module.BitmaskForType(moduleType, elementIndex) : requirement;
         }
 
         // The copy is sent press and begin-drag as if it had been grabbed directly.
-        gameObject.SendMessage("OnPointerDown", eventData);
-        gameObject.SendMessage("OnBeginDrag", eventData);
+        copy.SendMessage("OnPointerDown", eventData);
+        copy.SendMessage("OnBeginDrag", eventData);
     }
 
     private void PointerUp(PointerEventData eventData) {
-        if (gameObject == null)
+        if (copy == null)
             return;
 
-        gameObject.SendMessage("OnPointerUp", eventData);
-        gameObject.SendMessage("OnEndDrag", eventData);
+        copy.SendMessage("OnPointerUp", eventData);
+        copy.SendMessage("OnEndDrag", eventData);
 
         // A drop on the delete area also removes this element from its list (robot sounds, IR codes).
         var list = GetComponentInParent<ElementContainer>();
         if (list && eventData.pointerCurrentRaycast.gameObject && eventData.pointerCurrentRaycast.gameObject.GetComponentInParent<DeleteAreaCode>() != null)
             list.ElementRemoved(this);
 
-        gameObject = null;
+        copy = null;
     }
 
     private void Drag(PointerEventData eventData) {
-        if (gameObject == null)
+        if (copy == null)
             return;
 
-        gameObject.SendMessage("OnDrag", eventData);
+        copy.SendMessage("OnDrag", eventData);
     }
 
     public void OnInitializePotentialDrag(PointerEventData eventData) {
