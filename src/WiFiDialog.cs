@@ -69,7 +69,7 @@ public class WiFiDialog : MonoBehaviour {
 	bool wifiEnabled = false;
 	public void ToggleWiFi() {
 		wifiEnabled = !wifiEnabled;
-		RoboInterface.SetWiFiManager((byte)(wifiEnabled ? 1 : 0));
+		RoboInterface.SetWiFiManager((byte)(wifiEnabled ? WiFiManager.On : WiFiManager.Off));
 	}
 
 	public void SendInfo() {
