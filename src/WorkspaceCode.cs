@@ -575,7 +575,7 @@ public class WorkspaceCode : MonoBehaviour {
 
 	public void RefreshStartButton() {
 		ModuleRequirement[] requirements = FindObjectsOfType<ModuleRequirement> ();
-		bool enable = (RoboPlugin.ConnectionState == 2);
+		bool enable = (RoboPlugin.ConnectionState == RoboPlugin.StateConnected);
 		if (enable) {
 			foreach (ModuleRequirement mr in requirements) {
 				if (!mr.Meet) {
@@ -617,7 +617,7 @@ public class WorkspaceCode : MonoBehaviour {
 	private void SendStates() {
 		ProgramPointer pointer = FindObjectOfType<ProgramPointer>();
 		StatePlugin pointerPlugin = pointer.GetComponentInParent<StatePlugin>();
-		stateMachine.SwitchState((int)pointerPlugin.Service.Id);
+		stateMachine.SwitchState(pointerPlugin.Service.Id);
 		stateMachine.Run();
 	}
 }
