@@ -175,16 +175,16 @@ public class Trigger : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragH
         {
             Vector3 position;
             RectTransformUtility.ScreenPointToWorldPointInRectangle((RectTransform) canvas.transform, eventData.position, null, out position);
-            var p = ((Vector3) (position) - nearest.transform.position);
+            var p = position - nearest.transform.position;
             p.z = 0;
 
             Debug.Log(position);
             Debug.Log(nearest.transform.position);
 
-            var vertical = Vector3.Dot(p, nearest.transform.right);
-            var horizontal = Vector3.Dot(p, nearest.transform.up);
+            var along = Vector3.Dot(p, nearest.transform.right);
+            var across = Vector3.Dot(p, nearest.transform.up);
 
-            if (Mathf.Abs(horizontal) > Mathf.Abs(vertical))
+            if (Mathf.Abs(across) > Mathf.Abs(along))
             {
                 nearest.or = true;
             }
