@@ -95,12 +95,12 @@ public class Tutorial : ScenarioHelper
         Func<bool> predicate)
     {
         GameObject ga = null, gb = null;
-        scenario.AddStep((o, _) =>
+        scenario.AddStep((o, e) =>
             {
                 if (ga.IsInHierarchy(o))
                 {
                     // The drag source is let through for dragging but not for a click.
-                    _.eligibleForClick = false;
+                    e.eligibleForClick = false;
                     return true;
                 }
                 return false;
@@ -139,10 +139,10 @@ public class Tutorial : ScenarioHelper
     protected void ShowSettings<T>(Func<T> init) where T : MonoBehaviour
     {
         T target = null;
-        scenario.AddStep((o, _) =>
+        scenario.AddStep((o, e) =>
         {
             // Dragging is cancelled so only a tap on the target can open settings.
-            _.pointerDrag = null;
+            e.pointerDrag = null;
             return target.gameObject.IsInHierarchy(o);
         }, () =>
         {
