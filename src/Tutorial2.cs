@@ -223,28 +223,28 @@ public class Tutorial2 : Tutorial
         scenario.AddDelayStep(0.5f);
 
         {
-            var drivingState = (State)null;
-            ShowFromTo(() => (blinkCreator), () => (drivingState = FindObjectOfType<TurnAction>().GetComponentInParent<State>()).gameObject, () =>
+            var turnState = (State)null;
+            ShowFromTo(() => (blinkCreator), () => (turnState = FindObjectOfType<TurnAction>().GetComponentInParent<State>()).gameObject, () =>
             {
-                EnableContainers(false, drivingState.GetComponent<ActionContainer>());
+                EnableContainers(false, turnState.GetComponent<ActionContainer>());
             }, () =>
             {
                 EnableContainers(true);
             }, () =>
             {
-                // Once released, a blink dropped in another container is moved into the driving
+                // Once released, a blink dropped in another container is moved into the turn
                 // state, so the step never fails on placement.
                 var holder = FindObjectOfType<BlinkDataHolder>();
                 if (!holder) return false;
                 if (Input.GetMouseButton(0)) return false;
 
                 var currentContainer = holder.GetComponent<Action>().container;
-                var drivingContainer = drivingState.GetComponent<ActionContainer>();
-                if (currentContainer != drivingContainer)
+                var turnContainer = turnState.GetComponent<ActionContainer>();
+                if (currentContainer != turnContainer)
                 {
                     var action = holder.GetComponent<Action>();
                     currentContainer.UnpinAction(action);
-                    drivingContainer.PinAction(action);
+                    turnContainer.PinAction(action);
                 }
 
                 return true;
@@ -347,12 +347,12 @@ public class Tutorial2 : Tutorial
         // select the sound creators
         {
             ObjectCreator creator = null;
-            State drivingState = null;
+            State turnState = null;
             // First throws unless a sound creator with element index 0 exists in the toolbox.
             ShowFromTo(() => (creator = FindObjectsOfType<ObjectCreator>().First(
-                                        x => x.elementIndex == 0 && x.prefab.GetComponent<SoundAction>() != null)).gameObject, () => (drivingState = FindObjectOfType<TurnAction>().GetComponentInParent<State>()).gameObject, () =>
+                                        x => x.elementIndex == 0 && x.prefab.GetComponent<SoundAction>() != null)).gameObject, () => (turnState = FindObjectOfType<TurnAction>().GetComponentInParent<State>()).gameObject, () =>
                                         {
-                                            EnableContainers(false, drivingState.GetComponent<ActionContainer>());
+                                            EnableContainers(false, turnState.GetComponent<ActionContainer>());
                                             // Vertical drag and scrolling are turned off so the
                                             // drag from the toolbox places the item instead of
                                             // scrolling the list.
@@ -375,13 +375,13 @@ public class Tutorial2 : Tutorial
                                             if (!ellipseOfSoundAction) return false;
 
                                             var currentContainer = ellipseOfSoundAction.container;
-                                            var drivingContainer = drivingState.GetComponent<ActionContainer>();
+                                            var turnContainer = turnState.GetComponent<ActionContainer>();
                                             // A new action dropped elsewhere is re-pinned into the
                                             // target state.
-                                            if (currentContainer != drivingContainer)
+                                            if (currentContainer != turnContainer)
                                             {
                                                 currentContainer.UnpinAction(ellipseOfSoundAction);
-                                                drivingContainer.PinAction(ellipseOfSoundAction);
+                                                turnContainer.PinAction(ellipseOfSoundAction);
                                             }
 
                                             return true;
