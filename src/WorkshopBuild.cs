@@ -88,11 +88,11 @@ public class WorkshopBuild : MonoBehaviour, IPointerClickHandler, IBeginDragHand
 
 		// pinch
 		if (touches.Length == 2 && prev.Length == 2) {
-			Vector3 move = (touches[0].position + touches[1].position) / 2;
-			Vector3 move_ = (prev[0].position + prev[1].position) / 2;
+			Vector3 center = (touches[0].position + touches[1].position) / 2;
+			Vector3 prevCenter = (prev[0].position + prev[1].position) / 2;
 			// Screen deltas are scaled by 2 / Screen.height, so a drag across the full screen
 			// height moves the model by 2 units.
-			model.position += (move - move_) / Screen.height * 2;
+			model.position += (center - prevCenter) / Screen.height * 2;
 
 			// The ratio of the current finger spread to the previous one; 200 px against 100 px
 			// gives a zoom of 2.
