@@ -8,14 +8,14 @@ public class UserSoundDataHolder: DataHolder {
         // transition with no triggers, but the result is never used.
         if ((RoboInterface.userSounds & (1 << action.elementNumber)) == 0)
         {
-            Transition weg = null;
+            Transition untriggered = null;
             State s = GetComponentInParent<State>();
             foreach (Transition t in s.outs)
                 if (t.Triggers.Count > 0)
                     continue;
                 else
-                    weg = t;
-			if (weg == null)
+                    untriggered = t;
+			if (untriggered == null)
 				return;
 		}
 	}
