@@ -395,10 +395,10 @@ public class NewFirmwareUpdate : MonoBehaviour {
 
         // Manager is turned off, credentials set, then turned on again so the new credentials take
         // effect.
-        RoboInterface.SetWiFiManager(0);
+        RoboInterface.SetWiFiManager((byte)WiFiManager.Off);
         RoboInterface.SetWiFiSSID(wifiSSID.text);
         RoboInterface.SetWiFiPassword(wifiPassword.text);
-        RoboInterface.SetWiFiManager(1);
+        RoboInterface.SetWiFiManager((byte)WiFiManager.On);
 
         wifiSpinner.SetActive(true);
         wifiConnect.interactable = false;

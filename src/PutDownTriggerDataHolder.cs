@@ -15,7 +15,7 @@ public class PutDownTriggerDataHolder : DataHolder
 	{
 		return new StateMachine.Trigger( ( int id ) => {
 			// Mode 0 means put-down; pick-up uses 1 and movement 2.
-			RoboInterface.Robo_1_1_SetAccelerometerTrigger( id, trigger.elementNumber, 0 );
+			RoboInterface.Robo_1_1_SetAccelerometerTrigger( id, trigger.elementNumber, (int)AccelerometerTriggerDataHolder.Condition.PutDown );
 		} );
 	}
 }
