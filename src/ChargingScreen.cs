@@ -51,7 +51,7 @@ public class ChargingScreen : MonoBehaviour {
     /// <summary>
     /// Only state 0 triggers a recheck; the other states are picked up through battery events.
     /// </summary>
-    void RoboPlugin_ConnectionStateChangedEvent(int state) { if (state == 0) CheckThings(); }
+    void RoboPlugin_ConnectionStateChangedEvent(int state) { if (state == RoboPlugin.StateDisconnected) CheckThings(); }
 
     void OnEnable() { CheckThings(); }
 
@@ -59,7 +59,7 @@ public class ChargingScreen : MonoBehaviour {
 
     void CheckThings() {
         // Shows only when battery mode is 2 or 3 and the connection state is 2.
-        var show = (RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == 2;
+        var show = (RoboInterface.batteryMode == 2 || RoboInterface.batteryMode == 3) && RoboPlugin.ConnectionState == RoboPlugin.StateConnected;
 
         canvas.gameObject.SetActive(show);
 

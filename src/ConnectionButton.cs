@@ -33,7 +33,7 @@ public class ConnectionButton : MonoBehaviour {
 	}
 
 	private void RefreshConnectionState(int state) {
-		if (state == 0) {
+		if (state == RoboPlugin.StateDisconnected) {
 			// Each disconnected state uses one attempt; after the third the button comes back and
 			// the spinner hides.
 			attempts--;

@@ -33,7 +33,7 @@ public class ConnectionButtonNetwork : MonoBehaviour {
 	}
 
 	private void RefreshConnectionState(int state) {
-		if (state == 0) {
+		if (state == RoboPlugin.StateDisconnected) {
 			button.SetActive(true);
 			spinner.SetActive(false);
 		} else if (state == RoboPlugin.StateConnected) {

@@ -160,7 +160,7 @@ public class ConnectionManager : MonoBehaviour {
 	// Update is called once per frame
 	void Update() {
 		// While still disconnected the scan is restarted every 10 seconds.
-		if (scanning && Time.time - startScanTime >= 10 && RoboPlugin.ConnectionState == 0) {
+		if (scanning && Time.time - startScanTime >= 10 && RoboPlugin.ConnectionState == RoboPlugin.StateDisconnected) {
 			StopScan();
 			StartScan();
 

@@ -32,7 +32,7 @@ public class FileTransfer {
     static FileTransfer() {
         RoboPlugin.ConnectionStateChangedEvent += state => {
             // On disconnect every queued file is reported as finished and dropped.
-            if (state != 0) return;
+            if (state != RoboPlugin.StateDisconnected) return;
 
             // Clear the entire order.
             foreach (var file in order) {
