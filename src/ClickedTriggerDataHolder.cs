@@ -38,13 +38,13 @@ public class ClickedTriggerDataHolder : DataHolder
         buttonInfo = new StateService.ButtonInfo();
         buttonInfo.transition = trans.to.GetComponentInChildren<StatePlugin>().Service.Id;
 
-		if (type_ == 0) {
-			buttonInfo.condition = 1;
-		} else if (type_ == -1) {
-			buttonInfo.condition = 2;
+		if (type_ == (int)Type.Pressed) {
+			buttonInfo.condition = (byte)StateService.ButtonTriggerCondition.Push;
+		} else if (type_ == (int)Type.Released) {
+			buttonInfo.condition = (byte)StateService.ButtonTriggerCondition.Release;
 		} else {
 			// Click counts start at condition 3. For example, 1 click gives 3 and 2 clicks give 4.
-			buttonInfo.condition = (byte)(3 + times_ - 1);
+			buttonInfo.condition = (byte)((int)StateService.ButtonTriggerCondition.Click1 + times_ - 1);
 		}
 
         service.Button = buttonInfo;
