@@ -18,12 +18,12 @@ public class DriveDataHolder : DataHolder
 		get { return distance_; }
 		set {
 			distance_ = value;
-			int max = Mathf.Abs (value);
+			int magnitude = Mathf.Abs (value);
 			// Magnitudes above 100 show as endless. The icon shows the sign instead of the label.
-			if (max > 100) {
+			if (magnitude > 100) {
 				label.text = "∞";
 			} else {
-				label.text = max.ToString ();
+				label.text = magnitude.ToString ();
 			}
 			if (value < 0) {
 				icon.sprite = negative;
@@ -56,29 +56,29 @@ public class DriveDataHolder : DataHolder
 	public override StateMachine.Action GetStateMachineAction()
 	{
 		return new StateMachine.Action ((id) => {
-			int flag = 0;
+			int motorMask = 0;
 			int dir = 0;
 			var motorSetup = GameObject.FindObjectOfType<MotorSetupWindow>().MotorSetup;
-			// flag marks the motors that take part. dir marks those set to Right, and Left motors
+			// motorMask marks the motors that take part. dir marks those set to Right, and Left motors
 			// keep a 0 bit.
 			for (int i = 0; i < Module.NumberForType(ModuleType.Motor); i++) {
 				if (!Module.ModuleAvailable(ModuleType.Motor, i))
 					continue;
 				if (motorSetup.GetRotation(i) == MotorController.Rotation.Left) {
-					flag |= 1 << i;
+					motorMask |= 1 << i;
 				} else if (motorSetup.GetRotation(i) == MotorController.Rotation.Right) {
-					flag |= 1 << i;
+					motorMask |= 1 << i;
 					dir |= 1 << i;
 				}
 			}
 			if (reverse) {
 				// Inverts every bit, including bits above the motor count, so the receiver has to
-				// mask dir with flag.
+				// mask dir with motorMask.
 				dir = ~dir;
 			}
 			// Speed takes the sign of distance. For example, distance -30 with speed 100 sends
 			// -100 and a distance of 30. A distance of 0 gives sign +1 in Unity.
-			RoboInterface.Robo_1_1_SetDrive (id, flag, dir, speed_ * (int)Mathf.Sign(distance_), 88, Mathf.Abs(distance_));
+			RoboInterface.Robo_1_1_SetDrive (id, motorMask, dir, speed_ * (int)Mathf.Sign(distance_), 88, Mathf.Abs(distance_));
 		});
 	}
 
