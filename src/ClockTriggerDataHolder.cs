@@ -70,12 +70,12 @@ public class ClockTriggerDataHolder : DataHolder
 
 	private class StateMachineTrigger : StateMachine.Trigger
 	{
-		private ClockTriggerDataHolder dh;
+		private ClockTriggerDataHolder holder;
 
-		public StateMachineTrigger (ClockTriggerDataHolder dh)
+		public StateMachineTrigger (ClockTriggerDataHolder holder)
 			: base(null)
 		{
-			this.dh = dh;
+			this.holder = holder;
 		}
 
 		public override bool CheckCondition()
@@ -83,7 +83,7 @@ public class ClockTriggerDataHolder : DataHolder
 			var time = DateTime.Now;
 			// Matches for the whole matching minute, checked against the phone clock and not the
 			// robot's.
-			if (dh.hours_ == time.Hour && dh.minutes_ == time.Minute) {
+			if (holder.hours_ == time.Hour && holder.minutes_ == time.Minute) {
 				done = true;
 			}
 			return base.CheckCondition ();

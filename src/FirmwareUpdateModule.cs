@@ -40,14 +40,14 @@ public class FirmwareUpdateModule : MonoBehaviour
     public GameObject[] icons;
 
     Canvas[] hide;
-    WorkspaceCode wc;
+    WorkspaceCode workspace;
 
     void Start()
     {
         // Overlay canvases collected at start so Show can hide them behind the update canvas.
         hide = FindObjectsOfType<Canvas>().Where(x => x.renderMode == RenderMode.ScreenSpaceOverlay).ToArray();
 
-        wc = FindObjectOfType<WorkspaceCode>();
+        workspace = FindObjectOfType<WorkspaceCode>();
 
         RoboInterface.ModuleUpdateEvent += ModuleUpdateEvent;
         RoboInterface.RoboConfigurationEvent += RoboConfigurationEvent;
@@ -145,9 +145,9 @@ public class FirmwareUpdateModule : MonoBehaviour
         if (modules.First != null)
         {
             // A running program is stopped before a module update starts.
-            if (wc != null && wc.Running)
+            if (workspace != null && workspace.Running)
             {
-                wc.ToggleRun();
+                workspace.ToggleRun();
             }
 
             Module m = modules.First.Value;
