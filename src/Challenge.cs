@@ -96,12 +96,12 @@ public class Challenge : MonoBehaviour {
             solution = FindObjectsOfType<StatePlugin>();
             transitions = FindObjectsOfType<Transition>();
 
-            var start = FindObjectOfType<ProgramPointer>();
-            this.start = start.GetComponentInParent<State>();
+            var pointer = FindObjectOfType<ProgramPointer>();
+            this.start = pointer.GetComponentInParent<State>();
 
             // Disable the solution for now.
-            foreach (var action in solution) {
-                action.gameObject.SetActive(false);
+            foreach (var plugin in solution) {
+                plugin.gameObject.SetActive(false);
             }
 
             foreach (var transition in transitions) {
@@ -121,11 +121,11 @@ public class Challenge : MonoBehaviour {
     /// built, so the robot runs the solution; afterwards the visibility is swapped back.
     /// </summary>
     public void Run() {
-        var actions = FindObjectsOfType<StatePlugin>();
+        var plugins = FindObjectsOfType<StatePlugin>();
         var transitions = FindObjectsOfType<Transition>();
 
-        foreach (var action in actions) {
-            action.gameObject.SetActive(false);
+        foreach (var plugin in plugins) {
+            plugin.gameObject.SetActive(false);
         }
 
         foreach (var transition in transitions) {
@@ -133,8 +133,8 @@ public class Challenge : MonoBehaviour {
         }
 
         // Activate the solution.
-        foreach (var action in solution) {
-            action.gameObject.SetActive(true);
+        foreach (var plugin in solution) {
+            plugin.gameObject.SetActive(true);
         }
 
         foreach (var transition in this.transitions) {
@@ -143,8 +143,8 @@ public class Challenge : MonoBehaviour {
 
         workspace.BuildAndRun();
 
-        foreach (var action in actions) {
-            action.gameObject.SetActive(true);
+        foreach (var plugin in plugins) {
+            plugin.gameObject.SetActive(true);
         }
 
         foreach (var transition in transitions) {
@@ -152,8 +152,8 @@ public class Challenge : MonoBehaviour {
         }
 
         // Deactivate the solution.
-        foreach (var action in solution) {
-            action.gameObject.SetActive(false);
+        foreach (var plugin in solution) {
+            plugin.gameObject.SetActive(false);
         }
 
         foreach (var transition in this.transitions) {
@@ -172,10 +172,10 @@ public class Challenge : MonoBehaviour {
         translation.Clear();
         mark.Clear();
 
-        var start = FindObjectOfType<ProgramPointer>();
-        if (!start) return false;
+        var pointer = FindObjectOfType<ProgramPointer>();
+        if (!pointer) return false;
 
-        return CompareSolutionDFS(this.start, start.GetComponentInParent<State>());
+        return CompareSolutionDFS(this.start, pointer.GetComponentInParent<State>());
     }
 
     /// <summary>
