@@ -241,16 +241,15 @@ public class Action : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
 
     private void CreateContainer(PointerEventData eventData) {
         // New containers are parented to the StateContainer found in Awake, not to the canvas.
-        var canvas = baseContainer;
         container = Instantiate(containerPrefab);
-        container.transform.SetParent(canvas.transform, false);
-        canvas.PinState(container.GetComponent<State>());
+        container.transform.SetParent(baseContainer.transform, false);
+        baseContainer.PinState(container.GetComponent<State>());
         container.transform.localScale = Vector3.one;
 
         container.transform.position = transform.position;
         container.PinAction(this);
 
-        canvas.PlaceStates();
+        baseContainer.PlaceStates();
     }
 
     #endregion
@@ -334,8 +333,8 @@ public class Action : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHa
             var distanceResult = Vector2.Distance(nextContainer.transform.position, transform.position);
             distanceResult /= canvas.transform.localScale.x;
 
-            var next = nextContainer.GetComponent<RectTransform>();
-            var size = next.rect.width;
+            var nextRect = nextContainer.GetComponent<RectTransform>();
+            var size = nextRect.rect.width;
 
             if (distanceResult > size / 2f || distanceResult >= distance) continue;
             distance         = distanceResult;
