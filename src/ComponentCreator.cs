@@ -118,7 +118,7 @@ public class ComponentCreator : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	        prefab.componentIndex = componentIndex;
 	        prefab.index = componentIndex;
 	        prefab.creator = this;
-	        component = Instantiate(prefab) as RoboComponent;
+	        component = Instantiate(prefab);
 	        component.transform.SetParent(grid.transform, false);
 	        component.Set(prefab.x, prefab.y, false);
 	        grid.TakeCells(component);
@@ -159,7 +159,7 @@ public class ComponentCreator : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         prefab.componentIndex = componentIndex;
         prefab.index = componentIndex;
         prefab.creator = this;
-        component = Instantiate(prefab) as RoboComponent;
+        component = Instantiate(prefab);
         // While dragging, the new component sits under the controller and is reparented to the
         // grid on release.
         component.transform.SetParent(controller.transform, false);
