@@ -56,29 +56,29 @@ public class DriveDataHolder : DataHolder
 	public override StateMachine.Action GetStateMachineAction()
 	{
 		return new StateMachine.Action ((id) => {
-			int motorMask = 0;
+			int motors = 0;
 			int dir = 0;
 			var motorSetup = GameObject.FindObjectOfType<MotorSetupWindow>().MotorSetup;
-			// motorMask marks the motors that take part. dir marks those set to Right, and Left motors
+			// motors marks the motors that take part. dir marks those set to Right, and Left motors
 			// keep a 0 bit.
 			for (int i = 0; i < Module.NumberForType(ModuleType.Motor); i++) {
 				if (!Module.ModuleAvailable(ModuleType.Motor, i))
 					continue;
 				if (motorSetup.GetRotation(i) == MotorController.Rotation.Left) {
-					motorMask |= 1 << i;
+					motors |= 1 << i;
 				} else if (motorSetup.GetRotation(i) == MotorController.Rotation.Right) {
-					motorMask |= 1 << i;
+					motors |= 1 << i;
 					dir |= 1 << i;
 				}
 			}
 			if (reverse) {
 				// Inverts every bit, including bits above the motor count, so the receiver has to
-				// mask dir with motorMask.
+				// mask dir with motors.
 				dir = ~dir;
 			}
 			// Speed takes the sign of distance. For example, distance -30 with speed 100 sends
 			// -100 and a distance of 30. A distance of 0 gives sign +1 in Unity.
-			RoboInterface.Robo_1_1_SetDrive (id, motorMask, dir, speed_ * (int)Mathf.Sign(distance_), 88, Mathf.Abs(distance_));
+			RoboInterface.Robo_1_1_SetDrive (id, motors, dir, speed_ * (int)Mathf.Sign(distance_), 88, Mathf.Abs(distance_));
 		});
 	}
 
